@@ -1,0 +1,58 @@
+using UnityEngine;
+using System;
+using System.Linq;
+using System.Collections.Generic;
+using Newtonsoft.Json.Linq;
+
+namespace JsonDotNet.Extras.CustomConverters
+{
+	/// <summary>
+	/// Write-only converter for Vector2. It serializes as usual, then puts a "Keys" array naming
+	/// the x and y members first.
+	/// </summary>
+	public class Vector2Converter : Newtonsoft.Json.JsonConverter
+	{
+		public override void WriteJson( Newtonsoft.Json.JsonWriter writer, object value, Newtonsoft.Json.JsonSerializer serializer )
+		{
+			JToken token = JToken.FromObject( value );
+
+			if ( token.Type != JTokenType.Object )
+			{
+				token.WriteTo( writer );
+			}
+			else
+			{
+				JObject jObject = (JObject)token;
+				// Only x and y are listed, whatever other members were serialized. {"x":1,"y":2}
+				// becomes {"Keys":["x","y"],"x":1,"y":2}.
+				IList<string> names = jObject.Properties().Where( p => p.Name == "x" || p.Name == "y" ).Select( p => p.Name ).ToList();
+				jObject.AddFirst( new JProperty( "Keys", new JArray( names ) ) );
+
+				jObject.WriteTo( writer );
+			}
+			
+		}
+		
+		public override object ReadJson( Newtonsoft.Json.JsonReader reader, Type objectType, object existingValue, Newtonsoft.Json.JsonSerializer serializer )
+		{
+			throw new NotImplementedException( "Unnecessary because CanRead is false. The type will skip the converter." );
+		}
+		
+		/// <summary>
+		/// With CanRead false, Json.NET reads Vector2 with its default handling and never calls
+		/// ReadJson.
+		/// </summary>
+		public override bool CanRead
+		{
+			get
+			{
+				return false;
+			}
+		}
+		
+		public override bool CanConvert( Type objectType )
+		{
+			return objectType == typeof( Vector2 );
+		}
+	}
+}

@@ -1,0 +1,304 @@
+using System.Collections.Generic;
+using Newtonsoft.Json;
+using UnityEngine;
+
+/// <summary>
+/// Saves and loads data. Most properties of this class is reset only on game creation
+/// </summary>
+public class PlayerData
+{
+	public static string sessionId;
+	public static string nickname = "default";
+	private static int m_softCurrency;
+	private static int m_hardCurrency;
+    private static int m_playerLevel;
+    private static long m_playerExperience;
+    public static List<LeaderBoardItem> leaderboard;
+	public static int rating;
+	public static int wins;
+	public static int losses;
+	public static bool isPremium;
+	public static List<string> techUnlocks = new List<string>();
+	public static long serverTime;
+
+	public class LeaderBoardItem
+	{
+		public int rank;
+		public int rating;
+		public string name;
+	}
+
+	public class LeagueData
+	{
+		public int minRating;
+		public float damageAndHealthBonus;
+		public string name;
+		public bool canLosePoints;
+		public string achievementName;
+		public string shareImageUrl;
+	}
+
+	/// <summary>
+	/// Leagues must stay in ascending minRating order. Lookups scan from the end and take the first
+	/// entry at or below the rating, so a rating of 300 gives the silver entry (index 3). The -1 on
+	/// the first entry makes every rating from -1 up match a league.
+	/// </summary>
+	public static readonly List<LeagueData> leagueData = new List<LeagueData>
+	{
+		new LeagueData { minRating = -1, damageAndHealthBonus = 0.05f, name = "%LEAGUE_STONE%", canLosePoints = false, achievementName = "les", shareImageUrl = "http://cdn.example/leagues/Facebook_preview_stone_158x158.png" },
+		new LeagueData { minRating = 25, damageAndHealthBonus = 0.03f, name = "%LEAGUE_IRON%", canLosePoints = false, achievementName = "lei", shareImageUrl = "http://cdn.example/leagues/Facebook_preview_iron_158x158.png" },
+		new LeagueData { minRating = 100, damageAndHealthBonus = 0.015f, name = "%LEAGUE_BRONZE%", canLosePoints = false, achievementName = "leb", shareImageUrl = "http://cdn.example/leagues/Facebook_preview_bronze_158x158.png" },
+		new LeagueData { minRating = 250, damageAndHealthBonus = 0.005f, name = "%LEAGUE_SILVER%", canLosePoints = false, achievementName = "les", shareImageUrl = "http://cdn.example/leagues/Facebook_preview_silver_158x158.png" },
+		new LeagueData { minRating = 450, damageAndHealthBonus = 0, name = "%LEAGUE_GOLD%", canLosePoints = false, achievementName = "leg", shareImageUrl = "http://cdn.example/leagues/Facebook_preview_gold_158x158.png" },
+		new LeagueData { minRating = 650, damageAndHealthBonus = 0, name = "%LEAGUE_PLATINUM%", canLosePoints = false, achievementName = "lep", shareImageUrl = "http://cdn.example/leagues/Facebook_preview_platinum_158x158.png" },
+		new LeagueData { minRating = 850, damageAndHealthBonus = 0, name = "%LEAGUE_DIAMOND%", canLosePoints = true, achievementName = "led", shareImageUrl = "http://cdn.example/leagues/Facebook_preview_diamond_158x158.png" },
+        new LeagueData { minRating = 925, damageAndHealthBonus = 0, name = "%LEAGUE_CHAMPION%", canLosePoints = true, achievementName = "lec", shareImageUrl = "http://cdn.example/leagues/Facebook_preview_champion_158x158.png" },
+		new LeagueData { minRating = 1000, damageAndHealthBonus = 0, name = "%LEAGUE_MASTER%", canLosePoints = true, achievementName = "lem", shareImageUrl = "http://cdn.example/leagues/Facebook_preview_master_158x158.png" },
+	};
+
+
+	public class TitleData
+	{
+		public int minLevel;
+		public string title;
+	}
+	
+	/// <summary>
+	/// Keep this list in ascending minLevel order, because title scans from the end. Level 9 picks
+	/// %TITLE_3% (minLevel 8).
+	/// </summary>
+	public static readonly List<TitleData> titleData = new List<TitleData>
+	{
+		new TitleData { minLevel = 1, title = "%TITLE_1%" },
+		new TitleData { minLevel = 5, title = "%TITLE_2%" },
+		new TitleData { minLevel = 8, title = "%TITLE_3%" },
+		new TitleData { minLevel = 11, title = "%TITLE_4%" },
+		new TitleData { minLevel = 14, title = "%TITLE_5%" },
+		new TitleData { minLevel = 17, title = "%TITLE_6%" },
+		new TitleData { minLevel = 20, title = "%TITLE_7%" },
+		new TitleData { minLevel = 23, title = "%TITLE_8%" },
+		new TitleData { minLevel = 26, title = "%TITLE_9%" },
+		new TitleData { minLevel = 29, title = "%TITLE_10%" },
+		new TitleData { minLevel = 32, title = "%TITLE_11%" },
+		new TitleData { minLevel = 35, title = "%TITLE_12%" },
+		new TitleData { minLevel = 38, title = "%TITLE_13%" },
+		new TitleData { minLevel = 41, title = "%TITLE_14%" },
+		new TitleData { minLevel = 44, title = "%TITLE_15%" },
+		new TitleData { minLevel = 47, title = "%TITLE_16%" },
+		new TitleData { minLevel = 50, title = "%TITLE_17%" },
+		
+	};
+
+	/// <summary>
+	/// Ring of remembered opponent names, saved to PlayerPrefs. ms_currentIndex is the next slot
+	/// InsertEnemyName writes.
+	/// </summary>
+	private static List<string> ms_enemyNames = new List<string>();
+
+	private static int ms_currentIndex = 0;
+	
+	public static string title
+	{
+		get
+		{
+			// Scanning down returns the highest title reached. A level below 1 falls through to
+			// the unknown title.
+			for (int i = titleData.Count - 1; i >= 0; i--)
+			{
+				if (titleData[i].minLevel <= playerLevel)
+                    return BehaviourSingleton<Utils.Localization.Localizer>.Instance.Convert(titleData[i].title);
+			}
+
+			return BehaviourSingleton<Utils.Localization.Localizer>.Instance.Convert("%TITLE_UNKNOWN%");
+		}
+	}
+
+    /// <summary>
+    /// Not clamped. With 300 XP and 1200 needed for the next level this returns 0.25.
+    /// </summary>
+    public static float experiencePercentageToNextLevel { get
+    {
+        var expToNext = Settings.Instance.GetXPRequirementForLevel(playerLevel + 1);
+        return playerExperience / (float)expToNext;
+    }
+    }
+
+	public static long playerExperience
+	{
+        // While the first-time flow fakes statistics, reads and writes both use the fake
+        // experience, and m_playerExperience is left untouched.
+        get { return FirstTimeFlow.Instance.fakeStatistics ? FirstTimeFlow.Instance.fakeExperience : m_playerExperience; }
+		set 
+		{
+            if (FirstTimeFlow.Instance.fakeStatistics)
+                FirstTimeFlow.Instance.fakeExperience = value;
+            else
+			m_playerExperience = value;
+		}
+	}
+
+	/// <summary>
+	/// Reads show the fake value during faked statistics, but writes always go to the stored value.
+	/// </summary>
+	public static int softCurrency
+	{
+        get { return FirstTimeFlow.Instance.fakeStatistics ? FirstTimeFlow.Instance.fakeSoft : m_softCurrency; }
+        set { m_softCurrency = value; }
+	}
+
+	public static int hardCurrency
+	{
+        get { return FirstTimeFlow.Instance.fakeStatistics ? FirstTimeFlow.Instance.fakeHard : m_hardCurrency; }
+        set { m_hardCurrency = value; }
+	}
+
+	public static int playerLevel
+	{
+        get { return FirstTimeFlow.Instance.fakeStatistics ? FirstTimeFlow.Instance.fakeLevel : m_playerLevel; }
+        set { m_playerLevel = value; }
+	}
+
+    /// <summary>
+    /// The list is loaded on first use. The int Random.Range excludes its maximum, so any index
+    /// from 0 to Count-1 can be picked.
+    /// </summary>
+    public static string GetEnemyName()
+    {
+        if (ms_enemyNames.Count == 0)
+        {
+            InstansiateEnemyNames();
+        }
+        return ms_enemyNames[Random.Range(0, ms_enemyNames.Count)];
+    }
+
+    private static void InstansiateEnemyNames()
+    {
+        // The saved list and index are restored together. With nothing saved, it starts from five
+        // built-in names and index 0.
+        if (PlayerPrefs.HasKey("EnemyNames"))
+        {
+            ms_enemyNames = JsonConvert.DeserializeObject<List<string>>(PlayerPrefs.GetString("EnemyNames"));
+            ms_currentIndex = PlayerPrefs.GetInt("EnemyIndex");
+        }
+        else
+        {
+            ms_enemyNames = new List<string>
+            {
+                "EO Ribatzki",
+                "EO Admiral",
+                "EO Juhoomi",
+                "EO Zamp",
+                "EO Sajur",
+            };
+        }
+    }
+
+    public static void InsertEnemyName(string name)
+    {
+        // Names containing these substrings are never remembered.
+        if (name.Contains("default") || name.Contains("Training") || name.Contains("Challenger"))
+        {
+            return;
+        }
+        if (ms_enemyNames.Count == 0)
+        {
+            InstansiateEnemyNames();
+        }
+        // A name already in the list is skipped and the index does not advance.
+        if (ms_enemyNames.Contains(name))
+            return;
+        // While the index is inside the list a slot is overwritten, otherwise a name is appended.
+        // Starting from the 5 defaults, the first five inserts replace them and the next ten
+        // append. At index 15 it wraps to 0, so the list never exceeds 15 names.
+        if (ms_currentIndex < ms_enemyNames.Count)
+        {
+            ms_enemyNames[ms_currentIndex] = name;
+        }
+        else
+        {
+            ms_enemyNames.Add(name);
+        }
+        ms_currentIndex += 1;
+        if (ms_currentIndex >= 15)
+        {
+            ms_currentIndex = 0;
+        }
+        // The index and list are saved after every insert so a reload resumes at the same slot.
+        PlayerPrefs.SetInt("EnemyIndex", ms_currentIndex);
+        PlayerPrefs.SetString("EnemyNames", JsonConvert.SerializeObject(ms_enemyNames));
+    }
+	
+	public static int timeToNextDaily = -1;
+	public static int dailyProgress = -1;
+
+	public static List<string> FFAShips = new List<string>();
+	public static float FFATimer = 0;
+
+	public enum Genders
+	{
+		None,
+		Male,
+		Female
+	}
+	
+	public static Genders gender = Genders.None;
+
+
+	/// <summary>
+	/// Falls back to index 0, the lowest league, when no league matches.
+	/// </summary>
+	public static int GetLeagueIndexForRating(int r)
+	{
+		for (int i = leagueData.Count - 1; i >= 0; i--)
+		{
+			LeagueData league = leagueData[i];
+			if (league.minRating <= r) return i;
+		}
+
+		return 0;
+	}
+
+	/// <summary>
+	/// Returns null for a rating below every minRating.
+	/// </summary>
+	public static LeagueData GetLeagueForRating(int r)
+	{
+		for (int i = leagueData.Count - 1; i >= 0; i--)
+		{
+			LeagueData league = leagueData[i];
+			if (league.minRating <= r) return league;
+		}
+
+		return null;
+	}
+
+	/// <summary>
+	/// IndexOf yields -1 for a league not in the list, which maps to index 0. The last league
+	/// yields null.
+	/// </summary>
+	public static LeagueData GetNextLeague(LeagueData league)
+	{
+		int index = leagueData.IndexOf(league) + 1;
+
+		if (index >= 0 && index < leagueData.Count)
+			return leagueData[index];
+		return null;
+	}
+
+    /// <summary>
+    /// Returns true on a level-up, and raises at most one level per call. The surplus carries over:
+    /// with 900 XP, 1000 needed and p = 300, the level rises and XP becomes 200.
+    /// </summary>
+    internal static bool AddExperience(long p)
+    {
+		var nextLevel = playerExperience + p;
+		var current = Settings.Instance.GetXPRequirementForLevel(playerLevel + 1);
+        playerExperience += p;
+		if (nextLevel < current) return false;
+    
+			playerLevel++;
+			playerExperience = nextLevel - current;
+			BehaviourSingleton<AnalyticsManager>.Instance.TrackLevelUp();
+			return true;
+    }
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Marker event carrying no data of its own; anything it reports comes from PurchaseEvent.
+/// </summary>
+public class ShipInstantRepairEvent : PurchaseEvent
+{
+    public ShipInstantRepairEvent()
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using FreeOffers;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace UI.Controls {
+  [RequireComponent(typeof(Button))]
+  public class FreeOfferChestButton : AbstractChestButton<FreeOffersService> {}
+}
