@@ -46,6 +46,7 @@ namespace EngineStub
                 s_suspend--;
                 throw;
             }
+            UpdateActivation(clone);
             Resume(_ => beforeAwake?.Invoke(clone));
             return original is GameObject ? clone : (Object)map[original];
         }

@@ -37,6 +37,7 @@ namespace EngineStub
         internal static readonly List<SceneData> s_scenes = new List<SceneData>();
         private static readonly List<Action> s_endOfFrame = new List<Action>();
         private static int s_suspend;
+        private static readonly List<Action<List<GameObject>>> s_beforeAwake = new List<Action<List<GameObject>>>();
         private static int s_nextSceneHandle;
         internal static SceneData s_activeScene;
         internal static SceneData s_ddolScene;
@@ -74,6 +75,7 @@ namespace EngineStub
             s_scenes.Clear();
             s_endOfFrame.Clear();
             s_suspend = 0;
+            s_beforeAwake.Clear();
             Coroutines.Clear();
             Invokes.Clear();
             Resetting?.Invoke();
@@ -301,10 +303,13 @@ namespace EngineStub
 
         public static void Resume(Action<List<GameObject>> beforeAwake = null)
         {
+            if (beforeAwake != null) s_beforeAwake.Add(beforeAwake);
             if (--s_suspend > 0) return;
             var pending = s_pendingActivation.Distinct().Where(g => !g.m_destroyed).ToList();
             s_pendingActivation.Clear();
-            beforeAwake?.Invoke(pending);
+            var hooks = s_beforeAwake.ToArray();
+            s_beforeAwake.Clear();
+            foreach (var hook in hooks) hook(pending);
             ActivateBatch(pending);
         }
 
@@ -519,5 +524,8 @@ namespace EngineStub
         }
 
         internal static Action Builder(string name) => s_sceneBuilders[name];
+
+        /// <summary>The scene that holds the objects kept by DontDestroyOnLoad.</summary>
+        public static Scene DontDestroyOnLoadScene => new Scene(s_ddolScene);
     }
 }
