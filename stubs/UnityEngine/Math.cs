@@ -320,10 +320,10 @@ namespace UnityEngine
         public Vector2 center => new Vector2(x + width / 2, y + height / 2);
         public Vector2 min => new Vector2(xMin, yMin);
         public Vector2 max => new Vector2(xMax, yMax);
-        public float xMin => Math.Min(x, x + width);
-        public float xMax => Math.Max(x, x + width);
-        public float yMin => Math.Min(y, y + height);
-        public float yMax => Math.Max(y, y + height);
+        public float xMin { get { return Math.Min(x, x + width); } set { var oldMax = xMax; x = value; width = oldMax - x; } }
+        public float xMax { get { return Math.Max(x, x + width); } set { width = value - x; } }
+        public float yMin { get { return Math.Min(y, y + height); } set { var oldMax = yMax; y = value; height = oldMax - y; } }
+        public float yMax { get { return Math.Max(y, y + height); } set { height = value - y; } }
         public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
         public bool Contains(Vector3 p) => Contains((Vector2)p);
         public bool Overlaps(Rect o) => o.xMax > xMin && o.xMin < xMax && o.yMax > yMin && o.yMin < yMax;
