@@ -1,0 +1,131 @@
+// Stand-in for the Unity engine's device and platform services: SystemInfo, RemoteSettings and Social (no one signed in).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using EngineStub;
+using UnityEngine.SocialPlatforms;
+
+namespace UnityEngine
+{
+    public static class SystemInfo
+    {
+        private static string s_deviceId;
+
+        static SystemInfo()
+        {
+            World.Resetting += () => s_deviceId = null;
+        }
+
+        /// <summary>A GUID made once per data folder and kept there, so the device stays the same across restarts of the host.</summary>
+        public static string deviceUniqueIdentifier
+        {
+            get
+            {
+                if (s_deviceId != null) return s_deviceId;
+                if (World.DataFolder == null) return s_deviceId = Guid.NewGuid().ToString("N");
+                var file = Path.Combine(World.DataFolder, "DeviceUniqueIdentifier.txt");
+                if (File.Exists(file)) s_deviceId = File.ReadAllText(file).Trim();
+                if (string.IsNullOrEmpty(s_deviceId))
+                {
+                    s_deviceId = Guid.NewGuid().ToString("N");
+                    File.WriteAllText(file, s_deviceId);
+                }
+                return s_deviceId;
+            }
+        }
+
+        public static string deviceModel => "EngineStub Device";
+        public static string operatingSystem => "Android OS 9 / API-28 (EngineStub)";
+        public static int systemMemorySize => 4096;
+    }
+
+    /// <summary>
+    /// Remote settings: values come from <see cref="EngineStub.RemoteConfig"/>, and Updated fires only when
+    /// ForceUpdate is called (on the next end of frame) or the host or a test raises it.
+    /// </summary>
+    public static class RemoteSettings
+    {
+        public delegate void UpdatedEventHandler();
+
+        public static event UpdatedEventHandler Updated;
+
+        public static void ForceUpdate() => World.AtEndOfFrame(RaiseUpdated);
+
+        internal static void RaiseUpdated() => Updated?.Invoke();
+
+        public static int GetInt(string key, int defaultValue = 0) => Get(key, defaultValue, v => Convert.ToInt32(v, CultureInfo.InvariantCulture));
+        public static float GetFloat(string key, float defaultValue = 0) => Get(key, defaultValue, v => Convert.ToSingle(v, CultureInfo.InvariantCulture));
+        public static bool GetBool(string key, bool defaultValue = false) => Get(key, defaultValue, v => Convert.ToBoolean(v, CultureInfo.InvariantCulture));
+        public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue, v => Convert.ToString(v, CultureInfo.InvariantCulture));
+
+        /// <summary>The value under the key as the asked type; the default when there is none or it does not convert.</summary>
+        private static T Get<T>(string key, T defaultValue, Func<object, T> convert)
+        {
+            if (key == null || !RemoteConfig.Values.TryGetValue(key, out var value) || value == null) return defaultValue;
+            try
+            {
+                return convert(value);
+            }
+            catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException)
+            {
+                return defaultValue;
+            }
+        }
+    }
+
+    public static class Social
+    {
+        private static readonly LocalUser s_localUser = new LocalUser();
+
+        /// <summary>The local user: never signed in here.</summary>
+        public static ILocalUser localUser => s_localUser;
+
+        private sealed class LocalUser : ILocalUser
+        {
+            public string userName => "";
+            public string id => "0";
+            public bool authenticated => false;
+
+            /// <summary>Sign-in fails: the callback gets false at the end of the frame.</summary>
+            public void Authenticate(Action<bool> callback)
+            {
+                if (callback != null) World.AtEndOfFrame(() => callback(false));
+            }
+        }
+    }
+}
+
+namespace UnityEngine.SocialPlatforms
+{
+    public interface IUserProfile
+    {
+        string userName { get; }
+        string id { get; }
+    }
+
+    public interface ILocalUser : IUserProfile
+    {
+        bool authenticated { get; }
+        void Authenticate(Action<bool> callback);
+    }
+}
+
+namespace EngineStub
+{
+    /// <summary>The values that RemoteSettings serves, set by the host or a test (cleared when the world resets).</summary>
+    public static class RemoteConfig
+    {
+        public static readonly Dictionary<string, object> Values = new Dictionary<string, object>();
+
+        static RemoteConfig()
+        {
+            World.Resetting += () => Values.Clear();
+        }
+
+        public static void Set(string key, object value) => Values[key] = value;
+
+        /// <summary>Raises RemoteSettings.Updated now, as a fetch from the server would.</summary>
+        public static void RaiseUpdated() => World.Guard(UnityEngine.RemoteSettings.RaiseUpdated);
+    }
+}
