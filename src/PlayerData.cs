@@ -21,13 +21,6 @@ public class PlayerData
 	public static List<string> techUnlocks = new List<string>();
 	public static long serverTime;
 
-	public class LeaderBoardItem
-	{
-		public int rank;
-		public int rating;
-		public string name;
-	}
-
 	public class LeagueData
 	{
 		public int minRating;

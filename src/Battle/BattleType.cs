@@ -1,0 +1,8 @@
+namespace Battle
+{
+	public enum BattleType
+	{
+		Normal,
+		Practice
+	}
+}
