@@ -1,3 +1,5 @@
+using EngineStub;
+
 namespace Host
 {
     /// <summary>
@@ -7,6 +9,15 @@ namespace Host
     {
         public static void Register()
         {
+            AnimationEvents.Clear();
+            // The loading doors: the clip's end calls back the Doors object.
+            AnimationEvents.Add("DoorsClose", 0.5f, "OnClose");
+            AnimationEvents.Add("DoorsOpen", 0.5f, "OnOpen");
+            // The battle result popup starts counting once its open clip has played.
+            AnimationEvents.Add("VictoryOpen", 1f, "StartAnimation");
+            AnimationEvents.Add("MissionVictoryOpen", 1f, "StartAnimation");
+            // A tutorial popup types its text once its show clip has played.
+            AnimationEvents.Add("Show", 0.5f, "AnimateText");
         }
     }
 }

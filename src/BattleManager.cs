@@ -37,7 +37,8 @@ public class BattleManager : BehaviourSingleton<BattleManager>
     private float _battleStartDistanceMultiplier = 10f;
     [SerializeField]
     private float _battleStartSidewayOffset = 25f;
-    private bool _isGameOver;
+    // No battle runs until InitBattle, so nothing (Escape included) can end one before it starts.
+    private bool _isGameOver = true;
     private List<Ship> _enemies;
     private List<Ship> _allies;
     private List<Ship> _enemiesStartup;
@@ -432,9 +433,18 @@ public class BattleManager : BehaviourSingleton<BattleManager>
                 DamageMultiplier += CustomScriptableObject<Settings>.Instance.suddenDpsIncrease * Time.deltaTime;
             }
 
+        }
+    }
+
+    /// <summary>
+    /// Escape, as BackButtonController hands it on: during a running battle it offers the forfeit
+    /// popup. Returns true when the key was used.
+    /// </summary>
+    public bool OnEscapeButton()
+    {
             // _forfeitPopupOn keeps repeated Escape presses from stacking popups. Forfeit stays
             // unavailable until training is finished.
-            if (Input.GetKeyUp(KeyCode.Escape) 
+            if (!_isGameOver
                 && !_forfeitPopupOn
                 && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "BattleScene"
                 && BehaviourSingleton<FirstTimeFlow>.Instance.GetCurrentState() >= FirstTimeState.TrainingFinished)
@@ -443,8 +453,9 @@ public class BattleManager : BehaviourSingleton<BattleManager>
                 PlayerMenu.SetModalWindowActive(true);
                 BehaviourSingleton<PopupManager>.Instance.ShowYesNoPopup("%FORFEIT%", "%FORFEIT_REALLY%", "%YES%", "%NO%",
                     Forfeit, CancelForfeit);
+                return true;
             }
-        }
+            return false;
     }
 
     private void OnBattleReward(BattleRewardEvent e)

@@ -178,7 +178,7 @@ public class BattleResultPopup : NonPersistentSingleton<BattleResultPopup>
         _oldRating = playerRating;
 
         BehaviourSingleton<Audio.AudioManager>.Instance.StopMusic();
-        Audio.AudioManager.Music music = victory ? Audio.AudioManager.Music.Victory : Audio.AudioManager.Music.Defeat;
+        Audio.AudioManager.Music music = victory ? Audio.AudioManager.Music.BattleVictory : Audio.AudioManager.Music.BattleDefeat;
         BehaviourSingleton<Audio.AudioManager>.Instance.PlayMusic(music, false, false);
 
         if (victory)

@@ -38,7 +38,7 @@ public class DailyQuestMonitor : BehaviourSingleton<DailyQuestMonitor>
     {
         Achievements.Instance.AddDailyQuestData("resetDayQuest", GetCurrentDate().ToString("G"));
         // Sent before the achievements reset, so the report still reads the day's progress.
-        TrackerManager.Instance.SendEvent(TrackEventName.TE_DailyFail, "FailedTasks", GetUncompletedQuests());
+        TrackerManager.Instance.SendEvent(TrackEventName.TE_DailyFail, "FailedTasks", string.Join(",", GetUncompletedQuests()));
         
         Achievements.Instance.ResetDaily();
         Achievements.Instance.SaveFile();

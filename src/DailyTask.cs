@@ -21,17 +21,30 @@ public class DailyTask: MonoBehaviour
 	[SerializeField]
 	private Text currencyCount2;
 	[SerializeField]
-	private Button RewardTotal;
-	[SerializeField]
-	private DailyTask countQuestCompleteLink;
-	[SerializeField]
 	private Sprite imageSoft, imageHard, imageXP;
 	[SerializeField]
 	private Image obj1, obj2;
-	[SerializeField]
-	private Text TextFinalReward;
-	public int countQuestComplete;
-	
+
+	private DailyTaskTotal _taskTotal;
+
+	protected Button ButtonClaim => _buttonClaim;
+	protected GameObject Completed => _completed;
+	protected Text Counter => _counter;
+	protected Image ProgressBar => _progressBar;
+	protected int DailyNumber => _dailyNumber;
+
+	/// <summary>
+	/// True once today's reward of this quest is claimed.
+	/// </summary>
+	public bool IsCompleted => BehaviourSingleton<Achievements>.Instance.Get("DailyQuestComplete" + _dailyNumber) >= 1;
+
+	/// <summary>
+	/// The total entry that counts this quest; it is told when this quest's reward is claimed.
+	/// </summary>
+	public void SetTaskTotal(DailyTaskTotal taskTotal)
+	{
+		_taskTotal = taskTotal;
+	}
 
 	void Start() {
 		Init();
@@ -52,10 +65,10 @@ public class DailyTask: MonoBehaviour
 
 
     /// <summary>
-    /// Fills the reward icons and progress for this quest; number 0 is the summary entry that
-    /// counts finished quests instead of tracking its own stat.
+    /// Fills the reward icons and progress for this quest; number 0 is the total entry
+    /// (DailyTaskTotal), which draws its own progress.
     /// </summary>
-    public void Init()
+    public virtual void Init()
 	{
 		int playerLevel = Singleton<Data.PlayerData>.Instance.PlayerLevel;
 		int rewardSoft = Data.CustomScriptableObject<Settings>.Instance
@@ -166,63 +179,14 @@ public class DailyTask: MonoBehaviour
 				GetRew();
 			}
 		}
-        else if (_dailyNumber == 0)
-        {
-			// Only the summary entry reaches this branch; its counter comes from Update.
-			UpdateFinalDaily();
-		}
 	}
 
 
-    /// <summary>
-    /// Total reward is claimable only when all six quests are counted as complete and the total
-    /// flag is still unset.
-    /// </summary>
-    public void UpdateFinalDaily()
-    {
-        if (countQuestComplete == 6 && BehaviourSingleton<Achievements>.Instance.Get("DailyQuestComplete" + 0) >= 1) 
-        {
-            RewardTotal.interactable = false;
-            TextFinalReward.gameObject.SetActive(false);
-			_completed.SetActive(true);
-        } 
-        else if (BehaviourSingleton<Achievements>.Instance.Get("DailyQuestComplete" + 0) < 1 && countQuestComplete == 6) 
-        {
-            RewardTotal.interactable = true;
-            TextFinalReward.gameObject.SetActive(true);
-			_completed.SetActive(false);
-        }
-        else
-        {
-            RewardTotal.interactable = false;
-           	TextFinalReward.gameObject.SetActive(true);
-			_completed.SetActive(false);
-        }
-    }
-
-
-	public void ResetUI()
+	public virtual void ResetUi()
 	{
 		if (_completed != null) _completed.SetActive(false);
 		if (_buttonClaim != null) _buttonClaim.gameObject.SetActive(false);
 		if (_buttonPerfom != null) _buttonPerfom.gameObject.SetActive(true);
-        // Zeroes the shared count on the summary entry; call before the entries re-run Init, or
-        // Complete would add onto the old total.
-        if (countQuestCompleteLink != null) countQuestCompleteLink.countQuestComplete=0;
-	}
-
-
-	/// <summary>
-	/// The summary entry redraws every frame because other entries change its count from their own
-	/// Init and TakeReward.
-	/// </summary>
-	void Update() 
-	{
-		if (_dailyNumber == 0) 
-		{
-			_counter.text = countQuestComplete +"/6";
-			_progressBar.fillAmount = countQuestComplete / 6f;
-		}
 	}
 
 	void GetRew() 
@@ -236,46 +200,27 @@ public class DailyTask: MonoBehaviour
 		_buttonPerfom.gameObject.SetActive(false);
 		_buttonClaim.gameObject.SetActive(false);
 		_completed.SetActive(true);
-		// Counts toward the summary entry, so Init must run once per reset or quests get counted
-		// twice.
-		countQuestCompleteLink.countQuestComplete+=1;
 	}
 
-    void Awake()
+    protected virtual void Awake()
     {
-		countQuestComplete = 0;
 		// Starts full until Init sets the real progress.
 		_progressBar.fillAmount = 1;
-		if  (RewardTotal != null) RewardTotal.interactable = false;
 		if (_completed != null) _completed.SetActive(false);
+		// The claim handler is protected, so the button is wired here rather than in the scene.
+		if (_buttonClaim != null) _buttonClaim.onClick.AddListener(TakeReward);
 	}
 
-	public void TakeReward()
+	protected virtual void TakeReward()
 	{
 		_buttonClaim.gameObject.SetActive(false);
 		_completed.SetActive(true);
 		BehaviourSingleton<ServerManager>.Instance.GetRewardDailyQuest( _dailyNumber.ToString());
-		// Count before asking the summary entry to refresh so it can see the sixth completion.
-		countQuestCompleteLink.countQuestComplete+=1;
 		// Persisting the flag makes later Init calls show Complete instead of Claim.
 		BehaviourSingleton<Achievements>.Instance.Set("DailyQuestComplete" + _dailyNumber, 1);
 		BehaviourSingleton<Achievements>.Instance.UploadFile();
-		countQuestCompleteLink.UpdateFinalDaily();
-	}
-
-
-	public void TakeRewardTotal() 
-	{
-		if (RewardTotal != null) 
-		{
-            RewardTotal.interactable = false;
-            TextFinalReward.gameObject.SetActive(false);
-			_completed.SetActive(true);
-        }		
-		// The server call and flag still run when RewardTotal is unassigned.
-		BehaviourSingleton<ServerManager>.Instance.GetRewardDailyQuest( _dailyNumber.ToString());
-		BehaviourSingleton<Achievements>.Instance.Set("DailyQuestComplete" + _dailyNumber, 1);
-		BehaviourSingleton<Achievements>.Instance.UploadFile();
+		// Told after the flag is set, so the total counts this quest as completed.
+		if (_taskTotal != null) _taskTotal.OnTakeReward();
 	}
 
 	public void TaskMove()

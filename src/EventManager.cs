@@ -197,6 +197,12 @@ public class ShipSellEvent : PurchaseEvent
 
 public class ShipUpgradeEvent : PurchaseEvent
 {
+    public ShipUpgradeEvent(int modIndex)
+    {
+        ModIndex = modIndex;
+    }
+
+    public int ModIndex;
 }
 
 public class TechPurchaseEvent : PurchaseEvent

@@ -583,6 +583,21 @@ public class FirstTimeFlow : BehaviourSingleton<FirstTimeFlow>
         public FlowState state;
     }
 
+    /// <summary>
+    /// Raised by SetState once the new state is saved.
+    /// </summary>
+    public event Action StateChanged;
+
+    /// <summary>
+    /// State names that another version of the tutorial used, mapped onto FlowState.
+    /// </summary>
+    public static class State
+    {
+        public const FlowState PopupAfterWinFirstBattleIsOpened = FlowState.Tech1;
+        public const FlowState MeleeUnlocked = FlowState.AllDone;
+        public const FlowState RemovedNoNeed = FlowState.AllDone;
+    }
+
     void OnEnable()
     {
         if (!m_isDestroyed)
@@ -1132,6 +1147,9 @@ public class FirstTimeFlow : BehaviourSingleton<FirstTimeFlow>
         {
             TrackerManager.Instance.SendEvent(TrackEventName.TE_TutorialFinish);
         }
+
+        StateChanged?.Invoke();
+        EventManager.Send(new FlowStateChangedEvent(newState));
     }
 
     public FlowState GetCurrentState()

@@ -1,3 +1,5 @@
+using FlowState = FirstTimeFlow.FlowState;
+
 /// <summary>
 /// Passes a FlowState to listeners; the state is not copied.
 /// </summary>

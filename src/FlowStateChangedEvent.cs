@@ -1,3 +1,5 @@
+using FlowState = FirstTimeFlow.FlowState;
+
 public class FlowStateChangedEvent : EventManager.IEvent
 {
     public FlowStateChangedEvent(FlowState state)

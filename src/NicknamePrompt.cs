@@ -4,9 +4,7 @@ using System;
 using System.Collections.Generic;
 using Utils.GamesService;
 using Utils.Localization;
-using Gameplay;
 using Data;
-using EventType = Gameplay.EventType;
 using Newtonsoft.Json;
 using DG.Tweening;
 

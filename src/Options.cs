@@ -3,7 +3,7 @@ using Data;
 using Facebook.Unity;
 using UI.Popup;
 using UnityEngine;
-using com.playGenesis.VkUnityPlugin.VkApi;
+using com.playGenesis.VkUnityPlugin;
 using UnityEngine.UI;
 using UI;
 using System;

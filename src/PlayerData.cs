@@ -1,26 +1,10 @@
+using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using UnityEngine;
 
-/// <summary>
-/// Saves and loads data. Most properties of this class is reset only on game creation
-/// </summary>
-public class PlayerData
+namespace Data
 {
-	public static string sessionId;
-	public static string nickname = "default";
-	private static int m_softCurrency;
-	private static int m_hardCurrency;
-    private static int m_playerLevel;
-    private static long m_playerExperience;
-    public static List<LeaderBoardItem> leaderboard;
-	public static int rating;
-	public static int wins;
-	public static int losses;
-	public static bool isPremium;
-	public static List<string> techUnlocks = new List<string>();
-	public static long serverTime;
-
 	public class LeagueData
 	{
 		public int minRating;
@@ -31,12 +15,73 @@ public class PlayerData
 		public string shareImageUrl;
 	}
 
+	public enum Genders
+	{
+		None,
+		Unselected = None,
+		Male,
+		Female
+	}
+
+/// <summary>
+/// Saves and loads data. Most properties of this class is reset only on game creation
+/// </summary>
+/// <remarks>
+/// Only the members with a JSON key are read from (and written to) the player's profile, e.g. with
+/// JsonConvert.PopulateObject.
+/// </remarks>
+[JsonObject(MemberSerialization.OptIn)]
+public class PlayerData : Singleton<PlayerData>
+{
+	[JsonProperty("sessionId")]
+	public string SessionId;
+	[JsonProperty("nickname")]
+	public string Nickname = "default";
+	private int m_softCurrency;
+	private int m_hardCurrency;
+    private int m_playerLevel;
+    private long m_playerExperience;
+    public List<LeaderBoardItem> Leaderboard;
+	[JsonProperty("rating")]
+	public int Rating;
+	[JsonProperty("wins")]
+	public int wins;
+	[JsonProperty("losses")]
+	public int losses;
+	[JsonProperty("isPremium")]
+	public bool IsPremium;
+	[JsonProperty("techUnlocks")]
+	public List<string> TechUnlocks = new List<string>();
+
+	private long m_serverTime;
+	private float m_serverTimeSetAt;
+
+	/// <summary>
+	/// The server's clock in seconds since 1970. A value set from a server reply keeps running on
+	/// the game's realtime clock, so timers and the daily reset move between replies.
+	/// </summary>
+	[JsonProperty("serverTime")]
+	public long ServerTime
+	{
+		get { return m_serverTime + (long)(Time.realtimeSinceStartup - m_serverTimeSetAt); }
+		set
+		{
+			m_serverTime = value;
+			m_serverTimeSetAt = Time.realtimeSinceStartup;
+		}
+	}
+
+	/// <summary>
+	/// Raised when the stored level changes.
+	/// </summary>
+	public event Action PlayerLevelChanged;
+
 	/// <summary>
 	/// Leagues must stay in ascending minRating order. Lookups scan from the end and take the first
 	/// entry at or below the rating, so a rating of 300 gives the silver entry (index 3). The -1 on
 	/// the first entry makes every rating from -1 up match a league.
 	/// </summary>
-	public static readonly List<LeagueData> leagueData = new List<LeagueData>
+	public readonly List<LeagueData> Leagues = new List<LeagueData>
 	{
 		new LeagueData { minRating = -1, damageAndHealthBonus = 0.05f, name = "%LEAGUE_STONE%", canLosePoints = false, achievementName = "les", shareImageUrl = "http://cdn.example/leagues/Facebook_preview_stone_158x158.png" },
 		new LeagueData { minRating = 25, damageAndHealthBonus = 0.03f, name = "%LEAGUE_IRON%", canLosePoints = false, achievementName = "lei", shareImageUrl = "http://cdn.example/leagues/Facebook_preview_iron_158x158.png" },
@@ -60,7 +105,7 @@ public class PlayerData
 	/// Keep this list in ascending minLevel order, because title scans from the end. Level 9 picks
 	/// %TITLE_3% (minLevel 8).
 	/// </summary>
-	public static readonly List<TitleData> titleData = new List<TitleData>
+	public readonly List<TitleData> titleData = new List<TitleData>
 	{
 		new TitleData { minLevel = 1, title = "%TITLE_1%" },
 		new TitleData { minLevel = 5, title = "%TITLE_2%" },
@@ -86,11 +131,11 @@ public class PlayerData
 	/// Ring of remembered opponent names, saved to PlayerPrefs. ms_currentIndex is the next slot
 	/// InsertEnemyName writes.
 	/// </summary>
-	private static List<string> ms_enemyNames = new List<string>();
+	private List<string> ms_enemyNames = new List<string>();
 
-	private static int ms_currentIndex = 0;
+	private int ms_currentIndex = 0;
 	
-	public static string title
+	public string Title
 	{
 		get
 		{
@@ -98,7 +143,7 @@ public class PlayerData
 			// the unknown title.
 			for (int i = titleData.Count - 1; i >= 0; i--)
 			{
-				if (titleData[i].minLevel <= playerLevel)
+				if (titleData[i].minLevel <= PlayerLevel)
                     return BehaviourSingleton<Utils.Localization.Localizer>.Instance.Convert(titleData[i].title);
 			}
 
@@ -109,14 +154,15 @@ public class PlayerData
     /// <summary>
     /// Not clamped. With 300 XP and 1200 needed for the next level this returns 0.25.
     /// </summary>
-    public static float experiencePercentageToNextLevel { get
+    public float experiencePercentageToNextLevel { get
     {
-        var expToNext = Settings.Instance.GetXPRequirementForLevel(playerLevel + 1);
-        return playerExperience / (float)expToNext;
+        var expToNext = Settings.Instance.GetXPRequirementForLevel(PlayerLevel + 1);
+        return PlayerExperience / (float)expToNext;
     }
     }
 
-	public static long playerExperience
+	[JsonProperty("experience")]
+	public long PlayerExperience
 	{
         // While the first-time flow fakes statistics, reads and writes both use the fake
         // experience, and m_playerExperience is left untouched.
@@ -133,38 +179,46 @@ public class PlayerData
 	/// <summary>
 	/// Reads show the fake value during faked statistics, but writes always go to the stored value.
 	/// </summary>
-	public static int softCurrency
+	[JsonProperty("softCurrency")]
+	public int SoftCurrency
 	{
         get { return FirstTimeFlow.Instance.fakeStatistics ? FirstTimeFlow.Instance.fakeSoft : m_softCurrency; }
         set { m_softCurrency = value; }
 	}
 
-	public static int hardCurrency
+	[JsonProperty("hardCurrency")]
+	public int HardCurrency
 	{
         get { return FirstTimeFlow.Instance.fakeStatistics ? FirstTimeFlow.Instance.fakeHard : m_hardCurrency; }
         set { m_hardCurrency = value; }
 	}
 
-	public static int playerLevel
+	[JsonProperty("level")]
+	public int PlayerLevel
 	{
         get { return FirstTimeFlow.Instance.fakeStatistics ? FirstTimeFlow.Instance.fakeLevel : m_playerLevel; }
-        set { m_playerLevel = value; }
+        set
+        {
+            if (m_playerLevel == value) return;
+            m_playerLevel = value;
+            PlayerLevelChanged?.Invoke();
+        }
 	}
 
     /// <summary>
     /// The list is loaded on first use. The int Random.Range excludes its maximum, so any index
     /// from 0 to Count-1 can be picked.
     /// </summary>
-    public static string GetEnemyName()
+    public string GetEnemyName()
     {
         if (ms_enemyNames.Count == 0)
         {
             InstansiateEnemyNames();
         }
-        return ms_enemyNames[Random.Range(0, ms_enemyNames.Count)];
+        return ms_enemyNames[UnityEngine.Random.Range(0, ms_enemyNames.Count)];
     }
 
-    private static void InstansiateEnemyNames()
+    private void InstansiateEnemyNames()
     {
         // The saved list and index are restored together. With nothing saved, it starts from five
         // built-in names and index 0.
@@ -186,7 +240,7 @@ public class PlayerData
         }
     }
 
-    public static void InsertEnemyName(string name)
+    public void InsertEnemyName(string name)
     {
         // Names containing these substrings are never remembered.
         if (name.Contains("default") || name.Contains("Training") || name.Contains("Challenger"))
@@ -221,30 +275,75 @@ public class PlayerData
         PlayerPrefs.SetString("EnemyNames", JsonConvert.SerializeObject(ms_enemyNames));
     }
 	
-	public static int timeToNextDaily = -1;
-	public static int dailyProgress = -1;
+	public int timeToNextDaily = -1;
+	public int dailyProgress = -1;
 
-	public static List<string> FFAShips = new List<string>();
-	public static float FFATimer = 0;
+	[JsonProperty("ffaShips")]
+	public List<string> FfaShips = new List<string>();
+	[JsonProperty("ffaTimer")]
+	public float FfaTimer = 0;
 
-	public enum Genders
-	{
-		None,
-		Male,
-		Female
-	}
-	
-	public static Genders gender = Genders.None;
+	[JsonProperty("gender")]
+	public Genders Gender = Genders.None;
+
+	/// <summary>
+	/// The ship trials the server offers this player (see ShipTrialService).
+	/// </summary>
+	[JsonProperty("shipTrials")]
+	public List<ShipTrial.ShipTrialData> ShipTrials { get; set; } = new List<ShipTrial.ShipTrialData>();
+
+	[JsonProperty("campaigns")]
+	public List<global::Campaign.Data.CampaignData> Campaigns = new List<global::Campaign.Data.CampaignData>();
+
+	/// <summary>
+	/// Ships still owed from bought bundles, and the chests of bought bundles.
+	/// </summary>
+	[JsonProperty("purchases")]
+	public PurchasesData Purchases = new PurchasesData();
+
+	/// <summary>
+	/// The free offers taken, and their chests.
+	/// </summary>
+	[JsonProperty("freeOffers")]
+	public global::Data.FreeOffers.FreeOffersData FreeOffers = new global::Data.FreeOffers.FreeOffersData();
+
+	[JsonProperty("starterPacks")]
+	public SpecialOffer.StarterPacksData StarterPacks = new SpecialOffer.StarterPacksData();
+
+	/// <summary>
+	/// The install attribution; null until the server knows it.
+	/// </summary>
+	[JsonProperty("conversionData")]
+	public ConversionData ConversionData;
+
+	/// <summary>
+	/// Rerolls for a rewarded video used in the current period, and the server time when the
+	/// period's cooldown ends.
+	/// </summary>
+	[JsonProperty("rerollForAdCount")]
+	public int RerollForAdCount;
+
+	[JsonProperty("rerollForAdCooldownEnd")]
+	public long RerollForAdCooldownEnd;
+
+	/// <summary>
+	/// Server times (seconds) of the last free bundle and the last friends' reward taken.
+	/// </summary>
+	[JsonProperty("timeOfLastGainedFreeBundle")]
+	public long TimeOfLastGainedFreeBundle;
+
+	[JsonProperty("timeOfLastGainedRewardForFriends")]
+	public long TimeOfLastGainedRewardForFriends;
 
 
 	/// <summary>
 	/// Falls back to index 0, the lowest league, when no league matches.
 	/// </summary>
-	public static int GetLeagueIndexForRating(int r)
+	public int GetLeagueIndexForRating(int r)
 	{
-		for (int i = leagueData.Count - 1; i >= 0; i--)
+		for (int i = Leagues.Count - 1; i >= 0; i--)
 		{
-			LeagueData league = leagueData[i];
+			LeagueData league = Leagues[i];
 			if (league.minRating <= r) return i;
 		}
 
@@ -254,11 +353,11 @@ public class PlayerData
 	/// <summary>
 	/// Returns null for a rating below every minRating.
 	/// </summary>
-	public static LeagueData GetLeagueForRating(int r)
+	public LeagueData GetLeagueForRating(int r)
 	{
-		for (int i = leagueData.Count - 1; i >= 0; i--)
+		for (int i = Leagues.Count - 1; i >= 0; i--)
 		{
-			LeagueData league = leagueData[i];
+			LeagueData league = Leagues[i];
 			if (league.minRating <= r) return league;
 		}
 
@@ -269,12 +368,12 @@ public class PlayerData
 	/// IndexOf yields -1 for a league not in the list, which maps to index 0. The last league
 	/// yields null.
 	/// </summary>
-	public static LeagueData GetNextLeague(LeagueData league)
+	public LeagueData GetNextLeague(LeagueData league)
 	{
-		int index = leagueData.IndexOf(league) + 1;
+		int index = Leagues.IndexOf(league) + 1;
 
-		if (index >= 0 && index < leagueData.Count)
-			return leagueData[index];
+		if (index >= 0 && index < Leagues.Count)
+			return Leagues[index];
 		return null;
 	}
 
@@ -282,16 +381,17 @@ public class PlayerData
     /// Returns true on a level-up, and raises at most one level per call. The surplus carries over:
     /// with 900 XP, 1000 needed and p = 300, the level rises and XP becomes 200.
     /// </summary>
-    internal static bool AddExperience(long p)
+    internal bool AddExperience(long p)
     {
-		var nextLevel = playerExperience + p;
-		var current = Settings.Instance.GetXPRequirementForLevel(playerLevel + 1);
-        playerExperience += p;
+		var nextLevel = PlayerExperience + p;
+		var current = Settings.Instance.GetXPRequirementForLevel(PlayerLevel + 1);
+        PlayerExperience += p;
 		if (nextLevel < current) return false;
     
-			playerLevel++;
-			playerExperience = nextLevel - current;
+			PlayerLevel++;
+			PlayerExperience = nextLevel - current;
 			BehaviourSingleton<AnalyticsManager>.Instance.TrackLevelUp();
 			return true;
     }
+}
 }

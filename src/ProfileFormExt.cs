@@ -2,8 +2,6 @@ using System;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
-using DataMessageHandler = Loader.DataMessageHandler;
-using MessageBuilder = Loader.MessageBuilder;
 using Localizer = Utils.Localization.Localizer;
 
 public class ProfileFormExt : MonoBehaviour

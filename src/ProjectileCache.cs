@@ -14,7 +14,7 @@ public class ProjectileCache : NonPersistentSingleton<ProjectileCache>
 
     private Dictionary<int, List<Projectile>> m_pool = new Dictionary<int, List<Projectile>>();
 
-    public Projectile Spawn(Projectile projectile, UnityEngine.Transform parent)
+    public Projectile Spawn(Projectile projectile, UnityEngine.Transform parent = null)
     {
         // A prefab missing from m_poolList gets index -1, so all such prefabs share one bucket.
         int projectileIndex = m_poolList.IndexOf(projectile);

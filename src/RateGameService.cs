@@ -39,7 +39,7 @@ public class RateGameService : Singleton<RateGameService>
 		// = 5 it shows at 7, 12, 17.
 		int levelOffset = playerLevel - 2;
 		// Not shown again at the same level where it was last set aside.
-		return playerLevel != LastReachedLevelOnSetAside && (playerLevel == Data.CustomScriptableObject<Data.Settings>.Instance.RateGamePlayerLevelStage1 || playerLevel == Data.CustomScriptableObject<Data.Settings>.Instance.RateGamePlayerLevelStage2 || (playerLevel > Data.CustomScriptableObject<Data.Settings>.Instance.RateGamePlayerLevelStage2 && levelOffset % Data.CustomScriptableObject<Data.Settings>.Instance.RateGamePerPlayerLevelAfterStage2 == 0));
+		return playerLevel != LastReachedLevelOnSetAside && (playerLevel == Data.CustomScriptableObject<Settings>.Instance.RateGamePlayerLevelStage1 || playerLevel == Data.CustomScriptableObject<Settings>.Instance.RateGamePlayerLevelStage2 || (playerLevel > Data.CustomScriptableObject<Settings>.Instance.RateGamePlayerLevelStage2 && levelOffset % Data.CustomScriptableObject<Settings>.Instance.RateGamePerPlayerLevelAfterStage2 == 0));
 	}
 
 	public void OpenRateUrl()
@@ -49,13 +49,13 @@ public class RateGameService : Singleton<RateGameService>
 		switch (Application.platform)
 		{
 		case RuntimePlatform.WindowsEditor:
-			url = Data.CustomScriptableObject<Data.Settings>.Instance.googlePlayRateURL;
+			url = Data.CustomScriptableObject<Settings>.Instance.googlePlayRateURL;
 			break;
 		case RuntimePlatform.Android:
-			url = Data.CustomScriptableObject<Data.Settings>.Instance.googlePlayRateURL;
+			url = Data.CustomScriptableObject<Settings>.Instance.googlePlayRateURL;
 			break;
 		case RuntimePlatform.IPhonePlayer:
-			url = Data.CustomScriptableObject<Data.Settings>.Instance.appStoreRateURL;
+			url = Data.CustomScriptableObject<Settings>.Instance.appStoreRateURL;
 			break;
 		}
 		if (!string.IsNullOrEmpty(url))

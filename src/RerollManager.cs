@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using System;
 using System.Collections.Generic;
 using DG.Tweening;
 using Newtonsoft.Json;
@@ -48,6 +49,16 @@ public class RerollManager : NonPersistentSingleton<RerollManager>
 
     private int m_rerolls = 0;
 
+    /// <summary>
+    /// Raised when a reroll starts fetching a new opponent; the reroll timer stops and refills.
+    /// </summary>
+    public event Action RerollStarted = () => { };
+
+    public float CountDownAmount
+    {
+        get { return m_countDownAmount; }
+    }
+
     private void Start()
     {
         m_rerolls = 0;
@@ -66,7 +77,7 @@ public class RerollManager : NonPersistentSingleton<RerollManager>
             });
         }
         else
-            Reroll(true, m_isPracticeMatch);
+            Reroll(true);
     }
 
     private void OnEnemyShipLoaded(EnemyShipLoaded e)
@@ -87,7 +98,7 @@ public class RerollManager : NonPersistentSingleton<RerollManager>
 
         Dictionary<string, object> shipObj = JsonConvert.DeserializeObject<Dictionary<string, object>>(m_enemyData.main);
         Data.Blueprint blueprint =
-            BehaviourSingleton<Data.BlueprintDatabase>.Instance.GetBlueprint((string) shipObj["blueprint"]);
+            Data.CustomScriptableObject<Data.BlueprintDatabase>.Instance.GetBlueprint((string) shipObj["blueprint"]);
         int support = blueprint.supportShipCount;
 
         m_ship = Instantiate(m_shipPrefab);
@@ -190,7 +201,7 @@ public class RerollManager : NonPersistentSingleton<RerollManager>
         {
             // Reroll is enabled only while an enemy ship is shown and the player can pay. During a
             // fetch m_ship is null, so the button stays off.
-            m_rerollButton.interactable = PlayerData.hardCurrency >= m_rerollPrice;
+            m_rerollButton.interactable = Data.PlayerData.Instance.HardCurrency >= m_rerollPrice;
         }
         else
         {
@@ -215,10 +226,13 @@ public class RerollManager : NonPersistentSingleton<RerollManager>
         m_canStartBattle = false;
     }
 
-    internal void Reroll(bool isFirst = false, bool instant = false)
+    /// <summary>
+    /// forAd: paid by a watched video; free: paid by a chest's free opponent change. Neither checks the price.
+    /// </summary>
+    internal void Reroll(bool isFirst = false, bool forAd = false, bool free = false)
     {
         // The first fetch skips the price check and is not counted as a reroll.
-        if (PlayerData.hardCurrency >= m_rerollPrice || isFirst)
+        if (Data.PlayerData.Instance.HardCurrency >= m_rerollPrice || isFirst || forAd || free)
         {
             if (!isFirst)
                 m_rerolls++;
@@ -226,8 +240,9 @@ public class RerollManager : NonPersistentSingleton<RerollManager>
             // The countdown pauses during the fetch and restarts in OnEnemyShipLoaded.
             m_countingDown = false;
             DebugWrapper.Log("Entering battle with slot " + m_battleSlot);
+            RerollStarted();
             EventManager.Attach<EnemyShipLoaded>(OnEnemyShipLoaded);
-            ServerManager.Instance.FetchBattle(m_battleSlot, m_isPracticeMatch, !isFirst, OnError);
+            ServerManager.Instance.FetchBattle(m_battleSlot, m_isPracticeMatch, !isFirst, OnError, forAd, free);
             m_countDownTime = m_countDownAmount;
 
             if (!isFirst)
@@ -236,7 +251,8 @@ public class RerollManager : NonPersistentSingleton<RerollManager>
                 Destroy(m_ship.gameObject);
                 m_ship = null;
                 m_animator.Play("RerollIconsHide");
-                BehaviourSingleton<AnalyticsManager>.Instance.TrackCurrencyUse("Reroll", m_rerollPrice, 0, null);
+                if (!forAd && !free)
+                    BehaviourSingleton<AnalyticsManager>.Instance.TrackCurrencyUse("Reroll", m_rerollPrice, 0, null);
             }
 
             m_rerollButton.interactable = false;

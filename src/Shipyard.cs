@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using Data;
 using Events;
-using Events.Purchase;
 using Newtonsoft.Json;
 using UI;
 using UI.Popup;
@@ -24,6 +23,22 @@ public class Shipyard : BehaviourSingleton<Shipyard>
     }
 
     public const int MaxSlots = 10;
+
+    /// <summary>
+    /// One shipyard slot, as the server stores it (these names are the JSON keys): the main ship's JSON (see Ship; ""
+    /// for an empty slot), the support ships' JSON, the bought modifications (one bit each), the owner's name and
+    /// rating, whether the ship may be traded in, and whether it is a trial ship.
+    /// </summary>
+    public class SlotData
+    {
+        public string main = string.Empty;
+        public string support = string.Empty;
+        public int mods;
+        public string playerName;
+        public int rating;
+        public bool canSell;
+        public bool IsTrial;
+    }
 
     [SerializeField]
     private ShipyardLocales locales;
@@ -72,6 +87,7 @@ public class Shipyard : BehaviourSingleton<Shipyard>
     {
         EventManager.Attach<ShipsLoadedEvent>(OnShipsLoaded);
         EventManager.Attach<ShipyardSlotPurchaseEvent>(OnSlotPurchase);
+        EventManager.Attach<ShipRepairedEvent>(OnShipRepaired);
 
         // Iteration counts are loaded on enable and saved on disable, so they persist between
         // sessions in the persistent data folder.
@@ -85,6 +101,7 @@ public class Shipyard : BehaviourSingleton<Shipyard>
     {
         EventManager.Detach<ShipsLoadedEvent>(OnShipsLoaded);
         EventManager.Detach<ShipyardSlotPurchaseEvent>(OnSlotPurchase);
+        EventManager.Detach<ShipRepairedEvent>(OnShipRepaired);
 
         Save();
     }
@@ -204,7 +221,8 @@ public class Shipyard : BehaviourSingleton<Shipyard>
         {
             // Relative times from the server become absolute expiry times against
             // realtimeSinceStartup, a clock that keeps running while the game is paused.
-            _timers[timer.Key] = Time.realtimeSinceStartup + timer.Value;
+            // A negative timer (unlimited durability) is kept as it is, so GetDurability can still tell.
+            _timers[timer.Key] = timer.Value < 0 ? timer.Value : Time.realtimeSinceStartup + timer.Value;
         }
 
         // Slots not named in the arguments keep their earlier timer and durability values.
@@ -461,6 +479,110 @@ public class Shipyard : BehaviourSingleton<Shipyard>
 
         // The first call for a slot returns 1.
         return ++_iterationCounts[slot];
+    }
+
+    /// <summary>
+    /// Whether the slot's ship may be traded in: the server allowed it, and it is no trial ship.
+    /// </summary>
+    public bool CanSell(int slot)
+    {
+        var data = GetSlotData(slot);
+        return data != null && !string.IsNullOrEmpty(data.main) && data.canSell && !data.IsTrial;
+    }
+
+    /// <summary>
+    /// Seconds until the ship in the active slot is repaired; zero or less when it is ready.
+    /// </summary>
+    public float GetTimeToRepairCurrent()
+    {
+        return GetTimeToRepair(CurrentActiveSlot);
+    }
+
+    /// <summary>
+    /// The instant-repair price of the slot's ship in hard currency: the blueprint's repair cost for the share of its
+    /// repair time still ahead, rounded up (repairTime is in minutes); 0 when nothing is to repair.
+    /// </summary>
+    public int GetRepairCost(int slot)
+    {
+        var time = GetTimeToRepair(slot);
+        var blueprint = CustomScriptableObject<BlueprintDatabase>.Instance.GetMainBlueprint(GetSlotData(slot));
+        if (time <= 0 || blueprint == null || blueprint.repairTime <= 0)
+        {
+            return 0;
+        }
+
+        return Mathf.CeilToInt(blueprint.repairCost * (time / (blueprint.repairTime * 60f)));
+    }
+
+    /// <summary>
+    /// Repairs the ship in the active slot at once for hard currency; a player who can't pay gets the
+    /// not-enough-hard popup instead.
+    /// </summary>
+    public void RepairCurrentShip()
+    {
+        var slot = CurrentActiveSlot;
+        if (GetTimeToRepair(slot) <= 0)
+        {
+            return;
+        }
+
+        if (GetRepairCost(slot) > PlayerData.Instance.HardCurrency)
+        {
+            BehaviourSingleton<PopupManager>.Instance.ShowNotEnoughHard();
+            return;
+        }
+
+        BehaviourSingleton<PopupManager>.Instance.ShowLoadPopup();
+        ServerManager.Instance.RepairShip(slot);
+    }
+
+    /// <summary>
+    /// Repairs the ship in the active slot at once without a price: with one of a chest's free repairs (useChest), or
+    /// after a rewarded video.
+    /// </summary>
+    public void RepairShipWithoutPrice(bool useChest)
+    {
+        BehaviourSingleton<PopupManager>.Instance.ShowLoadPopup();
+        ServerManager.Instance.RepairShipWithoutPrice(CurrentActiveSlot, useChest);
+    }
+
+    /// <summary>
+    /// The server's answer to a repair: the new currency values on success (the timers come with it), an error popup
+    /// otherwise.
+    /// </summary>
+    private void OnShipRepaired(ShipRepairedEvent e)
+    {
+        BehaviourSingleton<PopupManager>.Instance.HideLoadPopup();
+        if (!e.Success)
+        {
+            BehaviourSingleton<PopupManager>.Instance.ShowOkPopup(locales.errorId, e.FailureReason, "OK", null);
+            return;
+        }
+
+        PlayerData.Instance.HardCurrency = e.NewHardValue;
+        PlayerData.Instance.SoftCurrency = e.NewSoftValue;
+    }
+
+    /// <summary>
+    /// The slot holding the player's best ship, the one of the highest required level; the first slot when no slot
+    /// holds a ship.
+    /// </summary>
+    public SlotData GetTopShip()
+    {
+        var database = CustomScriptableObject<BlueprintDatabase>.Instance;
+        SlotData top = null;
+        var topLevel = -1;
+        foreach (var slotData in _slotDatas)
+        {
+            var blueprint = database.GetMainBlueprint(slotData);
+            if (blueprint != null && blueprint.requiredLevel > topLevel)
+            {
+                top = slotData;
+                topLevel = blueprint.requiredLevel;
+            }
+        }
+
+        return top ?? _slotDatas.FirstOrDefault();
     }
 
     internal int GetMods(int i)

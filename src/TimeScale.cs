@@ -28,6 +28,14 @@ public class TimeScale : MonoBehaviour
     }
 
     /// <summary>
+    /// The scaled time belongs to the battle: leaving it goes back to normal speed.
+    /// </summary>
+    private void OnDestroy()
+    {
+        Time.timeScale = 1;
+    }
+
+    /// <summary>
     /// Cycles the global time scale 1, 2, 5, then back to 1. Any other value, such as 0, goes back
     /// to 1.
     /// </summary>

@@ -6,7 +6,7 @@ using Campaign.Settings;
 using Data;
 using Newtonsoft.Json;
 using UI;
-using UI.Canpaigns;
+using Campaigns.UI;
 using UI.Popup;
 using UnityEngine;
 using Zenject;

@@ -34,6 +34,11 @@ namespace Campaign
 		
 		string CurrentCampaign { get; set; }
 
+		/// <summary>
+		/// Raised with the campaign id and the reward id once a taken reward is applied and marked completed.
+		/// </summary>
+		public event Action<string, string> RewardTaken = (campaign, reward) => { };
+
 		public void SetCampaignData(IEnumerable<Data.CampaignData> campaigns)
 		{
 			foreach (var campaign in campaigns)
@@ -110,7 +115,39 @@ namespace Campaign
 				
 				PopupManager.Instance.HideLoadPopup();
 				onComplete?.Invoke();
+				RewardTaken(campaignId, rewardId);
 			});
+		}
+
+		/// <summary>
+		/// The sums count only the rewards not yet taken, so they shrink as rewards are taken.
+		/// </summary>
+		public int GetSummarySoftCurrency(CampaignSettings campaign)
+		{
+			return GetRewardsLeft(campaign).Sum(r => r.SoftCurrency);
+		}
+
+		public int GetSummaryHardCurrency(CampaignSettings campaign)
+		{
+			return GetRewardsLeft(campaign).Sum(r => r.HardCurrency);
+		}
+
+		public int GetSummaryExpierenceCurrency(CampaignSettings campaign)
+		{
+			return GetRewardsLeft(campaign).Sum(r => r.Experience);
+		}
+
+		/// <summary>
+		/// The pilot part of the first reward not yet taken that has one, as a module id; null when none has.
+		/// </summary>
+		public string GetFirstModuleInRewards(CampaignSettings campaign)
+		{
+			return GetRewardsLeft(campaign).Select(r => r.PilotPartId).FirstOrDefault(id => !string.IsNullOrEmpty(id));
+		}
+
+		IEnumerable<CampaignRewardSettings> GetRewardsLeft(CampaignSettings campaign)
+		{
+			return campaign.Rewards.Where(r => !IsMissionCompleted(campaign.Id, r.Id));
 		}
 
 		public bool IsMissionCompleted(string campaignId, string id)
@@ -166,6 +203,15 @@ namespace Campaign
 			var campaign = GetCampaignSettings(campaignId);
 			// Throws when the campaign id has no settings, since the result is not null-checked.
 			return campaign.Missions.FirstOrDefault(m => m.Id == missionId);
+		}
+
+		/// <summary>
+		/// The settings of the mission in progress; null when no mission runs or its campaign is unknown.
+		/// </summary>
+		public CampaignMissionSettings GetCurrentMissionSettings()
+		{
+			var campaign = GetCampaignSettings(CurrentCampaign);
+			return campaign?.Missions.FirstOrDefault(m => m.Id == CurrentMission);
 		}
 
 		public SlotData GetSlotData(CampaignMissionSettings missionSettings)

@@ -62,6 +62,159 @@ namespace Data
             _modulePrefabs = m_values.ToDictionary(x => x.name, y => y);
         }
 
+        /// <summary>
+        /// Makes or updates the module prefab of each entry of the config's "modules" list, in list order. A module
+        /// the database does not hold yet is loaded from Resources "Modules/&lt;name&gt;" as the component its stats
+        /// call for (see ModuleComponentType); the stats are then written onto the prefab.
+        /// </summary>
+        public void ApplyConfig(List<ModuleData> modules)
+        {
+            foreach (ModuleData data in modules)
+            {
+                Module module = m_values.FirstOrDefault(x => x.name == data.name);
+                if (module == null)
+                {
+                    module = Resources.Load("Modules/" + data.name, ModuleComponentType(data)) as Module;
+                    if (module == null)
+                    {
+                        DebugWrapper.LogWarning("No prefab for module " + data.name);
+                        continue;
+                    }
+                    m_values.Add(module);
+                }
+
+                ApplyModuleData(module, data);
+            }
+
+            Initialize();
+        }
+
+        /// <summary>
+        /// The module class whose stats the entry fills: point defense, shield, engine, or for a weapon (damage above
+        /// 0) a laser (beam duration), missile launcher (a count of missiles with a speed), mine layer (a count of
+        /// mines with a lifetime), shotgun (a count of pellets), piercing gun (damage drop-off) or plain gun; anything
+        /// else is a plain module (armor, reactor).
+        /// </summary>
+        private static System.Type ModuleComponentType(ModuleData data)
+        {
+            if (data.pdr > 0) return typeof(PointDefense);
+            if (data.sr > 0) return typeof(ShieldModule);
+            if (data.ep > 0 || data.ts > 0) return typeof(ShipBuilding.Modules.Engine);
+            if (data.dmg <= 0) return typeof(Module);
+            if (data.dur > 0) return typeof(Laser);
+            if (data.mc > 0 && data.mspd > 0) return typeof(Missile);
+            if (data.mc > 0 && data.mlf > 0) return typeof(MineLauncher);
+            if (data.mc > 0) return typeof(Shotgun);
+            if (data.ddo > 0) return typeof(PiercingBallistic);
+            return typeof(Gun);
+        }
+
+        private static void ApplyModuleData(Module module, ModuleData data)
+        {
+            // Kind, category and the sprite that shows the module on the grid have no setters: they are prefab data,
+            // written the way the engine writes a prefab's serialized fields.
+            JsonUtility.FromJsonOverwrite("{\"m_type\":" + data.t + ",\"m_category\":" + data.c + "}", module);
+            if (module.GetComponent<SpriteRenderer>() == null)
+                module.gameObject.AddComponent<SpriteRenderer>();
+            if (module.icon != null)
+                module.icon.name = data.name;
+            module.GetComponent<SpriteRenderer>().sprite = module.icon;
+            if (string.IsNullOrEmpty(module.moduleName))
+                module.moduleName = data.name;
+
+            module.requiredPlayerLevel = data.rl;
+            module.techTreeIndex = data.i;
+            module.size = new IntVector2(data.w, data.h);
+            module.armor = data.a;
+            module.reflect = data.r;
+            module.powerUsage = data.pu;
+            module.powerGeneration = data.pg;
+            module.mass = data.m;
+            module.maxHealth = data.hlt;
+            module.explosionRadius = data.er;
+            module.explosionDamage = data.ed;
+            module.cost = data.cst;
+            module.hardCost = data.hcst;
+            module.Visible = data.Visible;
+            module.Modification = data.Modification;
+            module.ModDescription = string.IsNullOrEmpty(data.ModDescription)
+                ? new List<Module.ModuleAddonDescription>()
+                : Newtonsoft.Json.JsonConvert.DeserializeObject<List<Module.ModuleAddonDescription>>(data.ModDescription);
+
+            var engine = module as ShipBuilding.Modules.Engine;
+            if (engine != null)
+            {
+                engine.enginePower = data.ep;
+                engine.turnSpeed = data.ts;
+            }
+
+            var gun = module as Gun;
+            if (gun != null)
+            {
+                gun.damage = data.dmg;
+                gun.attackSpeed = data.ats;
+                gun.fireCone = data.fc;
+                gun.shootSpread = data.ss;
+                gun.range = data.rng;
+                gun.impactPush = data.ip;
+                gun.impactForce = data.imf;
+                gun.recoilPush = data.rp;
+                gun.recoilForce = data.rf;
+            }
+
+            // A shotgun's pellet count is prefab data, like the kind above.
+            if (module is Shotgun)
+                JsonUtility.FromJsonOverwrite("{\"m_shotCount\":" + data.mc + "}", module);
+
+            var laser = module as Laser;
+            if (laser != null)
+                laser.duration = data.dur;
+
+            var piercing = module as PiercingBallistic;
+            if (piercing != null)
+                piercing.damageDropOff = data.ddo;
+
+            var missile = module as Missile;
+            if (missile != null)
+            {
+                missile.missileExplosionRadius = data.mer;
+                missile.missileCount = data.mc;
+                missile.missileExplosionForce = data.mef;
+                missile.missileLifetime = data.mlf;
+                missile.missileSpeed = data.mspd;
+                missile.missileAcceleration = data.macc;
+                missile.missileFlightJitter = data.mfj;
+            }
+
+            var mines = module as MineLauncher;
+            if (mines != null)
+            {
+                mines.mineExplosionRadius = data.mer;
+                mines.mineCount = data.mc;
+                mines.mineExplosionForce = data.mef;
+                mines.mineLifetime = data.mlf;
+            }
+
+            var shield = module as ShieldModule;
+            if (shield != null)
+            {
+                shield.radius = data.sr;
+                shield.absorbAmount = data.sa;
+                shield.regen = data.smr;
+                shield.regenSpeed = data.srs;
+            }
+
+            var pointDefense = module as PointDefense;
+            if (pointDefense != null)
+            {
+                pointDefense.Radius = data.pdr;
+                pointDefense.ShootDownChanceMissile = data.pdmsc;
+                pointDefense.ShootDownChanceMine = data.pdmnc;
+                pointDefense.ShootDownChanceTorpedo = data.pdtc;
+                pointDefense.ShootDelay = data.pdd;
+            }
+        }
+
         public Module GetModulePrefab(string id)
         {
             // A missing id logs a warning and returns null rather than throwing, so callers must

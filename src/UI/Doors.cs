@@ -34,9 +34,9 @@ namespace UI
         private bool m_shuffleToSlot = false;
         private int m_slotToShuffle = 0;
 
-        public bool IsOpen()
+        public bool IsOpen
         {
-            return m_isOpen;
+            get { return m_isOpen; }
         }
 
         /// <summary>

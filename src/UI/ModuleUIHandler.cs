@@ -367,5 +367,13 @@ namespace UI
                 return m_ship;
             }
         }
+
+        public Ship Ship
+        {
+            get
+            {
+                return m_ship;
+            }
+        }
     }
 }

@@ -1,5 +1,4 @@
 using System.Linq;
-using EventManager;
 using UnityEngine;
 
 namespace UI
@@ -7,7 +6,7 @@ namespace UI
     /// <summary>
     /// Sent whenever a shipyard tab other than None becomes current.
     /// </summary>
-    public class ShipyardTabActivated: IEvent
+    public class ShipyardTabActivated: EventManager.IEvent
     {
         public ShipyardTabActivated(ShipyardTabType type)
         {
@@ -32,7 +31,7 @@ namespace UI
                 if (_current != value)
                 {
                     if (value != ShipyardTabType.None)
-                        EventManager.EventManager.Send(new ShipyardTabActivated(value));
+                        EventManager.Send(new ShipyardTabActivated(value));
                     _current = value;
                 }
             }

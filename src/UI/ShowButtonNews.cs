@@ -1,3 +1,4 @@
+using FlowState = FirstTimeState;
 using Data;
 using UnityEngine;
 using Zenject;

@@ -49,7 +49,7 @@ namespace UI {
                 return;
             }
 
-            _textureRenderCamera.ZoomOutToShip(ship);
+            _textureRenderCamera.ZoomOutToShip(ship, 0f);
         }
 
         public void Stop() {

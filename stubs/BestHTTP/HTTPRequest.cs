@@ -64,38 +64,40 @@ namespace BestHTTP
 
         public void AddField(string name, string value) => m_fields.Add(new KeyValuePair<string, string>(name, value ?? ""));
 
+        /// <summary>
+        /// Sends at once and waits for the answer, so a server on this machine answers within the frame; the callback
+        /// runs on the frame loop, on the next frame.
+        /// </summary>
         public HTTPRequest Send()
         {
             State = HTTPRequestStates.Processing;
             System.Threading.Interlocked.Increment(ref s_pending);
-            Task.Run(async () =>
+            try
             {
-                try
+                var message = new HttpRequestMessage(new HttpMethod(MethodType.ToString().ToUpperInvariant()), Uri);
+                if (m_fields.Count > 0) message.Content = new FormUrlEncodedContent(m_fields);
+                using (var cts = new System.Threading.CancellationTokenSource(Timeout))
+                using (var reply = s_client.Send(message, cts.Token))
                 {
-                    var message = new HttpRequestMessage(new HttpMethod(MethodType.ToString().ToUpperInvariant()), Uri);
-                    if (m_fields.Count > 0) message.Content = new FormUrlEncodedContent(m_fields);
-                    using (var cts = new System.Threading.CancellationTokenSource(Timeout))
-                    {
-                        var reply = await s_client.SendAsync(message, cts.Token);
-                        Response = new HTTPResponse { StatusCode = (int)reply.StatusCode, Message = reply.ReasonPhrase, DataAsText = await reply.Content.ReadAsStringAsync() };
-                    }
-                    State = HTTPRequestStates.Finished;
+                    var body = new System.IO.StreamReader(reply.Content.ReadAsStream()).ReadToEnd();
+                    Response = new HTTPResponse { StatusCode = (int)reply.StatusCode, Message = reply.ReasonPhrase, DataAsText = body };
                 }
-                catch (TaskCanceledException e)
-                {
-                    Exception = e;
-                    State = HTTPRequestStates.TimedOut;
-                }
-                catch (Exception e)
-                {
-                    Exception = e;
-                    State = HTTPRequestStates.Error;
-                }
-                s_finished.Enqueue(() =>
-                {
-                    System.Threading.Interlocked.Decrement(ref s_pending);
-                    Callback?.Invoke(this, Response);
-                });
+                State = HTTPRequestStates.Finished;
+            }
+            catch (TaskCanceledException e)
+            {
+                Exception = e;
+                State = HTTPRequestStates.TimedOut;
+            }
+            catch (Exception e)
+            {
+                Exception = e;
+                State = HTTPRequestStates.Error;
+            }
+            s_finished.Enqueue(() =>
+            {
+                System.Threading.Interlocked.Decrement(ref s_pending);
+                Callback?.Invoke(this, Response);
             });
             return this;
         }

@@ -1,6 +1,10 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using EngineStub;
 using Host;
+using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -10,25 +14,95 @@ namespace Game.Tests
     /// <summary>The game started the way the host starts it, over a fresh data folder that is removed afterwards.</summary>
     public sealed class TestGame : IDisposable
     {
-        private TestGame(string folder)
+        private readonly bool m_ownsFolder;
+
+        private TestGame(string folder, bool ownsFolder)
         {
             Folder = folder;
-            EngineStub.World.EchoLog = false;
+            m_ownsFolder = ownsFolder;
+            World.EchoLog = false;
+            ResetStatics();
             Host = Bootstrap.Start(folder);
         }
 
         public string Folder { get; }
         public Bootstrap Host { get; }
 
-        public static TestGame Start() => new TestGame(Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N")));
+        public static TestGame Start() => new TestGame(Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N")), true);
+
+        /// <summary>The game started again over the same data folder, as a second run of the host would be.</summary>
+        public TestGame Restart()
+        {
+            Host.Dispose();
+            return new TestGame(Folder, true);
+        }
 
         /// <summary>Runs a host command and returns what it printed.</summary>
         public string Run(string command) => Host.Commands.Execute(command);
 
+        public string Tree(string path = "") => Run("tree " + path);
+
+        public static GameObject Find(string path) => Commands.FindAll(path).FirstOrDefault();
+
+        public static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
+
+        /// <summary>Runs frames until the condition holds; fails the test when it doesn't within the time.</summary>
+        public void WaitFor(Func<bool> condition, float seconds = 60, string what = "the condition")
+        {
+            Assert.True(Host.RunUntil(condition, seconds), "timed out waiting for " + what);
+        }
+
+        /// <summary>Boots until the doors have opened on the scene the login leads to.</summary>
+        public void Boot(string scene = "PlayerMenu")
+        {
+            WaitFor(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == scene && UI.Doors.Instance != null && UI.Doors.Instance.IsOpen, 120, scene);
+            World.Run(1);
+        }
+
         public void Dispose()
         {
             Host.Dispose();
-            try { Directory.Delete(Folder, true); } catch (IOException) { }
+            if (m_ownsFolder)
+                try { Directory.Delete(Folder, true); } catch (IOException) { }
+        }
+
+        /// <summary>
+        /// One process runs many games in turn: the game's static state (singletons, event listeners, flags) goes back to
+        /// what a new process would have.
+        /// </summary>
+        private static void ResetStatics()
+        {
+            var game = typeof(Settings).Assembly;
+            foreach (var type in game.GetTypes().Where(t => !t.ContainsGenericParameters))
+            {
+                foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!f.IsLiteral && !f.IsInitOnly)
+                        f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+                type.TypeInitializer?.Invoke(null, null);
+                foreach (var generic in new[] { typeof(Singleton<>), typeof(BehaviourSingleton<>), typeof(NonPersistentSingleton<>), typeof(Data.CustomScriptableObject<>) })
+                    if (Derives(type, generic))
+                        ClearStatics(generic.MakeGenericType(type));
+                if (typeof(EventManager.IEvent).IsAssignableFrom(type) && !type.IsInterface)
+                    ClearStatics(typeof(EventManager).GetNestedType("EventMethodListener`1", BindingFlags.NonPublic).MakeGenericType(type));
+            }
+        }
+
+        private static bool Derives(Type type, Type generic)
+        {
+            for (var t = type.BaseType; t != null; t = t.BaseType)
+                if (t.IsGenericType && t.GetGenericTypeDefinition() == generic && t.GetGenericArguments()[0] == type)
+                    return true;
+            return false;
+        }
+
+        private static void ClearStatics(Type type)
+        {
+            foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                if (!f.IsLiteral && !f.IsInitOnly && !f.FieldType.IsValueType)
+                    f.SetValue(null, null);
+            foreach (var p in type.GetProperties(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                if (p.SetMethod != null && !p.PropertyType.IsValueType)
+                    p.SetValue(null, null);
         }
     }
 }

@@ -134,7 +134,7 @@ namespace Campaigns.UI
 
             // An empty slot or one with no main ship shows the empty-slot text instead of a
             // blueprint name.
-            if (slotData?.main == null)
+            if (string.IsNullOrEmpty(slotData?.main))
             {
                 _currentShipName.text = _localizer.Convert("%SLOT_EMPTY%");
                 return;

@@ -14,6 +14,13 @@ namespace Server.Request
 
 		public virtual string Url { get { return string.Format("{0}/{1}", ServerUrl.Current, UrlExtension); } }
 
+		/// <summary>
+		/// How many times ServerManager sends the request again after a failed attempt before it reports the error.
+		/// </summary>
+		protected virtual int Retries { get { return 0; } }
+
+		public int RetryCount { get { return Retries; } }
+
 		public abstract void OnComplete(string result);
 		public abstract void OnError(string error);
 
@@ -25,7 +32,7 @@ namespace Server.Request
 		/// <summary>
 		/// Later values replace earlier ones for the same key.
 		/// </summary>
-		public void AddParameters(IDictionary<string, string> input)
+		public virtual void AddParameters(IDictionary<string, string> input)
 		{
 			foreach (var pair in input)
 			{

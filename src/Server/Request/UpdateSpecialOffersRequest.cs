@@ -6,9 +6,9 @@ namespace Server.Request
 {
 	public class UpdateSpecialOffersRequest : BaseRequest
 	{
-		private readonly Action<List<StarterPackDataResponse>> _onSuccess;
+		private readonly Action<List<SpecialOfferDataResponse>> _onSuccess;
 
-		public UpdateSpecialOffersRequest(Action<List<StarterPackDataResponse>> onSuccess, string deeplinkId = null)
+		public UpdateSpecialOffersRequest(Action<List<SpecialOfferDataResponse>> onSuccess, string deeplinkId = null)
 		{
 			_onSuccess = onSuccess;
 			// The key is always sent; an empty string means no deeplink.
@@ -26,7 +26,7 @@ namespace Server.Request
 			{
 				// The nested value is serialized back to JSON text and then parsed again into
 				// typed offers.
-				var starterPackDataResponse = JsonConvert.DeserializeObject<List<StarterPackDataResponse>>(dict["starterPackDataResponses"].ToString());
+				var starterPackDataResponse = JsonConvert.DeserializeObject<List<SpecialOfferDataResponse>>(dict["starterPackDataResponses"].ToString());
 				_onSuccess(starterPackDataResponse);
 			}
 		}

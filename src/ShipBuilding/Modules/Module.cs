@@ -8,31 +8,39 @@ using DG.Tweening;
 using UI;
 using UnityEngine;
 
+/// <summary>
+/// Kinds of module and of the ship cells that take them, as bit flags: a cell may take several kinds (Internal with
+/// Weapon or Engine makes a dual cell), and None marks a cell that is not hull.
+/// </summary>
+[System.Flags]
 public enum ModuleTypes
 {
-    Weapon, Engine, Thruster, Decoration, Module, Turret, Defense, Structure, PowerPlant
+    None = 0,
+    Internal = 1,
+    Weapon = 2, Engine = 4, Thruster = 8, Decoration = 16, Module = 32, Turret = 64, Defense = 128, Structure = 256, PowerPlant = 512
 }
 
+/// <summary>
+/// Module categories as bit flags in three groups of three, which the module picker splits by: weapons (bits 0-2),
+/// defense (bits 3-5) and utility (bits 6-8).
+/// </summary>
+[System.Flags]
 public enum ModuleCategories
 {
-    Core=0,
-    Hull,
-
-    BasicPower,
-    Engines,
-    Lasers,
-    Armory,
-    BallisticGuns,
-    AntiMissile,
-
-    AdvancedPower,
-    BasicDefences,
-    MercenaryWeapons,
-    MercenaryDefences,
-    MercenaryModules,
-    SpecialArmor,
-    AdvancedDefences,
-    Missiles
+    None = 0,
+    Ballistic = 1,
+    Energy = 2,
+    Missile = 4,
+    Armor = 8,
+    Shield = 16,
+    System = 32,
+    Engine = 64,
+    Power = 128,
+    Support = 256,
+    Weapons = Ballistic | Energy | Missile,
+    Defense = Armor | Shield | System,
+    Utility = Engine | Power | Support,
+    All = Weapons | Defense | Utility
 }
 
 public enum ModuleStats
@@ -63,13 +71,46 @@ public enum ModuleStats
     Common = 28,
     Uncommon = 29,
     Rare = 30,
-    Special = 31
+    Special = 31,
+    Useless = 32,
+    Average = 33,
+    Good = 34,
+    Excellent = 35,
+    Perfect = 36
 }
 
 namespace ShipBuilding.Modules
 {
     public class Module : DestryoableObject
     {
+        /// <summary>
+        /// One extra line of a module's description: a localization id and the value shown beside it.
+        /// </summary>
+        [System.Serializable]
+        public class ModuleAddonDescription
+        {
+            public string DescriptionId;
+            public string Value;
+        }
+
+        /// <summary>
+        /// Where the module is offered: BlackMarket modules are bought in the black market.
+        /// </summary>
+        [field: SerializeField]
+        public VisibilityType Visible { get; set; }
+
+        /// <summary>
+        /// The name of the module's modification (e.g. "Mk I"); empty for a plain module.
+        /// </summary>
+        [field: SerializeField]
+        public string Modification { get; set; }
+
+        /// <summary>
+        /// The extra description lines of the modification; never null once the config is applied.
+        /// </summary>
+        [field: SerializeField]
+        public List<ModuleAddonDescription> ModDescription { get; set; } = new List<ModuleAddonDescription>();
+
         [SerializeField]
         protected float m_maxHealth;
 

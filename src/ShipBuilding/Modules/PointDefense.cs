@@ -70,7 +70,7 @@ namespace ShipBuilding.Modules
                     Collider2D collider = rayCast.collider;
                     if (collider)
                     {
-                        Missile missile = collider.gameObject.GetComponent<Missile>();
+                        ShipBuilding.Projectiles.Missile missile = collider.gameObject.GetComponent<ShipBuilding.Projectiles.Missile>();
                         if (missile && missile.side != m_side)
                         {
                             // The chance is in 0..1, and 0.5 shoots down about half the attempts.

@@ -1,5 +1,5 @@
-using EventManager;
 using Events;
+using FlowState = FirstTimeFlow.FlowState;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
@@ -21,8 +21,8 @@ namespace UI.Buttons
         private void Initialize()
         {
             _button = GetComponent<Button>();
-            EventManager.EventManager.Attach<FlowStateChangedEvent>(OnFlowStateChanged);
-            EventManager.EventManager.Attach<UndoListForShipChangedEvent>(OnUndoListForShipChanged);
+            EventManager.Attach<FlowStateChangedEvent>(OnFlowStateChanged);
+            EventManager.Attach<UndoListForShipChangedEvent>(OnUndoListForShipChanged);
         }
 
         private void OnUndoListForShipChanged(UndoListForShipChangedEvent obj)
@@ -37,8 +37,8 @@ namespace UI.Buttons
 
         private void OnDestroy()
         {
-            EventManager.EventManager.Detach<FlowStateChangedEvent>(OnFlowStateChanged);
-            EventManager.EventManager.Detach<UndoListForShipChangedEvent>(OnUndoListForShipChanged);
+            EventManager.Detach<FlowStateChangedEvent>(OnFlowStateChanged);
+            EventManager.Detach<UndoListForShipChangedEvent>(OnUndoListForShipChanged);
         }
 
         private void OnFlowStateChanged(FlowStateChangedEvent e)
@@ -52,7 +52,7 @@ namespace UI.Buttons
         /// </summary>
         private void OnFlowStateChanged(FlowState state)
         {
-            if (state >= FlowState.Reforge && _shipyardUi.CurrentTab == ShipyardTabType.Build)
+            if (state >= FirstTimeState.Reforge && _shipyardUi.CurrentTab == ShipyardTabType.Build)
             {
                 var ship = NonPersistentSingleton<ModuleUIHandler>.Instance.Ship;
 

@@ -1,4 +1,3 @@
-using EventManager;
 using Events;
 using Services;
 using UnityEngine;
@@ -23,12 +22,12 @@ namespace UI.Buttons
 		{
 			_button = GetComponent<Button>();
             _button.onClick.AddListener(OnClick);
-			EventManager.EventManager.Attach<ShipyardSlotActivated>(OnSlotActivated);
+			EventManager.Attach<ShipyardSlotActivated>(OnSlotActivated);
 		}
 
 		private void OnDestroy()
 		{
-			EventManager.EventManager.Detach<ShipyardSlotActivated>(OnSlotActivated);
+			EventManager.Detach<ShipyardSlotActivated>(OnSlotActivated);
 		}
 
 		/// <summary>

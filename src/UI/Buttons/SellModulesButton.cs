@@ -22,8 +22,8 @@ namespace UI.Buttons
 
 		void Awake()
 		{
-			EventManager.EventManager.Attach<ShipSellEvent>(OnShipSold);
-			EventManager.EventManager.Attach<Events.ShipyardSlotActivated>(OnSlotActivated);
+			EventManager.Attach<ShipSellEvent>(OnShipSold);
+			EventManager.Attach<Events.ShipyardSlotActivated>(OnSlotActivated);
 
 			_specialOfferService.SpecialOfferObtained += OnSpecialOfferObtained;
 			_specialOfferService.SpecialOffersUpdated += CheckSellIndicator;
@@ -38,8 +38,8 @@ namespace UI.Buttons
 
 		private void OnDestroy()
 		{
-			EventManager.EventManager.Detach<ShipSellEvent>(OnShipSold);
-			EventManager.EventManager.Detach<Events.ShipyardSlotActivated>(OnSlotActivated);
+			EventManager.Detach<ShipSellEvent>(OnShipSold);
+			EventManager.Detach<Events.ShipyardSlotActivated>(OnSlotActivated);
 
 			_specialOfferService.SpecialOfferObtained -= OnSpecialOfferObtained;
 			_specialOfferService.SpecialOffersUpdated -= CheckSellIndicator;

@@ -3,7 +3,6 @@ using System.Linq;
 using Data;
 using Services;
 using UI.Popup;
-using UIGeneral;
 using UnityEngine;
 using UnityEngine.UI;
 using Utils;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Data;
 using Events;
-using FirstTime;
 using Purchases;
 using UI.Popup;
 using UnityEngine;

@@ -22,5 +22,16 @@ namespace UI.Popup
             _softCount.text = TextNumberDotDivider.Convert(starterPackSettings.Chest.SoftCurrency.ToString());
             _hardCount.text = TextNumberDotDivider.Convert(starterPackSettings.Chest.HardCurrency.ToString());
         }
+
+        /// <summary>
+        /// Shows what the chest gives; a plate is shown only for a positive amount.
+        /// </summary>
+        public virtual void SetChestSettings(Data.SpecialOffer.ChestSettings chestSettings)
+        {
+            _softPlate.SetActive(chestSettings.SoftCurrency > 0);
+            _hardPlate.SetActive(chestSettings.HardCurrency > 0);
+            _softCount.text = TextNumberDotDivider.Convert(chestSettings.SoftCurrency.ToString());
+            _hardCount.text = TextNumberDotDivider.Convert(chestSettings.HardCurrency.ToString());
+        }
     }
 }

@@ -1,5 +1,4 @@
 using Data;
-using EventManager;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -7,8 +6,6 @@ using Utils;
 
 namespace UI.Popup
 {
-	public class RefreshDaily : IEvent {}
-
 	public class DailyActivitiesPopup : Popup
 	{
 		[SerializeField] Text _timerText;
@@ -21,7 +18,8 @@ namespace UI.Popup
 
 		private void Awake()
 		{
-			EventManager.EventManager.Attach<RefreshDaily>(OnRefreshDaily);
+			EventManager.Attach<RefreshDaily>(OnRefreshDaily);
+			EventManager.Attach<ResetDaily>(OnResetDaily);
 			// Total tasks are ordered last, so they re-initialise after the single tasks they may
 			// sum.
 			_refreshTask = GetComponentsInChildren<DailyTask>().OrderBy(x => x is DailyTaskTotal ? 1 : 0).ToList();
@@ -34,7 +32,16 @@ namespace UI.Popup
 
 		private void OnDestroy()
 		{
-			EventManager.EventManager.Detach<RefreshDaily>(OnRefreshDaily);
+			EventManager.Detach<RefreshDaily>(OnRefreshDaily);
+			EventManager.Detach<ResetDaily>(OnResetDaily);
+		}
+
+		/// <summary>
+		/// The daily reset cleared the counters and flags, so the tasks are drawn again as for a refresh.
+		/// </summary>
+		private void OnResetDaily(ResetDaily e)
+		{
+			OnRefreshDaily(null);
 		}
 
 		/// <summary>

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Data;
-using PopupStates;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Toggle = UI.Controls.Toggle;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -5,7 +5,7 @@ namespace UI.Popup
     /// <summary>
     /// Base popup: Escape-key close and queue bookkeeping.
     /// </summary>
-    public class Popup : MonoBehaviour
+    public class Popup : MonoBehaviour, IPopup
     {
         public bool IsQueued { get; set; }
         
@@ -30,11 +30,28 @@ namespace UI.Popup
         }
 
         /// <summary>
+        /// Escape routed by PopupManager to the top popup; by default the same as the close key.
+        /// </summary>
+        public virtual void OnEscapePressed()
+        {
+            OnCloseWindowCodeInput();
+        }
+
+        protected virtual void OnEnable()
+        {
+        }
+
+        protected virtual void OnDisable()
+        {
+        }
+
+        /// <summary>
         /// Key-up rather than key-down, so one press closes one popup.
         /// </summary>
         private void Update()
         {
-            if (Input.GetKeyUp(CloseWindowCode))
+            // PopupManager, when present, routes Escape to the top popup only (BackButtonController).
+            if (Input.GetKeyUp(CloseWindowCode) && PopupManager.Instance == null)
                 OnCloseWindowCodeInput();
         }
     }

@@ -3,7 +3,7 @@ namespace Utils.PushNotification
 	using System.Collections.Generic;
 	using UnityEngine;
 
-	public sealed class UserComebackPushNotification : PushNotificationBase
+	public class UserComebackPushNotification : PushNotificationBase
 	{
 		[SerializeField]
 		private List<TimeStringActionData> _timers = new List<TimeStringActionData>();

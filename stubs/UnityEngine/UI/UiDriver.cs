@@ -42,18 +42,23 @@ namespace EngineStub
             return result;
         }
 
-        /// <summary>A drag from one UI object's centre to another's (see the screen-position overload). False when either is not under a Canvas.</summary>
+        /// <summary>
+        /// A drag from one object's centre to another's (see the screen-position overload). A world object (not under a
+        /// Canvas) is aimed at through the main camera, taken again at every step, as a finger follows what it sees.
+        /// </summary>
         public static bool Drag(GameObject from, GameObject to, float seconds = 0.5f, float hold = 0)
         {
-            var a = from == null ? null : ScreenPoint(from);
-            var b = to == null ? null : ScreenPoint(to);
-            if (a == null || b == null)
+            var a = from == null ? null : ScreenPoint(from) ?? WorldPoint(from);
+            if (a == null || to == null || ScreenPoint(to) == null && WorldPoint(to) == null)
             {
-                Debug.LogWarning("Ui.Drag: " + (a == null ? Name(from) : Name(to)) + " is not a UI object under a Canvas; give a screen position.");
+                Debug.LogWarning("Ui.Drag: " + (a == null ? Name(from) : Name(to)) + " can't be reached on the screen.");
                 return false;
             }
-            return Gesture(from, a.Value, to, b.Value, seconds, hold);
+            return Gesture(from, a.Value, ScreenPoint(to) != null ? to : null, () => (ScreenPoint(to) ?? WorldPoint(to)).Value, seconds, hold);
         }
+
+        /// <summary>The screen point of a world object's position through the main camera, or null without one.</summary>
+        private static Vector2? WorldPoint(GameObject go) => Camera.main == null ? (Vector2?)null : (Vector2)Camera.main.WorldToScreenPoint(go.transform.position);
 
         /// <summary>A drag from a UI object's centre to a screen position (see the screen-position overload).</summary>
         public static bool Drag(GameObject from, Vector2 to, float seconds = 0.5f, float hold = 0)
@@ -64,7 +69,7 @@ namespace EngineStub
                 Debug.LogWarning("Ui.Drag: " + Name(from) + " is not a UI object under a Canvas; give a screen position.");
                 return false;
             }
-            return Gesture(from, a.Value, null, to, seconds, hold);
+            return Gesture(from, a.Value, null, () => to, seconds, hold);
         }
 
         /// <summary>
@@ -78,7 +83,7 @@ namespace EngineStub
         /// </summary>
         public static bool Drag(Vector2 from, Vector2 to, float seconds = 0.5f, float hold = 0)
         {
-            return Gesture(EventSystem.Hits(from).FirstOrDefault(), from, null, to, seconds, hold);
+            return Gesture(EventSystem.Hits(from).FirstOrDefault(), from, null, () => to, seconds, hold);
         }
 
         /// <summary>
@@ -136,7 +141,7 @@ namespace EngineStub
         /// <summary>The UI objects under a screen position, topmost first, as EventSystem.RaycastAll finds them.</summary>
         public static List<GameObject> ObjectsAt(Vector2 screen) => EventSystem.Hits(screen);
 
-        private static bool Gesture(GameObject fromGo, Vector2 from, GameObject toGo, Vector2 to, float seconds, float hold)
+        private static bool Gesture(GameObject fromGo, Vector2 from, GameObject toGo, Func<Vector2> target, float seconds, float hold)
         {
             var data = new PointerEventData(EventSystem.current) { position = from };
             GameObject press = null;
@@ -155,7 +160,7 @@ namespace EngineStub
             var frames = Math.Max(1, Frames(seconds));
             for (var i = 1; i <= frames; i++)
             {
-                var p = Vector2.Lerp(from, to, i / (float)frames);
+                var p = Vector2.Lerp(from, target(), i / (float)frames);
                 Input.MoveMouse(p);
                 data.position = p;
                 if (drag != null && drag.activeInHierarchy)
@@ -171,6 +176,7 @@ namespace EngineStub
                 World.Step();
             }
 
+            var to = target();
             Input.ReleaseMouse();
             data.position = to;
             var over = toGo != null ? toGo : EventSystem.Hits(to).FirstOrDefault();

@@ -1,0 +1,172 @@
+using EngineStub;
+using UI;
+using UI.Buttons;
+using UI.Controls;
+using UnityEngine;
+using UnityEngine.UI;
+using static Host.UiParts;
+
+namespace Host
+{
+    /// <summary>
+    /// Scene data of the shipyard (PlayerMenu scene, under the Shipyard tab): the screen "Shipyard UI" with its four
+    /// panels, the module drag handler and the tutorial hand; and three world roots: "Ships" (the row of ships, shown
+    /// while the screen is), the world camera "Camera" (the main camera, which frames the shown slot and swipes along
+    /// the row) and the "UI Camera" that the tutorial hand maps through.
+    ///   Shipyard UI/YardUI: ShipName, PreviousSlot, NextSlot, LockedSlot/BuySlotButton, RepairTimer/Container/{Time,
+    ///     Cost, InstantRepair, RepairForAdButton}, BottomNav/{BuyShipButton, EditShipButton, ModsButton, BattleButton,
+    ///     PracticeButton, SellShipButton}, BuyTrialShipButton (the trial ship's buy offer)
+    ///   Shipyard UI/BuyUI: Categories (one button per ship category), BuyNewShipUI/{Name, Level, SoftPrice, HardPrice,
+    ///     Buy, BuyHard, Previous, Next}, Back
+    ///   Shipyard UI/BuildUI: ModulePicker, CostPanel/{Accept, Cancel}, UndoButton
+    ///   Shipyard UI/ModsUI: Mods (one button per modification), ModName, Purchase/{Cost, Buy}, Back
+    /// </summary>
+    public static class ShipyardParts
+    {
+        public static ShipyardUI Build(Transform tabRoot)
+        {
+            var cameraObject = new GameObject("Camera") { tag = "MainCamera" };
+            cameraObject.transform.position = new Vector3(0, 0, -15);
+            cameraObject.AddComponent<Camera>().orthographicSize = 6;
+            cameraObject.AddComponent<BuildCamera>();
+            cameraObject.AddComponent<BuildCameraController>();
+            new GameObject("UI Camera").AddComponent<Camera>();
+
+            var root = Child("Shipyard UI", tabRoot);
+            var tabs = root.AddComponent<ShipyardTabControl>();
+            var ui = root.AddComponent<ShipyardUI>();
+            Set(ui, "m_tabControl", tabs);
+            Set(ui, "m_shipPrefab", ShipParts.Prefab());
+            Set(ui, "m_shipsRoot", new GameObject("Ships").transform);
+            Set(ui, "m_replacePopupPrefab", ReplacePopupPrefab());
+
+            Child<ModuleUIHandler>("ModuleUIHandler", root.transform);
+            Child<MouseOverFix>("MouseOverFix", root.transform);
+            Child<HelpModuleDrag>("HelpModuleDrag", root.transform);
+
+            BuildYard(ui, Tab(root.transform, "YardUI", ShipyardTabType.Yard));
+            BuildBuy(ui, Tab(root.transform, "BuyUI", ShipyardTabType.Buy));
+            BuildBuild(ui, Tab(root.transform, "BuildUI", ShipyardTabType.Build));
+            BuildMods(ui, Tab(root.transform, "ModsUI", ShipyardTabType.Mods));
+            return ui;
+        }
+
+        private static Transform Tab(Transform parent, string name, ShipyardTabType type)
+        {
+            var tab = Child<ShipyardTab>(name, parent);
+            Set(tab, "_type", type);
+            return tab.transform;
+        }
+
+        private static Button Button(string name, Transform parent)
+        {
+            return Child<Button>(name, parent);
+        }
+
+        private static void BuildYard(ShipyardUI ui, Transform yard)
+        {
+            Set(ui, "m_shipNameText", Child<Text>("ShipName", yard));
+            Set(ui, "m_previousSlotButton", Button("PreviousSlot", yard));
+            Set(ui, "m_nextSlotButton", Button("NextSlot", yard));
+            var locked = Child("LockedSlot", yard);
+            Set(ui, "m_lockedSlotPanel", locked);
+            Set(ui, "m_buySlotButton", Button("BuySlotButton", locked.transform));
+
+            var repair = Child<RepairTimer>("RepairTimer", yard);
+            var container = Child("Container", repair.transform);
+            Set(repair, "_container", container);
+            Set(repair, "_timeText", Child<Text>("Time", container.transform));
+            Set(repair, "_costText", Child<Text>("Cost", container.transform));
+            Set(repair, "_instantRepairButton", Button("InstantRepair", container.transform));
+            var adRepair = Button("RepairForAdButton", container.transform).gameObject.AddComponent<RepairForAdvertisementButton>();
+            Set(adRepair, "_rootObject", adRepair.gameObject);
+
+            var nav = Child("BottomNav", yard).transform;
+            Set(ui, "m_buyShipButton", Button("BuyShipButton", nav));
+            Set(ui, "m_editShipButton", Button("EditShipButton", nav));
+            Set(ui, "m_modsButton", Button("ModsButton", nav));
+            Set(ui, "m_battleButton", Button("BattleButton", nav));
+            Set(ui, "m_practiceButton", Button("PracticeButton", nav));
+            var sell = Child<SellModulesButton>("SellShipButton", nav);
+            sell.gameObject.AddComponent<Button>();
+            Set(sell, "_content", Child("Content", sell.transform));
+
+            var buyTrial = Button("BuyTrialShipButton", yard).gameObject.AddComponent<BuyShipButton>();
+            Set(buyTrial, "_animator", buyTrial.gameObject.AddComponent<Animator>());
+            Set(buyTrial, "_timeLeft", Child<Text>("TimeLeft", buyTrial.transform));
+        }
+
+        private static void BuildBuy(ShipyardUI ui, Transform buy)
+        {
+            var selector = Child<ShipPurchaseCategorySelector>("Categories", buy);
+            var template = Button("CategoryButtonTemplate", selector.transform);
+            Child<Text>("Text", template.transform);
+            template.gameObject.SetActive(false);
+            Set(selector, "m_categoryButtonTemplate", template);
+            Set(selector, "m_container", selector.transform);
+
+            var panelObject = Child("BuyNewShipUI", buy);
+            panelObject.SetActive(false);
+            var panel = panelObject.AddComponent<ShipInfoPanel>();
+            Set(panel, "m_nameText", Child<Text>("Name", panelObject.transform));
+            Set(panel, "m_levelText", Child<Text>("Level", panelObject.transform));
+            Set(panel, "m_softPriceText", Child<Text>("SoftPrice", panelObject.transform));
+            Set(panel, "m_hardPriceText", Child<Text>("HardPrice", panelObject.transform));
+            Set(panel, "m_shipImage", Child<Image>("ShipImage", panelObject.transform));
+            Set(panel, "m_buyButton", Button("Buy", panelObject.transform));
+            Set(panel, "m_buyHardButton", Button("BuyHard", panelObject.transform));
+            Set(panel, "m_previousButton", Button("Previous", panelObject.transform));
+            Set(panel, "m_nextButton", Button("Next", panelObject.transform));
+            Set(panel, "m_categorySelector", selector);
+            Set(selector, "m_shipInfoPanel", panel);
+
+            Set(ui, "m_categorySelector", selector);
+            Set(ui, "m_shipInfoPanel", panel);
+            Set(ui, "m_buyBackButton", Button("Back", buy));
+        }
+
+        private static void BuildBuild(ShipyardUI ui, Transform build)
+        {
+            Child<RectTransform>("ModulePicker", build).gameObject.AddComponent<ModulePicker>();
+            var cost = Child("CostPanel", build).transform;
+            Set(ui, "m_acceptBuildButton", Button("Accept", cost));
+            Set(ui, "m_cancelBuildButton", Button("Cancel", cost));
+            var undo = Button("UndoButton", build);
+            undo.gameObject.AddComponent<BuildUndoButton>();
+            Set(ui, "m_undoButton", undo);
+        }
+
+        private static void BuildMods(ShipyardUI ui, Transform mods)
+        {
+            var modUi = mods.gameObject.AddComponent<ModUI>();
+            var template = Button("ModButtonTemplate", mods);
+            Child<Text>("Text", template.transform);
+            template.gameObject.SetActive(false);
+            Set(modUi, "m_modButtonTemplate", template.gameObject);
+            Set(modUi, "m_modButtonContainer", Child("Mods", mods).transform);
+            Set(modUi, "m_modName", Child<Text>("ModName", mods));
+            var purchase = Child("Purchase", mods);
+            Set(modUi, "m_purchaseContainer", purchase);
+            Set(modUi, "m_cost", Child<Text>("Cost", purchase.transform));
+            var buy = Button("Buy", purchase.transform);
+            buy.onClick.AddListener(modUi.BuyMod);
+            Set(modUi, "m_purchase", buy);
+            Set(ui, "m_modsBackButton", Button("Back", mods));
+        }
+
+        /// <summary>
+        /// The replace popup: "Background/Ok" accepts, "Background/Cancel" keeps the ship.
+        /// </summary>
+        private static ReplacePopup ReplacePopupPrefab()
+        {
+            var popup = Placeholders.Prefab("ReplacePopup", typeof(ReplacePopup)).GetComponent<ReplacePopup>();
+            var background = Child("Background", popup.transform);
+            Child<Button>("Ok", background.transform).onClick.AddListener(popup.Accept);
+            Child<Button>("Cancel", background.transform).onClick.AddListener(popup.Cancel);
+            var text = Child<Text>("Text", background.transform);
+            text.text = "%REPLACE_SHIP_WITH%";
+            Set(popup, "m_text", text);
+            return popup;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Advertisement
+{
+    public enum AdError
+    {
+        NoAd,
+        NativeError,
+        RequestTimeout,
+        CompletionTimeout,
+        VideoInterrupted
+    }
+}

@@ -1,0 +1,10 @@
+namespace Advertisement
+{
+    /// <summary>
+    /// Shows a promo ad placement by its id.
+    /// </summary>
+    public interface IPromoPlacements
+    {
+        void ShowPlacement(string id);
+    }
+}

@@ -1,0 +1,45 @@
+/// <summary>
+/// Game-level analytics calls, handed on to the trackers of <see cref="TrackerManager"/> where a tracked event exists.
+/// </summary>
+public class AnalyticsManager : BehaviourSingleton<AnalyticsManager>
+{
+	public void TrackTutorial(FirstTimeFlow.FlowState state)
+	{
+		DebugWrapper.Log("analytics: tutorial " + state);
+	}
+
+	public void TrackLevelUp()
+	{
+		TrackerManager.Instance.SendEvent(TrackEventName.TE_LevelUp);
+	}
+
+	public void TrackLeagueIncrease(string league)
+	{
+		TrackerManager.Instance.SendEvent(TrackEventName.TE_LeagueUp, "League", league);
+	}
+
+	public void TrackFacebookLogin(string place)
+	{
+		TrackerManager.Instance.SendEvent(TrackEventName.TE_FacebookConnect, "Place", place);
+	}
+
+	public void TrackFacebookShare(string league)
+	{
+		DebugWrapper.Log("analytics: facebook share " + league);
+	}
+
+	public void TrackExpertView(bool enabled)
+	{
+		DebugWrapper.Log("analytics: expert view " + enabled);
+	}
+
+	public void TrackBattleEnd(string ship, bool win, int rerolls)
+	{
+		DebugWrapper.Log("analytics: battle end " + ship + (win ? " won" : " lost") + ", rerolls " + rerolls);
+	}
+
+	public void TrackCurrencyUse(string reason, int soft, int hard, string item)
+	{
+		DebugWrapper.Log("analytics: " + reason + " soft " + soft + " hard " + hard + " " + item);
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public static class AppManager
+{
+	public static void Quit()
+	{
+		Application.Quit();
+	}
+}

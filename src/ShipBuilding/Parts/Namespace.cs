@@ -1,0 +1,4 @@
+// ProjectileCache.cs imports this namespace but uses nothing from it; the declaration keeps the using valid.
+namespace ShipBuilding.Parts
+{
+}

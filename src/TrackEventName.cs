@@ -1,0 +1,42 @@
+/// <summary>
+/// The events the trackers report; TE_TERMINATOR means "none".
+/// </summary>
+public enum TrackEventName
+{
+	TE_GameStart,
+	TE_TutotialEnterBuy1,
+	TE_TutotialEnterBuild1,
+	TE_TutotialEnterBattle1,
+	TE_TutotialEnterTech1,
+	TE_TutotialEnterBuild2,
+	TE_TutotialEnterBattle2,
+	TE_TutotialEnterBuy2,
+	TE_TutorialFinish,
+	TE_LevelUp,
+	TE_LevelUp_9,
+	TE_LevelUp_16,
+	TE_LeagueUp,
+	TE_AchievementUnlock,
+	TE_DailyFail,
+	TE_StartCampaignMission,
+	TE_EndCampaignMission,
+	TE_BattleArena,
+	TE_BattleFleetArena,
+	TE_RerollForVideo,
+	TechUnlockHard,
+	TechUnlockSoft,
+	TE_BuyCelestium,
+	TE_BuyRepair,
+	TE_BuyShip,
+	TE_BuyShipUpgrade,
+	TE_BuySlot,
+	TE_BuyTech,
+	TE_NextPurchaseAfterBuyCelestium,
+	TE_OfferShow,
+	TE_ShopOpen,
+	TE_ShopTryBuy,
+	TE_EnterBlackMarket,
+	TE_GoToFacebookGroup,
+	TE_FacebookConnect,
+	TE_TERMINATOR
+}
