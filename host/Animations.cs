@@ -18,6 +18,8 @@ namespace Host
             AnimationEvents.Add("MissionVictoryOpen", 1f, "StartAnimation");
             // A tutorial popup types its text once its show clip has played.
             AnimationEvents.Add("Show", 0.5f, "AnimateText");
+            // An achievement toast shows, holds and hides, then removes itself.
+            AnimationEvents.Add("AchievementShow", 3f, "DestroyThis");
         }
     }
 }

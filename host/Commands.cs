@@ -10,7 +10,7 @@ using UnityEngine;
 namespace Host
 {
     /// <summary>
-    /// The host's commands, one a line: tree, click, call, drag, type, key, wait, quit. PATH matches the end of an
+    /// The host's commands, one a line: tree, click, call, drag, type, key, pause, resume, wait, quit. PATH matches the end of an
     /// object's path, e.g. `Popup(Clone)/Window/Ok`.
     /// </summary>
     public sealed class Commands
@@ -33,13 +33,18 @@ namespace Host
                         return Act(Call(rest));
                     case "drag":
                         var ends = rest.Split(' ');
-                        return Act(Ui.Drag(Find(ends[0]), Find(ends[1])) ? "" : "nothing handled the drag");
+                        var hold = ends.Length > 2 ? float.Parse(ends[2], CultureInfo.InvariantCulture) : 0;
+                        return Act(Ui.Drag(Find(ends[0]), Find(ends[1]), 0.5f, hold) ? "" : "nothing handled the drag");
                     case "type":
                         var pathText = rest.Split(new[] { ' ' }, 2);
                         return Act(Ui.Type(Find(pathText[0]), pathText.Length > 1 ? pathText[1] : "") ? "" : "no input field at " + pathText[0]);
                     case "key":
                         UnityEngine.Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true));
                         World.Step();
+                        return Act("");
+                    case "pause":
+                    case "resume":
+                        World.SetPaused(parts[0] == "pause");
                         return Act("");
                     case "wait":
                         World.Run(float.Parse(rest, CultureInfo.InvariantCulture));

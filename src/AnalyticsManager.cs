@@ -15,7 +15,8 @@ public class AnalyticsManager : BehaviourSingleton<AnalyticsManager>
 
 	public void TrackLeagueIncrease(string league)
 	{
-		TrackerManager.Instance.SendEvent(TrackEventName.TE_LeagueUp, "League", league);
+		// Not "League": the trackers' required data holds that key already (the league of the new rating).
+		TrackerManager.Instance.SendEvent(TrackEventName.TE_LeagueUp, "NewLeague", league);
 	}
 
 	public void TrackFacebookLogin(string place)
@@ -38,8 +39,8 @@ public class AnalyticsManager : BehaviourSingleton<AnalyticsManager>
 		DebugWrapper.Log("analytics: battle end " + ship + (win ? " won" : " lost") + ", rerolls " + rerolls);
 	}
 
-	public void TrackCurrencyUse(string reason, int soft, int hard, string item)
+	public void TrackCurrencyUse(string reason, int hard, int soft, string item)
 	{
-		DebugWrapper.Log("analytics: " + reason + " soft " + soft + " hard " + hard + " " + item);
+		DebugWrapper.Log("analytics: " + reason + " hard " + hard + " soft " + soft + " " + item);
 	}
 }

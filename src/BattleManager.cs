@@ -106,8 +106,10 @@ public class BattleManager : BehaviourSingleton<BattleManager>
 
     private void OnSceneLoaded(Doors.SceneChangedEvent e)
     {
-        // Detach first; any other scene change just consumes the handler and does not start a
-        // battle.
+        // Another scene's event is skipped: in the tutorial RerollManager.Start starts the battle
+        // before the RerollScene's own event arrives. Detach first, so it runs once.
+        if (!e.scene.Equals("BattleScene"))
+            return;
         EventManager.Detach<Doors.SceneChangedEvent>(OnSceneLoaded);
         if (e.scene.Equals("BattleScene"))
         {

@@ -45,6 +45,9 @@ public class DailyTaskTotal : DailyTask
             _textFinalReward.gameObject.SetActive(false);
             Completed.SetActive(true);
             BehaviourSingleton<ServerManager>.Instance.GetRewardDailyQuest(DailyNumber.ToString(), null);
+            // Kept like a quest's own flag (DailyTask.TakeReward), so the popup shows the total as taken next time.
+            BehaviourSingleton<Achievements>.Instance.Set("DailyQuestComplete" + DailyNumber, 1);
+            BehaviourSingleton<Achievements>.Instance.UploadFile();
         }
     }
     

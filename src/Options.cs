@@ -259,7 +259,6 @@ public class Options : MonoBehaviour
             GamesServiceManager.Instance.Logout();
             m_gamesServiceLabel.text = BehaviourSingleton<Localizer>.Instance.Convert(locales.connectId);
         } else {
-            // The label shows connected on callback whatever the result value is.
             GamesServiceManager.Instance.Login(OnGamesServiceLogin);
         }
     }    
@@ -274,6 +273,6 @@ public class Options : MonoBehaviour
 
     //-------------------------------------------------------
     private void OnGamesServiceLogin(bool result) {
-        m_gamesServiceLabel.text = BehaviourSingleton<Localizer>.Instance.Convert(locales.connectedId);
+        m_gamesServiceLabel.text = BehaviourSingleton<Localizer>.Instance.Convert(result ? locales.connectedId : locales.connectId);
     }
 }

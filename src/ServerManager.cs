@@ -39,7 +39,7 @@ public class ServerManager : BehaviourSingleton<ServerManager>
     private const string IntroShownKey = "IntroShown";
 
     /// <summary>
-    /// On: the bundled config (Resources/newModuleConfig-1-11) is applied at login instead of the server's file.
+    /// On: the bundled config (Resources/newModuleConfig-1-11) is applied at start and at login, not the server's file.
     /// </summary>
     [SerializeField]
     private bool m_useLocalConfig = true;
@@ -99,6 +99,17 @@ public class ServerManager : BehaviourSingleton<ServerManager>
     /// The friends the server knows after a social login; null while the player is a guest.
     /// </summary>
     public List<FriendData> FriendData { get; private set; }
+
+    protected override void Awake()
+    {
+        base.Awake();
+        // The bundled config stands for the settings asset's own values, which services read at their Initialize
+        // (CampaignService builds its catalogue then), before the login applies it again.
+        if (m_useLocalConfig && !m_isDestroyed)
+        {
+            ConfigLoader.ApplyConfig(Resources.Load<TextAsset>("newModuleConfig-1-11").text);
+        }
+    }
 
     // ---------------- requests ----------------
 
@@ -934,14 +945,8 @@ public class ServerManager : BehaviourSingleton<ServerManager>
     {
         Call("TakeCampaignReward", Fields("campaignId", campaignId, "rewardId", rewardId), reply =>
         {
-            var result = reply["result"].ToObject<Campaign.TakeCampaignRewardResult>();
-            var campaigns = PlayerData.Instance.Campaigns;
-            var index = campaigns.FindIndex(c => c.Id == result.Campaign.Id);
-            if (index >= 0)
-            {
-                campaigns[index] = result.Campaign;
-            }
-            onDone(result);
+            // The client marks the hex itself and then checks the campaign's completion (Campaign.OnRewardClick).
+            onDone(reply["result"].ToObject<Campaign.TakeCampaignRewardResult>());
         });
     }
 }

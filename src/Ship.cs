@@ -77,7 +77,7 @@ public class Ship : MonoBehaviour
 	[SerializeField]
 	private float m_angularDrag = 2f;
 	/// <summary>
-	/// The ship closes in until its enemy is within this share of its longest gun range.
+	/// The ship closes in until its enemy is within this share of its shortest gun range, so every gun reaches.
 	/// </summary>
 	[SerializeField]
 	private float m_engageRangeShare = 0.8f;
@@ -98,6 +98,11 @@ public class Ship : MonoBehaviour
 	private readonly Dictionary<Module, IntVector2> m_origins = new Dictionary<Module, IntVector2>();
 	private readonly HashSet<Module> m_offline = new HashSet<Module>();
 	private readonly List<string> m_undos = new List<string>();
+	/// <summary>
+	/// The layout after the last finished change (null: as it stands). A module picked up from the grid is off the
+	/// ship while it is dragged, and the undo step of its drop keeps the layout from before the pick-up.
+	/// </summary>
+	private string m_settledData;
 
 	private int m_mods;
 	private int m_highlightedMods;
@@ -691,6 +696,7 @@ public class Ship : MonoBehaviour
 
 		m_modules.Add(module);
 		m_origins[module] = new IntVector2(x, y);
+		m_settledData = GetData();
 		module.SetColor(Color.white);
 		var sprite = module.GetComponent<SpriteRenderer>();
 		if (sprite != null)
@@ -761,11 +767,11 @@ public class Ship : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Keeps the present layout as an undo step.
+	/// Keeps the present layout as an undo step (with a module being moved at the place it was picked up from).
 	/// </summary>
 	public void AddCurrentToUndo()
 	{
-		m_undos.Add(GetData());
+		m_undos.Add(m_settledData ?? GetData());
 		if (m_undos.Count > m_maxUndos)
 			m_undos.RemoveAt(0);
 		EventManager.Send(new UndoListForShipChangedEvent());
@@ -786,6 +792,7 @@ public class Ship : MonoBehaviour
 
 		var data = JsonConvert.DeserializeObject<ShipData>(m_undos[m_undos.Count - 1]);
 		m_undos.RemoveAt(m_undos.Count - 1);
+		m_settledData = null;
 
 		foreach (var module in m_modules.ToList())
 		{
@@ -809,6 +816,7 @@ public class Ship : MonoBehaviour
 
 	public void ClearUndos()
 	{
+		m_settledData = null;
 		if (m_undos.Count == 0)
 			return;
 		m_undos.Clear();
@@ -1251,7 +1259,7 @@ public class Ship : MonoBehaviour
 			var angle = Vector2.SignedAngle(transform.up, toTarget);
 			var turn = TurnRate() * dt;
 			transform.Rotate(0f, 0f, Mathf.Clamp(angle, -turn, turn));
-			push = toTarget.magnitude > LongestGunRange() * m_engageRangeShare;
+			push = toTarget.magnitude > ShortestGunRange() * m_engageRangeShare;
 		}
 
 		var power = EnginePower(true);
@@ -1302,10 +1310,10 @@ public class Ship : MonoBehaviour
 		return rate + m_modules.OfType<ShipBuilding.Modules.Engine>().Where(e => e.isEnabled).Sum(e => e.turnSpeed);
 	}
 
-	private float LongestGunRange()
+	private float ShortestGunRange()
 	{
 		var guns = m_modules.OfType<Gun>().ToList();
-		return guns.Count > 0 ? guns.Max(g => g.range) : 0f;
+		return guns.Count > 0 ? guns.Min(g => g.range) : 0f;
 	}
 
 	#endregion

@@ -25,6 +25,8 @@ namespace Host
             var battleObject = BattleScene.Child("FFABattle", window.transform);
             battleObject.SetActive(false);
             var battle = battleObject.AddComponent<FFABattle>();
+            // FFABattle's level-up popup (unused by its code) is a prefab, not a blank child in the window.
+            BattleScene.Set(battle, "m_levelUpPopup", BattleScene.LevelUpPopupPrefab());
 
             var colors = new[] { Color.green, Color.red, Color.blue, Color.yellow, Color.magenta };
             var views = new FFAFleetView[Fleets];

@@ -28,7 +28,7 @@ namespace Host
     public static class LoadShipyardScene
     {
         /// <summary>The shop's bundles, one shop button each (the config's "purchases").</summary>
-        private static readonly string[] ShopBundles = { "bundle.hard.small", "bundle.hard.medium", "bundle.hard.large" };
+        private static readonly string[] ShopBundles = { "bundle.hard.small", "bundle.hard.medium", "bundle.hard.large", "bundle.ship.corvette" };
 
         public static void Build()
         {
@@ -40,7 +40,7 @@ namespace Host
             BuildPopupManager();
             BuildPersistentUI();
             BuildAudio();
-            new GameObject("Achievements").AddComponent<Achievements>();
+            BuildAchievements();
             BuildFirstTimeFlow();
             BuildServerManager();
             new GameObject("AnalyticsManager").AddComponent<AnalyticsManager>();
@@ -95,9 +95,45 @@ namespace Host
             }
             Set(shop, "m_bundlePicPair", pairs);
             Set(manager, "m_shopPopupPrefab", shop);
+            Set(manager, "m_socialNetworkSelectPopupPrefab", AdsParts.SocialNetworkSelectPopup());
+
+            // The offer's reward: a real ship to render, its bonus tiles as prefabs, a camera for the ship's texture.
+            var offer = Placeholders.Prefab("SpecialOfferPopup", typeof(SpecialOfferPopup)).GetComponent<SpecialOfferPopup>();
+            var reward = Get<UI.Rewards.RewardPanel>(offer, "_rewardPanel");
+            Set(reward, "_shipPrefab", ShipParts.Prefab());
+            foreach (var (field, type) in new[] { ("_moduleBonusPanel", typeof(UI.Rewards.ModuleBonusPanel)), ("_chestBonusPanel", typeof(UI.Rewards.ChestBonusPanel)), ("_shipBonusPanel", typeof(UI.Rewards.ShipBonusPanel)) })
+            {
+                Object.DestroyImmediate(Get<Component>(reward, field).gameObject);
+                Set(reward, field, Placeholders.Prefab(field.TrimStart('_'), type).GetComponent(type));
+            }
+            Get<Component>(Get<TextureRenderController>(reward, "_textureRenderControllerPrefab"), "_textureRenderCamera").gameObject.AddComponent<Camera>();
+            Set(manager, "m_specialOfferPopupPrefab", offer);
+
+            // A bundle's module icon names the module's modification.
+            var purchase = Placeholders.Prefab("PurchasePopup", typeof(PurchasePopup)).GetComponent<PurchasePopup>();
+            var label = Get<UI.Labels.ModuleModificationLabel>(Get<UI.Icons.ModuleIcon>(purchase, "_modulePrefab"), "_modificationName");
+            Set(label, "_modificationName", Child<Text>("ModificationName", label.transform));
+            Set(manager, "m_purchasePopupPrefab", purchase);
+            Set(manager, "m_moduleInfoPopupPrefab", ShipyardParts.ModuleInfoPopupPrefab());
+            Set(manager, "m_tradeShipPopupPrefab", ShipyardParts.TradeShipPopupPrefab());
+            Set(manager, "m_needToRepairPopupPrefab", ShipyardParts.NeedToRepairPopupPrefab());
+
+            // The gain popups stay up for a few seconds, then close themselves.
+            var hardGain = Placeholders.Prefab("HardGainPopup", typeof(HardCurrencyGainPopup)).GetComponent<HardCurrencyGainPopup>();
+            Set(hardGain, "m_timer", 3f);
+            Set(manager, "m_hardGainPopupPrefab", hardGain);
+            var dailyReward = Placeholders.Prefab("DailyRewardPopup", typeof(DailyRewardPopup)).GetComponent<DailyRewardPopup>();
+            Set(dailyReward, "m_timer", 3f);
+            Set(manager, "m_dailyRewardPopupPrefab", dailyReward);
+
+            // The trial ship's price and buy button belong to the part shown from the trial's level.
+            var tryShip = Placeholders.Prefab("TryShipPopup", typeof(TryShipPopup)).GetComponent<TryShipPopup>();
+            Get<Button>(tryShip, "_buyButton").transform.SetParent(Get<GameObject>(tryShip, "_buyPart").transform, false);
+            Get<Text>(tryShip, "_cost").transform.SetParent(Get<GameObject>(tryShip, "_buyPart").transform, false);
+            Set(manager, "m_tryShipPopupPrefab", tryShip);
 
             var premium = go.AddComponent<PremiumModuleMonitor>();
-            Set(premium, "_popup", Placeholders.Prefab("PremiumModulePopup", typeof(PremiumModulePopup)).GetComponent<PremiumModulePopup>());
+            Set(premium, "_popup", BlackMarketScene.PremiumModulePopupPrefab());
         }
 
         /// <summary>
@@ -134,6 +170,18 @@ namespace Host
             Set(audio, "m_musicDefeat", new List<AudioClip> { new AudioClip { name = "DefeatMusic" } });
 
             new GameObject("UIAudio").AddComponent<UIAudio>();
+        }
+
+        /// <summary>
+        /// The achievements, with the toast an unlocked league shows (its clip's event DestroyThis reaches the animator's
+        /// object, so the animator sits on the toast itself).
+        /// </summary>
+        private static void BuildAchievements()
+        {
+            var achievements = new GameObject("Achievements").AddComponent<Achievements>();
+            var toast = Placeholders.Prefab("AchievementPopup", typeof(AchievementPopup));
+            toast.AddComponent<Animator>().entryState = "AchievementShow";
+            Set(achievements, "m_achievementPopupPrefab", toast.GetComponent<AchievementPopup>());
         }
 
         /// <summary>

@@ -63,7 +63,9 @@ namespace Host
             BuildFfaTab(Tab(PlayerMenuTabType.FFA, tabs), menu);
             BuildSocialTab(Tab(PlayerMenuTabType.Social, tabs));
             CampaignParts.Fill(Child<CampaignsMenu>("Campaigns", Tab(PlayerMenuTabType.Campaign, tabs)));
-            Child<ProfileFormExt>("Profile", Tab(PlayerMenuTabType.Profile, tabs));
+            var profileTab = Tab(PlayerMenuTabType.Profile, tabs);
+            Child<ProfileFormExt>("Profile", profileTab);
+            AchievementParts.Build(profileTab);
             BuildOptions(Tab(PlayerMenuTabType.Options, tabs));
 
             Set(installer, "_playerMenu", menu);
@@ -102,6 +104,8 @@ namespace Host
 
             var side = Child("Buttons", tab).transform;
             Button<SpecialOfferButton>("SpecialOfferButton", side);
+            // The older screen of the same offers (the starter packs); it opens the older popup.
+            Button<StarterPackButton>("StarterPackButton", side);
             Button<TryShipButton>("TryShipButton", side);
             Button<FreeBundleButton>("FreeBundleButton", side);
             Button<FreeOfferButton>("FreeOfferButton", side);
@@ -110,12 +114,16 @@ namespace Host
             Button<FreeOfferChestButton>("FreeOfferChestButton", side);
             Child<FreeBundleAvailableIcon>("FreeBundleAvailableIcon", side);
             Child<FriendsClaimAvailableIcon>("FriendsClaimAvailableIcon", side);
-            Button<UI.Controls.FreeRepairButton>("FreeRepairButton", side);
             Button<CancelTrialButton>("CancelTrialButton", side);
             Button<ShowButtonDailyQuest>("DailyQuestButton", side);
             Button<ShowButtonNews>("NewsButton", side);
             Button<ShowCampaignsButton>("CampaignsButton", side);
-            Button<BlackMarketButton>("BlackMarketButton", side);
+            var blackMarket = Button<BlackMarketButton>("BlackMarketButton", side);
+            var unavailable = Child("UnavailableGraphic", blackMarket.transform);
+            Set(blackMarket, "_unavailableGraphic", unavailable);
+            Set(blackMarket, "_unavailableLabel", Child<Text>("UnavailableLabel", unavailable.transform));
+            blackMarket.GetComponent<Button>().onClick.AddListener(blackMarket.GoToBlackMarket);
+            AdsParts.AddOfferWallButton(side);
             return shipyardUi;
         }
 
@@ -163,6 +171,7 @@ namespace Host
             Child<Button>("SocialNetworkButton", tab).onClick.AddListener(options.ConnectToSocialNetwork);
             Child<Button>("GamesServiceButton", tab).onClick.AddListener(options.ConnectToGamesService);
             Child<Button>("LanguageButton", tab).onClick.AddListener(options.SwitchLanguage);
+            AdsParts.AddLinks(tab);
 
             var credits = Placeholders.Prefab("CreditsPopup", typeof(Credits)).GetComponent<Credits>();
             Child<ScrollRect>("Scroll", credits.transform);

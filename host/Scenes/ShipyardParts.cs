@@ -14,12 +14,13 @@ namespace Host
     /// while the screen is), the world camera "Camera" (the main camera, which frames the shown slot and swipes along
     /// the row) and the "UI Camera" that the tutorial hand maps through.
     ///   Shipyard UI/YardUI: ShipName, PreviousSlot, NextSlot, LockedSlot/BuySlotButton, RepairTimer/Container/{Time,
-    ///     Cost, InstantRepair, RepairForAdButton}, BottomNav/{BuyShipButton, EditShipButton, ModsButton, BattleButton,
-    ///     PracticeButton, SellShipButton}, BuyTrialShipButton (the trial ship's buy offer)
+    ///     Cost, InstantRepair, RepairForAdButton, FreeRepairButton}, BottomNav/{BuyShipButton, EditShipButton,
+    ///     ModsButton, BattleButton, PracticeButton, SellShipButton}, BuyTrialShipButton (the trial ship's buy offer)
     ///   Shipyard UI/BuyUI: Categories (one button per ship category), BuyNewShipUI/{Name, Level, SoftPrice, HardPrice,
     ///     Buy, BuyHard, Previous, Next}, Back
     ///   Shipyard UI/BuildUI: ModulePicker, CostPanel/{Accept, Cancel}, UndoButton
-    ///   Shipyard UI/ModsUI: Mods (one button per modification), ModName, Purchase/{Cost, Buy}, Back
+    ///   Shipyard UI/ModsUI: Mods (one button per modification), ModName, Purchase/{Cost, Buy}, Back; a bought one shows
+    ///     "ModUnlockedPopup(Clone)/Ok"
     /// </summary>
     public static class ShipyardParts
     {
@@ -80,6 +81,8 @@ namespace Host
             Set(repair, "_instantRepairButton", Button("InstantRepair", container.transform));
             var adRepair = Button("RepairForAdButton", container.transform).gameObject.AddComponent<RepairForAdvertisementButton>();
             Set(adRepair, "_rootObject", adRepair.gameObject);
+            // Shown with the timer only: its chest repairs are for a ship under repair.
+            Button("FreeRepairButton", container.transform).gameObject.AddComponent<UI.Controls.FreeRepairButton>();
 
             var nav = Child("BottomNav", yard).transform;
             Set(ui, "m_buyShipButton", Button("BuyShipButton", nav));
@@ -151,7 +154,75 @@ namespace Host
             var buy = Button("Buy", purchase.transform);
             buy.onClick.AddListener(modUi.BuyMod);
             Set(modUi, "m_purchase", buy);
+            var unlocked = Placeholders.Prefab("ModUnlockedPopup", typeof(UI.Popup.Popup)).GetComponent<UI.Popup.Popup>();
+            PrefabButtonCall.Add(Child<Button>("Ok", unlocked.transform), unlocked, nameof(UI.Popup.Popup.Close));
+            Set(modUi, "m_modUnlockedPopup", unlocked);
             Set(ui, "m_modsBackButton", Button("Back", mods));
+        }
+
+        /// <summary>
+        /// The module info popup (PopupManager's prefab): "SimpleContainer" (name, description, category icon, the
+        /// defence or weapon ratings, and five dots for each of durability, damage, power use and power generation),
+        /// "ExpertContainer" (name, icon and the stats text), the size grid and a "Close" button.
+        /// </summary>
+        public static ModuleInfoPopup ModuleInfoPopupPrefab()
+        {
+            var popup = Placeholders.Prefab("ModuleInfoPopup", typeof(ModuleInfoPopup)).GetComponent<ModuleInfoPopup>();
+            var simple = Get<GameObject>(popup, "m_simpleContainer").transform;
+            var expert = Get<GameObject>(popup, "m_expertContainer").transform;
+            foreach (var field in new[] { "m_simpleModuleName", "m_simpleModuleDescription", "m_simpleIcon" })
+                Get<Component>(popup, field).transform.SetParent(simple, false);
+            foreach (var field in new[] { "m_expertModuleName", "m_expertData", "m_expertIcon" })
+                Get<Component>(popup, field).transform.SetParent(expert, false);
+            var defense = Get<GameObject>(popup, "m_defenseContainer").transform;
+            defense.SetParent(simple, false);
+            foreach (var field in new[] { "m_defenseBallistic", "m_defenseMissile", "m_defenseEnergy" })
+                Get<Component>(popup, field).transform.SetParent(defense, false);
+            var weapon = Get<GameObject>(popup, "m_weaponContainer").transform;
+            weapon.SetParent(simple, false);
+            foreach (var field in new[] { "m_weaponArmor", "m_weaponShield" })
+                Get<Component>(popup, field).transform.SetParent(weapon, false);
+            foreach (var (container, dots) in new[] { ("m_durabilityContainer", "m_durabilityDots"), ("m_damageContainer", "m_damageDots"), ("m_powerUseContainer", "m_powerDots"), ("m_powerGenContainer", "m_powerGenDots") })
+            {
+                var parent = Get<GameObject>(popup, container).transform;
+                parent.SetParent(simple, false);
+                var list = new System.Collections.Generic.List<Image>();
+                for (var i = 0; i < 5; i++)
+                    list.Add(Child<Image>("Dot" + (i + 1), parent));
+                Set(popup, dots, list);
+            }
+            Get<Component>(popup, "m_techYes").transform.SetParent(Get<Transform>(popup, "m_techUnlockContainer"), false);
+            Get<Component>(popup, "m_techUnlockPrice").transform.SetParent(Get<Transform>(popup, "m_techUnlockContainer"), false);
+            PrefabButtonCall.Add(Child<Button>("Close", popup.transform), popup, nameof(ModuleInfoPopup.Close));
+            return popup;
+        }
+
+        /// <summary>
+        /// The trade popup (PopupManager's prefab): "HardReward", "Yes" trades the ship (and shows "ShipClearedPopup(Clone)"
+        /// with its "Ok"), "No" keeps it.
+        /// </summary>
+        public static UI.Popup.TradeShipPopup TradeShipPopupPrefab()
+        {
+            var popup = Placeholders.Prefab("TradeShipPopup", typeof(UI.Popup.TradeShipPopup)).GetComponent<UI.Popup.TradeShipPopup>();
+            PrefabButtonCall.Add(Child<Button>("Yes", popup.transform), popup, nameof(UI.Popup.TradeShipPopup.Yes));
+            PrefabButtonCall.Add(Child<Button>("No", popup.transform), popup, nameof(UI.Popup.Popup.Close));
+            Object.DestroyImmediate(Get<UI.Popup.Popup>(popup, "m_shipClearedPopup").gameObject);
+            var cleared = Placeholders.Prefab("ShipClearedPopup", typeof(UI.Popup.Popup)).GetComponent<UI.Popup.Popup>();
+            PrefabButtonCall.Add(Child<Button>("Ok", cleared.transform), cleared, nameof(UI.Popup.Popup.Close));
+            Set(popup, "m_shipClearedPopup", cleared);
+            return popup;
+        }
+
+        /// <summary>
+        /// The need-to-repair popup (PopupManager's prefab): "RepairTimer" and "RepairCostText", "Repair" repairs at
+        /// once for the cost, "Close" closes.
+        /// </summary>
+        public static UI.Popup.NeedToRepairPopup NeedToRepairPopupPrefab()
+        {
+            var popup = Placeholders.Prefab("NeedToRepairPopup", typeof(UI.Popup.NeedToRepairPopup)).GetComponent<UI.Popup.NeedToRepairPopup>();
+            PrefabButtonCall.Add(Child<Button>("Repair", popup.transform), popup, nameof(UI.Popup.NeedToRepairPopup.Repair));
+            PrefabButtonCall.Add(Child<Button>("Close", popup.transform), popup, nameof(UI.Popup.Popup.Close));
+            return popup;
         }
 
         /// <summary>
@@ -161,12 +232,35 @@ namespace Host
         {
             var popup = Placeholders.Prefab("ReplacePopup", typeof(ReplacePopup)).GetComponent<ReplacePopup>();
             var background = Child("Background", popup.transform);
-            Child<Button>("Ok", background.transform).onClick.AddListener(popup.Accept);
-            Child<Button>("Cancel", background.transform).onClick.AddListener(popup.Cancel);
-            var text = Child<Text>("Text", background.transform);
+            PrefabButtonCall.Add(Child<Button>("Ok", background.transform), popup, nameof(ReplacePopup.Accept));
+            PrefabButtonCall.Add(Child<Button>("Cancel", background.transform), popup, nameof(ReplacePopup.Cancel));
+            var text = Get<Text>(popup, "m_text");
+            text.transform.SetParent(background.transform, false);
             text.text = "%REPLACE_SHIP_WITH%";
-            Set(popup, "m_text", text);
             return popup;
+        }
+    }
+
+    /// <summary>
+    /// A button of a prefab wired in the inspector to a method of the prefab: Instantiate copies no runtime listeners,
+    /// so each copy wires its own button, when it wakes, to its own (remapped) target.
+    /// </summary>
+    public sealed class PrefabButtonCall : MonoBehaviour
+    {
+        [SerializeField] private Component m_target;
+        [SerializeField] private string m_method;
+
+        public static void Add(Button button, Component target, string method)
+        {
+            var call = button.gameObject.AddComponent<PrefabButtonCall>();
+            call.m_target = target;
+            call.m_method = method;
+        }
+
+        private void Awake()
+        {
+            var method = m_target.GetType().GetMethod(m_method, System.Type.EmptyTypes);
+            GetComponent<Button>().onClick.AddListener(() => method.Invoke(m_target, null));
         }
     }
 }

@@ -42,7 +42,7 @@ namespace Purchases
             var purchaseSettings =
                 Settings.Instance.Purchases.FirstOrDefault(x => x.BundleId == bundlePurchaseEvent.Bundle);
             // Bundles missing from settings still lead to the recheck, just without a popup.
-            if (purchaseSettings != null && purchaseSettings.NeedToShowPurchasePopup)
+            if (bundlePurchaseEvent.Success && purchaseSettings != null && purchaseSettings.NeedToShowPurchasePopup)
             {
                 _popupManager.ShowPurchasePopup(purchaseSettings);
             }

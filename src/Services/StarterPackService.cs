@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Data.StarterPack;
 using SpecialOffers;
 
@@ -32,9 +33,13 @@ namespace Services
 			_specialOfferService.SetNewSpecialOfferShown();
 		}
 
+		/// <summary>
+		/// The first offer that has the older screens' shape: a ship and a chest (their popup shows both).
+		/// </summary>
 		public StarterPackData GetFirstAvailableStarterPack()
 		{
-			var specialOffer = _specialOfferService.GetFirstAvailableSpecialOffer();
+			var specialOffer = _specialOfferService.GetAvailableSpecialOffers()
+				.FirstOrDefault(x => x.Settings.Reward.ShipIds.FirstOrDefault() != null && x.Settings.ChestExists);
 			return specialOffer != null ? new StarterPackData(specialOffer.Data) : null;
 		}
 

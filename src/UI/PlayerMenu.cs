@@ -109,10 +109,11 @@ namespace UI
                 TabChanged(tab);
             }
 
-            // The leaderboard on the social tab lists what the last login loaded.
+            // The leaderboard on the social tab asks for the current list (the login's is stale after a battle);
+            // Leaderboard builds it when LeaderboardLoadedEvent comes.
             if (tab == PlayerMenuTabType.Social && NonPersistentSingleton<Leaderboard>.Instance != null)
             {
-                NonPersistentSingleton<Leaderboard>.Instance.Setup();
+                BehaviourSingleton<ServerManager>.Instance.LoadLeaderboard();
             }
 
             var flow = BehaviourSingleton<FirstTimeFlow>.Instance;

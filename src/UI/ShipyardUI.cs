@@ -444,10 +444,9 @@ namespace UI
 				Shipyard.SaveSlotOnServer(m_currentSlot, ship.IsBattleReady());
 			ship.ClearUndos();
 
-			var onShipBuilt = Flow.OnShipBuilt;
+			if (Flow.OnShipBuilt != null)
+				Flow.OnShipBuilt();
 			ShowYard();
-			if (onShipBuilt != null)
-				onShipBuilt();
 		}
 
 		/// <summary>

@@ -393,7 +393,8 @@ namespace GameServer
                 ["level"] = ServerNumber("newPlayer.level", 1),
                 ["experience"] = 0,
                 ["rating"] = 0,
-                ["slots"] = new JArray()
+                ["slots"] = new JArray(),
+                ["techUnlocks"] = Config()["server"] != null ? Config()["server"].SelectToken("newPlayer.techUnlocks") ?? new JArray() : new JArray()
             };
             for (var i = 0; i < ServerNumber("newPlayer.slots", 1); i++)
             {

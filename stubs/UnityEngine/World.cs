@@ -156,6 +156,14 @@ namespace EngineStub
 
         public static void AtEndOfFrame(Action a) => s_endOfFrame.Add(a);
 
+        /// <summary>The application goes to the background (true) or comes back (false): OnApplicationPause to every live behaviour.</summary>
+        public static void SetPaused(bool paused)
+        {
+            foreach (var b in s_behaviours.ToArray())
+                if (b.m_live && !b.m_destroyed)
+                    CallMessage(b, "OnApplicationPause", paused);
+        }
+
         private static void RunStarts()
         {
             for (var guard = 0; guard < 100 && s_startQueue.Count > 0; guard++)

@@ -19,6 +19,7 @@ namespace Game.Tests
             try
             {
                 World.EchoLog = false;
+                TestGame.ResetStatics();
                 Assert.Equal(0, Host.Program.Main(new[] { "--data", folder, script }));
             }
             finally

@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using EngineStub;
 using Host;
 using UnityEngine;
@@ -66,19 +68,34 @@ namespace Game.Tests
                 try { Directory.Delete(Folder, true); } catch (IOException) { }
         }
 
+        private static readonly List<(FieldInfo field, object value)> s_initialStatics = new List<(FieldInfo, object)>();
+
+        /// <summary>
+        /// Before any test runs: the value of each of the game's static fields as a new process has it (reading a type's
+        /// fields runs its static constructor once).
+        /// </summary>
+        [ModuleInitializer]
+        internal static void RecordStatics()
+        {
+            foreach (var type in typeof(Settings).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+            {
+                RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+                foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!f.IsLiteral && !f.IsInitOnly)
+                        s_initialStatics.Add((f, f.GetValue(null)));
+            }
+        }
+
         /// <summary>
         /// One process runs many games in turn: the game's static state (singletons, event listeners, flags) goes back to
         /// what a new process would have.
         /// </summary>
-        private static void ResetStatics()
+        public static void ResetStatics()
         {
-            var game = typeof(Settings).Assembly;
-            foreach (var type in game.GetTypes().Where(t => !t.ContainsGenericParameters))
+            foreach (var (field, value) in s_initialStatics)
+                field.SetValue(null, value);
+            foreach (var type in typeof(Settings).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
             {
-                foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.IsLiteral && !f.IsInitOnly)
-                        f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-                type.TypeInitializer?.Invoke(null, null);
                 foreach (var generic in new[] { typeof(Singleton<>), typeof(BehaviourSingleton<>), typeof(NonPersistentSingleton<>), typeof(Data.CustomScriptableObject<>) })
                     if (Derives(type, generic))
                         ClearStatics(generic.MakeGenericType(type));

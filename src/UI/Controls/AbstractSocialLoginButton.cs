@@ -71,9 +71,14 @@ namespace UI.Controls
 		private void OnLogin(SocialLoginEvent e)
 		{
 			// Every login event resets the state and closes the popup, whatever button started it.
+			var started = _onLogining;
 			_onLogining = false;
 			_popupManager.HideLoadPopup();
-			OnLoginCompleted(e);
+			// Only the button that started the login reports its result (else each shows the failure).
+			if (started)
+			{
+				OnLoginCompleted(e);
+			}
 			_popup.Close();
 		}
 

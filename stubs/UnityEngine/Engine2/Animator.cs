@@ -27,6 +27,9 @@ namespace UnityEngine
         [NonSerialized] private readonly Dictionary<string, object> m_parameters = new Dictionary<string, object>();
         [NonSerialized] private string m_state = "";
 
+        /// <summary>The controller's entry state, which the animator plays whenever it is enabled (controller data: set by a scene builder).</summary>
+        public string entryState = "";
+
         /// <summary>Whether the animator runs: enabled, on an active object.</summary>
         private bool Running => !m_destroyed && m_enabled && m_gameObject != null && m_gameObject.activeInHierarchy;
 
@@ -86,6 +89,11 @@ namespace UnityEngine
         private void Record(string method, string name, object value)
         {
             RecordedCalls.Add(new EngineStub.AnimatorCall { Method = method, Name = name, Value = value, Time = Time.time });
+        }
+
+        private void OnEnable()
+        {
+            if (!string.IsNullOrEmpty(entryState)) Play(entryState);
         }
 
         /// <summary>A disabled or deactivated animator stops: its pending events are dropped and it starts over when enabled.</summary>
