@@ -57,7 +57,6 @@ namespace BestHTTP
         public HTTPResponse Response { get; private set; }
         public Exception Exception { get; private set; }
         public TimeSpan Timeout { get; set; } = TimeSpan.FromSeconds(60);
-        public TimeSpan ConnectTimeout { get; set; } = TimeSpan.FromSeconds(20);
 
         /// <summary>Requests sent and not yet answered on the frame loop (a test waits for none).</summary>
         public static int Pending => s_pending;

@@ -73,11 +73,6 @@ namespace GameServer
         private static DateTime s_configTime;
         private static readonly System.Random s_random = new System.Random();
 
-        public static bool IsRunning
-        {
-            get { return s_listener != null; }
-        }
-
         /// <summary>
         /// Starts answering at <paramref name="url"/> (e.g. "http://localhost:8888"), which must be a loopback address,
         /// with the store kept in <paramref name="folder"/>.

@@ -7,20 +7,11 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
         public int tapCount { get; set; }
         public float deltaTime { get; set; }
-    }
-
-    public enum CursorLockMode { None, Locked, Confined }
-
-    public static class Cursor
-    {
-        public static CursorLockMode lockState { get; set; }
-        public static bool visible { get; set; } = true;
     }
 
     public static class Input
@@ -34,12 +25,8 @@ namespace UnityEngine
         private static readonly List<Touch> s_touches = new List<Touch>();
 
         public static Vector3 mousePosition { get; set; }
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static bool touchSupported => true;
         public static int touchCount => s_touches.Count;
         public static Touch[] touches => s_touches.ToArray();
-        public static bool anyKey => s_held.Count > 0 || s_mouseHeld[0];
-        public static bool anyKeyDown => s_down.Count > 0 || s_mouseDown[0];
         public static Vector3 acceleration => Vector3.zero;
 
         public static Touch GetTouch(int index) => s_touches[index];
@@ -49,8 +36,6 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) => s_mouseHeld[button];
         public static bool GetMouseButtonDown(int button) => s_mouseDown[button];
         public static bool GetMouseButtonUp(int button) => s_mouseUp[button];
-        public static float GetAxis(string axis) => 0;
-        public static bool GetButtonDown(string button) => false;
 
         /// <summary>A key press for the next frame: down and held in it, up in the one after.</summary>
         public static void PressKey(KeyCode key)

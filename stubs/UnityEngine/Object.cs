@@ -111,7 +111,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public bool activeSelf => m_activeSelf;
         public bool activeInHierarchy => !m_destroyed && m_activeSelf && (m_transform.m_parent != null ? m_transform.m_parent.m_gameObject.activeInHierarchy : !m_isAsset);
-        public bool isStatic { get; set; }
         public SceneManagement.Scene scene => new SceneManagement.Scene(m_transform.root.m_gameObject.m_scene);
 
         public void SetActive(bool value)
@@ -196,8 +195,6 @@ namespace UnityEngine
 
         public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
 
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-
         public static GameObject[] FindGameObjectsWithTag(string tag) => World.LiveObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
     }
 
@@ -254,7 +251,6 @@ namespace UnityEngine
 
     public partial class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout = true;
 
         public Coroutine StartCoroutine(IEnumerator routine) => Coroutines.Start(this, routine);
         public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
@@ -271,7 +267,6 @@ namespace UnityEngine
         public void StopAllCoroutines() => Coroutines.StopAll(this);
 
         public void Invoke(string methodName, float time) => Invokes.Add(this, methodName, time, -1);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Invokes.Add(this, methodName, time, repeatRate);
         public void CancelInvoke() => Invokes.Cancel(this, null);
         public void CancelInvoke(string methodName) => Invokes.Cancel(this, methodName);
         public bool IsInvoking() => Invokes.IsInvoking(this, null);

@@ -17,16 +17,11 @@ namespace UnityEngine
         public static float timeSinceLevelLoad => World.Time - SceneManagement.SceneManager.s_levelLoadTime;
         public static float deltaTime => World.InFrame ? World.FrameStep * s_timeScale : 0;
         public static float unscaledDeltaTime => World.InFrame ? World.FrameStep : 0;
-        public static float smoothDeltaTime => deltaTime;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime => World.Time;
         public static int frameCount => World.FrameCount;
         public static float timeScale { get { return s_timeScale; } set { s_timeScale = Math.Max(0, value); } }
     }
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
-    public enum SystemLanguage { English = 10, Russian = 30, German = 15, French = 14, Spanish = 34, Unknown = 42 }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
     public enum LogType { Error, Assert, Warning, Log, Exception }
 
     public static class Application
@@ -36,27 +31,12 @@ namespace UnityEngine
         public static event LogCallback logMessageReceived;
         public static event LogCallback logMessageReceivedThreaded;
         public static event Action quitting;
-        public static event Action<bool> focusChanged;
-        public static event Action lowMemory;
 
         public static int targetFrameRate { get; set; } = 30;
         public static bool isPlaying => true;
-        public static bool isEditor => false;
-        public static bool isMobilePlatform => true;
-        public static bool isFocused => true;
-        public static bool runInBackground { get; set; }
         public static RuntimePlatform platform => RuntimePlatform.Android;
-        public static SystemLanguage systemLanguage => SystemLanguage.English;
-        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
         public static string version => "1.11";
-        public static string unityVersion => "2017.4";
         public static string identifier => "com.example.game";
-        public static string bundleIdentifier => identifier;
-        public static string productName => "Game";
-        public static string companyName => "Example";
-        public static string dataPath => AppContext.BaseDirectory;
-        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-        public static string temporaryCachePath => Path.Combine(World.DataFolder, "cache");
 
         public static string persistentDataPath
         {
@@ -96,17 +76,13 @@ namespace UnityEngine
     public static class Debug
     {
         public static bool isDebugBuild => true;
-        public static ILogger unityLogger { get; } = new Logger();
 
         public static void Log(object message) => Write(LogType.Log, message);
         public static void Log(object message, Object context) => Write(LogType.Log, message);
-        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
         public static void LogWarning(object message) => Write(LogType.Warning, message);
         public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
-        public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
         public static void LogError(object message) => Write(LogType.Error, message);
         public static void LogError(object message, Object context) => Write(LogType.Error, message);
-        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
         public static void LogException(Exception e) => Write(LogType.Exception, e.GetType().Name + ": " + e.Message, e.StackTrace);
         public static void LogException(Exception e, Object context) => LogException(e);
         public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
@@ -116,7 +92,6 @@ namespace UnityEngine
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
         public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void Break() { }
 
         /// <summary>Every line logged since the world started: the log a test reads.</summary>
         public static readonly List<string> History = new List<string>();
@@ -164,7 +139,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue = "") => s_values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static bool HasKey(string key) => s_values.ContainsKey(key);
         public static void DeleteKey(string key) { s_values.Remove(key); Save(); }
-        public static void DeleteAll() { s_values.Clear(); Save(); }
 
         /// <summary>Writes through on every change, so a restart of the host finds the values.</summary>
         public static void Save() => File.WriteAllText(FilePath, JsonConvert.SerializeObject(s_values, Formatting.Indented));
@@ -239,7 +213,6 @@ namespace UnityEngine
         public static ResourceRequest LoadAsync<T>(string path) where T : Object => new ResourceRequest { asset = Load<T>(path), isDone = true };
         public static ResourceRequest LoadAsync(string path) => new ResourceRequest { asset = Load(path), isDone = true };
         public static void UnloadAsset(Object o) { }
-        public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation { isDone = true };
 
         private static TextAsset LoadText(string path)
         {
@@ -255,28 +228,15 @@ namespace UnityEngine
 
     public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = LandscapeLeft }
 
-    public struct Resolution { public int width, height, refreshRate; }
-
     public static class Screen
     {
         public static int width => 1080;
         public static int height => 1920;
-        public static float dpi => 320;
         public static Rect safeArea => new Rect(0, 0, width, height);
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
         public static bool autorotateToPortrait { get; set; }
         public static bool autorotateToPortraitUpsideDown { get; set; }
         public static bool autorotateToLandscapeLeft { get; set; }
         public static bool autorotateToLandscapeRight { get; set; }
-        public static int sleepTimeout { get; set; }
-        public static bool fullScreen { get; set; } = true;
-        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
-        public static void SetResolution(int w, int h, bool full) { }
-    }
-
-    public static class SleepTimeout
-    {
-        public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
     }
 }

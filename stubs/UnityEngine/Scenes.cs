@@ -37,7 +37,6 @@ namespace UnityEngine.SceneManagement
         public int handle => m_data?.Handle ?? 0;
         public bool isLoaded => m_data != null && m_data.IsLoaded;
         public string path => "Assets/Scenes/" + name + ".unity";
-        public int rootCount => m_data?.Roots.Count ?? 0;
         public bool IsValid() => m_data != null;
         public GameObject[] GetRootGameObjects() => m_data?.Roots.Where(g => !g.m_destroyed).ToArray() ?? new GameObject[0];
         public static bool operator ==(Scene a, Scene b) => a.m_data == b.m_data;
@@ -69,19 +68,8 @@ namespace UnityEngine.SceneManagement
         }
 
         public static int sceneCount => World.s_scenes.Count;
-        public static int sceneCountInBuildSettings => World.SceneNames.Count;
         public static Scene GetActiveScene() => new Scene(World.s_activeScene);
         public static Scene GetSceneAt(int index) => new Scene(World.s_scenes[index]);
-        public static Scene GetSceneByName(string name) => new Scene(World.s_scenes.FirstOrDefault(s => s.Name == name));
-
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded) return false;
-            var old = GetActiveScene();
-            World.s_activeScene = scene.m_data;
-            if (old != scene) activeSceneChanged?.Invoke(old, scene);
-            return true;
-        }
 
         /// <summary>Loads at the end of the current frame, as the engine does.</summary>
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
@@ -93,15 +81,6 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation LoadSceneAsync(int index) => LoadSceneAsync(NameOf(index), LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(int index, LoadSceneMode mode) => LoadSceneAsync(NameOf(index), mode);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => Queue(sceneName, mode);
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            var data = World.s_scenes.FirstOrDefault(s => s.Name == sceneName);
-            if (data != null) Unload(data);
-            var op = new AsyncOperation();
-            op.Complete();
-            return op;
-        }
 
         private static string NameOf(int index) => index >= 0 && index < World.SceneNames.Count ? World.SceneNames[index] : null;
 

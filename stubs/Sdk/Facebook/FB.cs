@@ -185,12 +185,6 @@ namespace SdkStub
             s_allowedUserId = userId ?? throw new ArgumentNullException(nameof(userId));
         }
 
-        /// <summary>Test hook: the player cancels the next login.</summary>
-        public static void CancelNextLogin()
-        {
-            s_cancelNext = true;
-        }
-
         internal static (string userId, bool cancel) TakeLoginOutcome()
         {
             var outcome = (s_allowedUserId, s_cancelNext);

@@ -129,15 +129,6 @@ namespace SdkStub
             s_allowedUserId = userId ?? throw new ArgumentNullException(nameof(userId));
         }
 
-        /// <summary>
-        /// Test hook: calls of <paramref name="method"/> (e.g. "friends.get") answer with this JSON as the value of
-        /// "response".
-        /// </summary>
-        public static void SetResponse(string method, string responseJson)
-        {
-            s_responses[method] = responseJson;
-        }
-
         internal static string TakeAllowedUser()
         {
             var userId = s_allowedUserId;

@@ -81,10 +81,7 @@ namespace UnityEngine
         }
 
         public bool GetBool(string name) => m_parameters.TryGetValue(name, out var v) && v is bool b && b;
-        public int GetInteger(string name) => m_parameters.TryGetValue(name, out var v) && v is int i ? i : 0;
         public float GetFloat(string name) => m_parameters.TryGetValue(name, out var v) && v is float f ? f : 0;
-
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo(m_state);
 
         private void Record(string method, string name, object value)
         {
@@ -157,9 +154,6 @@ namespace EngineStub
 
         /// <summary>Empties the table (events already scheduled stay).</summary>
         public static void Clear() => s_table.Clear();
-
-        /// <summary>How many events wait to be sent.</summary>
-        public static int PendingCount => s_pending.Count;
 
         internal static bool HasPending(Animator animator, string state) => s_pending.Any(p => p.Animator == (object)animator && p.State == state);
 

@@ -64,11 +64,6 @@ namespace UnityEngine
             return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z);
         }
 
-        public Vector3 ViewportToWorldPoint(Vector3 position) => ScreenToWorldPoint(new Vector3(position.x * Screen.width, position.y * Screen.height, position.z));
-
-        /// <summary>A ray from the near plane at the screen point, along the camera's forward.</summary>
-        public Ray ScreenPointToRay(Vector3 position) => new Ray(ScreenToWorldPoint(new Vector3(position.x, position.y, NearClipPlane)), transform.forward);
-
         private static float Div(float a, float b) => b == 0 ? 0 : a / b;
     }
 }

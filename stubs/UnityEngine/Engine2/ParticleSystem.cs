@@ -25,7 +25,6 @@ namespace UnityEngine
 
         public bool isPlaying => m_playing;
         public bool isPaused => m_paused;
-        public int particleCount => m_particles.Count;
         public MainModule main => new MainModule(this);
 
         public void Play(bool withChildren = true)

@@ -117,7 +117,6 @@ namespace UnityEngine
 
         public float mass { get { return m_Mass; } set { m_Mass = Math.Max(value, 0.0001f); } }
         public float drag { get { return m_LinearDrag; } set { m_LinearDrag = Math.Max(value, 0); } }
-        public float angularDrag { get { return m_AngularDrag; } set { m_AngularDrag = Math.Max(value, 0); } }
 
         public void AddForce(Vector2 force) => AddForce(force, ForceMode2D.Force);
 

@@ -115,12 +115,6 @@ namespace UnityEngine
         public float startWidth { get { return m_StartWidth; } set { m_StartWidth = value; } }
         public float endWidth { get { return m_EndWidth; } set { m_EndWidth = value; } }
 
-        public int positionCount
-        {
-            get { return m_Positions.Length; }
-            set { Array.Resize(ref m_Positions, Math.Max(0, value)); }
-        }
-
         public void SetPosition(int index, Vector3 position)
         {
             if (index < 0 || index >= m_Positions.Length)
@@ -131,7 +125,6 @@ namespace UnityEngine
             m_Positions[index] = position;
         }
 
-        public Vector3 GetPosition(int index) => index >= 0 && index < m_Positions.Length ? m_Positions[index] : Vector3.zero;
     }
 
     /// <summary>The renderer that comes with each ParticleSystem.</summary>

@@ -35,9 +35,6 @@ namespace UnityEngine
             }
         }
 
-        public static string deviceModel => "EngineStub Device";
-        public static string operatingSystem => "Android OS 9 / API-28 (EngineStub)";
-        public static int systemMemorySize => 4096;
     }
 
     /// <summary>

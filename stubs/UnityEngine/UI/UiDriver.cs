@@ -138,9 +138,6 @@ namespace EngineStub
             return (Vector2)rt.TransformPoint((Vector3)rt.rect.center);
         }
 
-        /// <summary>The UI objects under a screen position, topmost first, as EventSystem.RaycastAll finds them.</summary>
-        public static List<GameObject> ObjectsAt(Vector2 screen) => EventSystem.Hits(screen);
-
         private static bool Gesture(GameObject fromGo, Vector2 from, GameObject toGo, Func<Vector2> target, float seconds, float hold)
         {
             var data = new PointerEventData(EventSystem.current) { position = from };
