@@ -3,9 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using Advertisement;
 using Audio;
+using Data;
 using EngineStub;
 using Monitors;
 using Operations;
+using ShipBuilding;
+using ShipBuilding.Modules;
 using UI;
 using UI.Controls;
 using UI.Popup;
@@ -37,6 +40,7 @@ namespace Host
 
             new GameObject("Localizer").AddComponent<Localizer>();
             FillImageFactory();
+            FillModuleDatabase();
             BuildPopupManager();
             BuildPersistentUI();
             BuildAudio();
@@ -69,6 +73,27 @@ namespace Host
         {
             var names = new[] { "TutorialHead", "captain_head", "IconSoft", "mission_small", "lock_small" };
             Set(Resources.Load<ImageFactory>("ImageFactory"), "_sprites", names.Select(n => Resources.Load<Sprite>(n)).ToArray());
+        }
+
+        /// <summary>
+        /// The module asset's own prefabs: the scrap launcher, whose junk (a pooled Scrap with its sprites, count, hit
+        /// points, lifetime and push) the config's stats cannot carry; the config's "modules" entry of the same name
+        /// gives it the rest.
+        /// </summary>
+        private static void FillModuleDatabase()
+        {
+            var database = Resources.Load<ModuleDatabase>("ModuleDatabase");
+            if (database.values.Any(m => m.name == "Scrap1x1"))
+                return;
+            var launcher = Placeholders.Prefab("Scrap1x1", typeof(ScrapLauncher)).GetComponent<ScrapLauncher>();
+            Set(launcher, "m_junkCount", 4);
+            Set(launcher, "m_scrapPrefab", Placeholders.Prefab("Scrap", typeof(Scrap)).GetComponent<Scrap>());
+            Set(launcher, "m_scrapHP", 30f);
+            Set(launcher, "m_scrapLifetime", 10f);
+            Set(launcher, "m_scrapSpriteList", new[] { "Junk1", "Junk2", "Junk3" }.Select(n => Resources.Load<Sprite>(n)).ToList());
+            Set(launcher, "m_scrapForceMin", 20);
+            Set(launcher, "m_scrapForceMax", 60);
+            database.values.Add(launcher);
         }
 
         /// <summary>

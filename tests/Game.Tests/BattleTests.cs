@@ -25,7 +25,8 @@ namespace Game.Tests
             + "{\"id\":\"Reactor1x1\",\"x\":1,\"y\":1},{\"id\":\"Armor1x1\",\"x\":0,\"y\":1},{\"id\":\"Armor1x1\",\"x\":4,\"y\":1},"
             + "{\"id\":\"Reactor2x2\",\"x\":1,\"y\":2},{\"id\":\"Shield1x1\",\"x\":3,\"y\":2},{\"id\":\"Ballistic1x2\",\"x\":0,\"y\":2},"
             + "{\"id\":\"Piercing1x2\",\"x\":4,\"y\":2},{\"id\":\"Missile1x2\",\"x\":1,\"y\":4},{\"id\":\"Laser1x1\",\"x\":3,\"y\":4},"
-            + "{\"id\":\"Mine1x1\",\"x\":0,\"y\":4},{\"id\":\"Shotgun1x1\",\"x\":4,\"y\":4},{\"id\":\"PointDefense1x1\",\"x\":2,\"y\":6}]}";
+            + "{\"id\":\"Mine1x1\",\"x\":0,\"y\":4},{\"id\":\"Shotgun1x1\",\"x\":4,\"y\":4},{\"id\":\"PointDefense1x1\",\"x\":2,\"y\":6},"
+            + "{\"id\":\"Scrap1x1\",\"x\":3,\"y\":5}]}";
 
         /// <summary>A Scout whose only gun is a piercing one.</summary>
         private const string PiercingScout = "{\"blueprint\":\"Scout\",\"modules\":["
@@ -82,6 +83,7 @@ namespace Game.Tests
                 var fired = new HashSet<Type>();
                 var engaged = false;
                 var absorbed = shields.ToDictionary(s => s, s => false);
+                var soaked = false;
                 var destroyed = 0;
                 EventManager.EventDelegate<ModuleDestroyedEvent> onDestroyed = e => destroyed++;
                 EventManager.Attach(onDestroyed);
@@ -98,14 +100,17 @@ namespace Game.Tests
                     engaged |= pointDefenses.Any(p => p != null && Field<float>(p, "m_shootTimer") > 0.4f);
                     foreach (var s in shields.Where(s => s != null))
                         absorbed[s] |= Field<float>(s, "m_strength") < Field<float>(s, "m_absorb");
+                    // The scrap launcher's junk (30 hit points each) takes the enemy's shots.
+                    soaked |= UnityEngine.Object.FindObjectsOfType<Scrap>().Any(s => Field<float>(s, "m_hp") < 30f);
                     return BattleResultPopup.isReadyToEscapeWindow;
                 }, 600, "the end of the fight");
                 EventManager.Detach(onDestroyed);
 
-                Assert.Equal(new[] { "Gun", "Laser", "MineLauncher", "Missile", "PiercingBallistic", "Shotgun" },
+                Assert.Equal(new[] { "Gun", "Laser", "MineLauncher", "Missile", "PiercingBallistic", "ScrapLauncher", "Shotgun" },
                     fired.Select(t => t.Name).OrderBy(n => n));
                 Assert.True(engaged, "point defense took aim at a missile or mine");
                 Assert.All(absorbed.Values, Assert.True);
+                Assert.True(soaked, "scrap took enemy shots");
                 Assert.True(destroyed > 0);
                 Assert.Equal("Guns destroyed", Label("BattleResultPopup/KillingBlowText"));
                 Assert.Contains(Ships, s => !s.HasGuns());
