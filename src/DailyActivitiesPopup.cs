@@ -65,7 +65,7 @@ public class DailyActivitiesPopup : Popup
         }
 
         // ServerTime is added and then subtracted, so the shown value is timerCount seconds.
-        _resetDailyTimer = timerCount + Singleton<Data.PlayerData>.Instance.ServerTime;
-        _timerText.text = Utils.StringUtil.TimeToString(_resetDailyTimer - Singleton<Data.PlayerData>.Instance.ServerTime);
+        _resetDailyTimer = timerCount + Data.Singleton<Data.PlayerData>.Instance.ServerTime;
+        _timerText.text = Utils.StringUtil.TimeToString(_resetDailyTimer - Data.Singleton<Data.PlayerData>.Instance.ServerTime);
     }
 }
