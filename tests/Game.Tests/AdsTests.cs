@@ -342,6 +342,13 @@ namespace Game.Tests
 
         private static string Counter() => TestGame.Find("RerollForAdButton/CounterText").GetComponent<UnityEngine.UI.Text>().text;
 
+        private static TestGame Restart(TestGame game, Action<JObject> change)
+        {
+            game = game.RestartWithProfile(change);
+            game.Boot();
+            return game;
+        }
+
         /// <summary>
         /// A player past the tutorial at <paramref name="level"/>: a new player is made, its stored profile gets the level
         /// (3 and up skips the tutorial) and <paramref name="change"/>, and the game starts again on it.
@@ -357,17 +364,6 @@ namespace Game.Tests
                 p["level"] = level;
                 change?.Invoke(p);
             });
-        }
-
-        private static TestGame Restart(TestGame game, Action<JObject> change)
-        {
-            var file = Path.Combine(game.Folder, "server", "players", PlayerPrefs.GetString("playerId") + ".json");
-            var profile = JObject.Parse(File.ReadAllText(file));
-            change(profile);
-            File.WriteAllText(file, profile.ToString());
-            game = game.Restart();
-            game.Boot();
-            return game;
         }
 
         /// <summary>The scout in the first slot, repairing until <paramref name="repairEnd"/> (server seconds).</summary>

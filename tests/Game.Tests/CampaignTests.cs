@@ -318,14 +318,7 @@ namespace Game.Tests
             var game = TestGame.Start();
             game.Boot();
             Cheat(game, Cheats.CheatType.Level, levels);
-            if (profile != null)
-            {
-                var file = System.IO.Path.Combine(game.Folder, "server", "players", PlayerPrefs.GetString("playerId") + ".json");
-                var stored = JObject.Parse(System.IO.File.ReadAllText(file));
-                profile(stored);
-                System.IO.File.WriteAllText(file, stored.ToString());
-            }
-            game = game.Restart();
+            game = game.RestartWithProfile(profile ?? (p => { }));
             game.Boot();
             return game;
         }

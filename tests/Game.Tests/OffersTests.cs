@@ -452,6 +452,13 @@ namespace Game.Tests
             game.WaitFor(() => TestGame.Find(path) != null && game.Tree(path).Contains(text), 20, text);
         }
 
+        private static TestGame Restart(TestGame game, Action<JObject> change)
+        {
+            game = game.RestartWithProfile(change);
+            game.Boot();
+            return game;
+        }
+
         /// <summary>
         /// A player past the tutorial at <paramref name="level"/>: a new player is made, the tutorial is ended by the
         /// game's own call, the stored profile gets the level (and <paramref name="change"/>), and the game starts
@@ -468,21 +475,6 @@ namespace Game.Tests
                 profile["level"] = level;
                 change?.Invoke(profile);
             });
-        }
-
-        /// <summary>
-        /// Changes the player's profile where the server stand-in keeps it (the data folder), then starts the game again
-        /// on it: how a test reaches a time that takes hours to come (an offer about to end, a cooldown almost over).
-        /// </summary>
-        private static TestGame Restart(TestGame game, Action<JObject> change)
-        {
-            var file = Path.Combine(game.Folder, "server", "players", PlayerPrefs.GetString("playerId") + ".json");
-            var profile = JObject.Parse(File.ReadAllText(file));
-            change(profile);
-            File.WriteAllText(file, profile.ToString());
-            game = game.Restart();
-            game.Boot();
-            return game;
         }
 
         /// <summary>The server stand-in's clock at its start: seconds since 1970.</summary>

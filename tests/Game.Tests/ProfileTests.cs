@@ -16,15 +16,7 @@ namespace Game.Tests
         /// The player's profile on the server stand-in changed while the server is down (the input of a test), then the
         /// game started again over the same data folder.
         /// </summary>
-        private static TestGame WithPlayer(TestGame game, Action<JObject> edit)
-        {
-            GameServer.GameServerStandIn.Stop();
-            var file = Path.Combine(game.Folder, "server", "players", PlayerPrefs.GetString("playerId") + ".json");
-            var player = JObject.Parse(File.ReadAllText(file));
-            edit(player);
-            File.WriteAllText(file, player.ToString());
-            return game.Restart();
-        }
+        private static TestGame WithPlayer(TestGame game, Action<JObject> edit) => game.RestartWithProfile(edit);
 
         /// <summary>A new player whose tutorial has come to the name prompt, started again there.</summary>
         private static TestGame AtNamePrompt()

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using EngineStub;
 using Host;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -37,6 +38,20 @@ namespace Game.Tests
         {
             Host.Dispose();
             return new TestGame(Folder, true);
+        }
+
+        /// <summary>
+        /// The game started again after <paramref name="change"/> edited the player's profile where the server stand-in
+        /// keeps it (stopped meanwhile): how a test reaches what takes long to play or hours to come.
+        /// </summary>
+        public TestGame RestartWithProfile(Action<JObject> change)
+        {
+            GameServer.GameServerStandIn.Stop();
+            var file = Path.Combine(Folder, "server", "players", PlayerPrefs.GetString("playerId") + ".json");
+            var profile = JObject.Parse(File.ReadAllText(file));
+            change(profile);
+            File.WriteAllText(file, profile.ToString());
+            return Restart();
         }
 
         /// <summary>Runs a host command and returns what it printed.</summary>
