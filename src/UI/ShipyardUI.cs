@@ -543,21 +543,33 @@ namespace UI
 		}
 
 		/// <summary>
-		/// A bought ship: the new currency values, the tutorial's callback, then the ships are loaded again and the
-		/// screen comes back on the slot.
+		/// The server's answer to a purchase or a sale: the load popup closes; a failure shows its reason, a success sets
+		/// the new currency values. Returns whether it succeeded.
 		/// </summary>
-		private void OnShipPurchased(ShipPurchaseEvent e)
+		private bool ApplyPurchase(PurchaseEvent e)
 		{
 			BehaviourSingleton<PopupManager>.Instance.HideLoadPopup();
 			if (!e.Success)
 			{
 				BehaviourSingleton<PopupManager>.Instance.ShowOkPopup(locales.errorId, e.FailureReason, locales.okId, null);
-				return;
+				return false;
 			}
 
 			var player = Data.PlayerData.Instance;
 			player.HardCurrency = e.NewHardValue;
 			player.SoftCurrency = e.NewSoftValue;
+			return true;
+		}
+
+		/// <summary>
+		/// A bought ship: the new currency values, the tutorial's callback, then the ships are loaded again and the
+		/// screen comes back on the slot.
+		/// </summary>
+		private void OnShipPurchased(ShipPurchaseEvent e)
+		{
+			if (!ApplyPurchase(e))
+				return;
+
 			if (Flow.OnShipBought != null)
 				Flow.OnShipBought();
 
@@ -592,16 +604,8 @@ namespace UI
 
 		private void OnShipSold(ShipSellEvent e)
 		{
-			BehaviourSingleton<PopupManager>.Instance.HideLoadPopup();
-			if (!e.Success)
-			{
-				BehaviourSingleton<PopupManager>.Instance.ShowOkPopup(locales.errorId, e.FailureReason, locales.okId, null);
+			if (!ApplyPurchase(e))
 				return;
-			}
-
-			var player = Data.PlayerData.Instance;
-			player.HardCurrency = e.NewHardValue;
-			player.SoftCurrency = e.NewSoftValue;
 
 			var ship = GetCurrentShip();
 			if (ship != null)
