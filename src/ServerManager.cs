@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BestHTTP;
-using Cheats;
 using com.playGenesis.VkUnityPlugin;
 using Data;
 using Data.StarterPack;
@@ -873,14 +872,6 @@ public class ServerManager : BehaviourSingleton<ServerManager>
             }
             onResult(reply.Value<bool>("success"), reply.Value<string>("failureReason"));
         }, error => onResult(false, error), "ValidatePurchase", Fields("productId", productId, "receipt", receipt)));
-    }
-
-    /// <summary>
-    /// Adds a signed amount to the player's soft or hard currency or level; ends with CheatCompleteEvent.
-    /// </summary>
-    public void Cheat(CheatType type, int delta)
-    {
-        Call("Cheat", Fields("type", type, "delta", delta), reply => EventManager.Send(new CheatCompleteEvent()));
     }
 
     // ---------------- ship trials ----------------

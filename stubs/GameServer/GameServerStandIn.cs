@@ -38,7 +38,7 @@ namespace GameServer
      *   LoadLeaderboard                   -> {leaderboard: [{rank, rating, name}]}
      *   GetRewardDailyQuest dailyId       -> {hardGain, softGain, experienceGain}
      *   TakeFreeBundle ; TakeFreeOffer id slot ; TakeReferredShip bundleId slot ; OpenChestFromBundle bundleId
-     *   ValidatePurchase productId receipt ; Cheat type delta
+     *   ValidatePurchase productId receipt
      *   RequestShipTrialsData ; TryShip / CancelShipTrial / ObtainTrialShip trialId slot
      *   CompleteCampaignMission campaignId missionId win slot -> {campaign}
      *   TakeCampaignReward campaignId rewardId -> {result {Campaign, Level, Experience, Soft, Hard}}
@@ -46,8 +46,8 @@ namespace GameServer
      *                                        chestOpened, chestTimeLeft, chestRestorationTimeLeft}]}
      * Prices and rewards come from the game's config (Resources/newModuleConfig-1-11.json beside the program): "ships",
      * "modules", "purchases", "shipTrials", "freeOffers", "starterPacks", "campaigns", "dailyQuest", "xpRequirements",
-     * "freeBundle*", "rerollForAdLimit", "battle" (rewards, rating, reroll and FFA numbers), and the server's own
-     * numbers under "server" (newPlayer {softCurrency, hardCurrency, level, slots}, slotPrices, rerollForAdCooldown).
+     * "freeBundle*", "rerollForAdLimit", "battle" (rewards, rating, reroll and FFA numbers); the server's own numbers
+     * (newPlayer, slotPrices, rerollForAdCooldown) are its own (s_numbers).
      */
 
     /// <summary>
@@ -300,12 +300,20 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The server's own numbers: the config's "server" object.
+        /// The server's own numbers, which the game's config doesn't hold: what a new player starts with, the slots'
+        /// prices, the cooldown of a reroll for an ad.
         /// </summary>
-        private static int ServerNumber(string path, int fallback = 0)
+        private static readonly JObject s_numbers = JObject.Parse("""
+            {
+              "newPlayer": {"softCurrency": 5000, "hardCurrency": 100, "level": 1, "slots": 1, "techUnlocks": ["Ballistic1x1", "Reactor1x1", "Engine1x1", "Armor1x1"]},
+              "slotPrices": [0, 0, 50, 100, 150, 200, 250, 300, 350, 400],
+              "rerollForAdCooldown": 3600
+            }
+            """);
+
+        private static int ServerNumber(string path)
         {
-            var token = Config()["server"] != null ? Config()["server"].SelectToken(path) : null;
-            return token != null ? token.Value<int>() : fallback;
+            return s_numbers.SelectToken(path).Value<int>();
         }
 
         // ---------------- store ----------------
@@ -370,7 +378,7 @@ namespace GameServer
         }
 
         /// <summary>
-        /// A new player: the config's "server.newPlayer" values, one empty slot, and the first mission of every
+        /// A new player: the "newPlayer" numbers, one empty slot, and the first mission of every
         /// campaign open.
         /// </summary>
         private static JObject NewPlayer()
@@ -385,13 +393,13 @@ namespace GameServer
                 ["nickname"] = "default",
                 ["softCurrency"] = ServerNumber("newPlayer.softCurrency"),
                 ["hardCurrency"] = ServerNumber("newPlayer.hardCurrency"),
-                ["level"] = ServerNumber("newPlayer.level", 1),
+                ["level"] = ServerNumber("newPlayer.level"),
                 ["experience"] = 0,
                 ["rating"] = 0,
                 ["slots"] = new JArray(),
-                ["techUnlocks"] = Config()["server"] != null ? Config()["server"].SelectToken("newPlayer.techUnlocks") ?? new JArray() : new JArray()
+                ["techUnlocks"] = s_numbers.SelectToken("newPlayer.techUnlocks").DeepClone()
             };
-            for (var i = 0; i < ServerNumber("newPlayer.slots", 1); i++)
+            for (var i = 0; i < ServerNumber("newPlayer.slots"); i++)
             {
                 ((JArray) player["slots"]).Add(EmptySlot(player));
             }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Cheats;
 using Data;
 using EngineStub;
 using ShipBuilding;
@@ -426,17 +425,16 @@ namespace Game.Tests
         {
             var game = TestGame.Start();
             game.Boot();
-            var server = BehaviourSingleton<ServerManager>.Instance;
-            var done = 0;
-            EventManager.Attach<CheatCompleteEvent>(e => done++);
-            EventManager.Attach<ShipUploadCompleteEvent>(e => done++);
-            server.Cheat(CheatType.Level, levels);
-            if (hard != 0)
-                server.Cheat(CheatType.Hard, hard);
+            var done = false;
+            EventManager.Attach<ShipUploadCompleteEvent>(e => done = true);
             var slot = new Shipyard.SlotData { main = main, support = "", playerName = "default" };
-            server.UploadShip(Newtonsoft.Json.JsonConvert.SerializeObject(slot), 0, true);
-            game.WaitFor(() => done == (hard != 0 ? 3 : 2), 30, "the cheats and the upload");
-            game = game.Restart();
+            BehaviourSingleton<ServerManager>.Instance.UploadShip(Newtonsoft.Json.JsonConvert.SerializeObject(slot), 0, true);
+            game.WaitFor(() => done, 30, "the upload");
+            game = game.RestartWithProfile(p =>
+            {
+                p["level"] = (int) p["level"] + levels;
+                p["hardCurrency"] = (int) p["hardCurrency"] + hard;
+            });
             game.Boot();
             BehaviourSingleton<PopupManager>.Instance.CloseAllClosable();
             game.Run("wait 1");

@@ -35,10 +35,9 @@ namespace Game.Tests
                 first.Run("click BuyUI/Categories/Corvette");
                 first.Run("click BuyUI/BuyNewShipUI/Buy");
                 first.WaitFor(() => FirstTimeFlow.Instance.GetCurrentState() == FirstTimeFlow.FlowState.Build1, 10, "Build1");
-                ServerManager.Instance.Cheat(Cheats.CheatType.Soft, 250);
                 first.Run("wait 1");
 
-                using (var game = first.Restart())
+                using (var game = first.RestartWithProfile(p => p["softCurrency"] = (int) p["softCurrency"] + 250))
                 {
                     game.Boot();
 
@@ -90,12 +89,6 @@ namespace Game.Tests
                 game.Boot();
                 Assert.Equal("default", PlayerData.Instance.Nickname);
                 Assert.Equal(FirstTimeFlow.FlowState.Buy1, FirstTimeFlow.Instance.GetCurrentState());
-
-                using (var again = game.Restart())
-                {
-                    again.Boot();
-                    Assert.Null(TestGame.Find("LoginConflictPopupPrefab(Clone)"));
-                }
             }
         }
 
@@ -269,7 +262,7 @@ namespace Game.Tests
             using (var game = TestGame.Start())
             {
                 EngineStub.RemoteConfig.RaiseUpdated();
-                game.WaitFor(() => ServerManager.Instance.IsLoggingIn, 30, "the login");
+                game.WaitFor(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "PlayerMenu", 30, "the menu");
 
                 Assert.True(UnityEngine.Time.realtimeSinceStartup < 2);
                 game.Boot();

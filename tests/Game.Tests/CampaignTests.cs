@@ -257,10 +257,14 @@ namespace Game.Tests
                 var sector = Hex<CampaignMissionButton>("c3m1").GetComponentInParent<CampaignGroupPanel>();
                 Assert.True(sector.transform.Find("Lock").gameObject.activeSelf);
 
-                Setup.Cheat(game, Cheats.CheatType.Level, 2);
-                Assert.Equal(5, Data.PlayerData.Instance.PlayerLevel);
-                Assert.False(sector.transform.Find("Lock").gameObject.activeSelf);
-                Assert.Equal(CampaignActionState.Available, Hex<CampaignMissionButton>("c3m1").Data.State);
+                using (var again = game.RestartWithProfile(p => p["level"] = 5))
+                {
+                    again.Boot();
+                    again.Run("click CampaignsButton");
+                    sector = Hex<CampaignMissionButton>("c3m1").GetComponentInParent<CampaignGroupPanel>();
+                    Assert.False(sector.transform.Find("Lock").gameObject.activeSelf);
+                    Assert.Equal(CampaignActionState.Available, Hex<CampaignMissionButton>("c3m1").Data.State);
+                }
             }
         }
 
@@ -308,27 +312,21 @@ namespace Game.Tests
     internal static class Setup
     {
         /// <summary>
-        /// A player past the tutorial: the game's own cheat call (ServerManager.Cheat, as its integration steps use it)
-        /// raises a new player's level by <paramref name="levels"/> (to 5 by default; 3 and up skips the tutorial), then
-        /// the game starts again and loads that profile, after <paramref name="profile"/> changed it where the server
-        /// stand-in keeps it (for what takes long to play: a rating, a chest).
+        /// A player past the tutorial: a new player's level raised by <paramref name="levels"/> (to 5 by default; 3 and up
+        /// skips the tutorial) where the server stand-in keeps the profile, after <paramref name="profile"/> changed it
+        /// there too (for what takes long to play: a rating, a chest); the game starts again and loads that profile.
         /// </summary>
         public static TestGame Veteran(int levels = 4, System.Action<JObject> profile = null)
         {
             var game = TestGame.Start();
             game.Boot();
-            Cheat(game, Cheats.CheatType.Level, levels);
-            game = game.RestartWithProfile(profile ?? (p => { }));
+            game = game.RestartWithProfile(p =>
+            {
+                p["level"] = (int) p["level"] + levels;
+                profile?.Invoke(p);
+            });
             game.Boot();
             return game;
-        }
-
-        public static void Cheat(TestGame game, Cheats.CheatType type, int delta)
-        {
-            var done = false;
-            EventManager.Attach<Cheats.CheatCompleteEvent>(e => done = true);
-            ServerManager.Instance.Cheat(type, delta);
-            game.WaitFor(() => done, 10, "the cheat");
         }
 
         /// <summary>
@@ -357,7 +355,8 @@ namespace Game.Tests
             Assert.Equal(Shipyard.SlotReadyStatus.Ready, Shipyard.Instance.CurrentShipReadyStatus);
         }
 
-        /// <summary>A battle against the matchmaker's opponent from the yard's Battle button, to the result's OK.</summary>
+        /// <summary>A battle against the matchmaker's opponent from the yard's Battle button, to the result's OK (a new
+        /// ship's blueprint that a level-up unlocks shown first).</summary>
         public static void PlayBattle(TestGame game)
         {
             ClosePopups(game);
@@ -367,6 +366,10 @@ namespace Game.Tests
             game.WaitFor(() => TestGame.Find("BattleResultPopup/TopImage") != null
                 && TestGame.Find("BattleResultPopup/TopImage").GetComponent<UnityEngine.UI.Image>().sprite != null, 180, "the battle's end");
             game.Run("wait 2");
+            game.WaitFor(() => TestGame.Find("BattleResultPopup/OkButton").GetComponent<UnityEngine.UI.Button>().interactable
+                || Object.FindObjectOfType<UI.Popup.BlueprintUnlockPopup>() != null, 30, "the result's OK");
+            if (Object.FindObjectOfType<UI.Popup.BlueprintUnlockPopup>() != null)
+                game.Run("key Escape");
             game.Run("click BattleResultPopup/OkButton");
             game.Boot();
         }

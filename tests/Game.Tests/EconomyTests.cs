@@ -233,7 +233,7 @@ namespace Game.Tests
         [Fact]
         public void PremiumModuleIsOfferedOnceOnReachingItsLevel()
         {
-            using (var game = Setup.Veteran(2))
+            using (var game = Setup.Veteran(2, p => p["experience"] = 2199))
             {
                 // Level 3 came with the login: the offer waits for the menu's next load.
                 Assert.Null(TestGame.Find("PremiumModulePopup(Clone)"));
@@ -242,8 +242,10 @@ namespace Game.Tests
                 game.Run("click PremiumModulePopup(Clone)/Close");
                 Assert.Null(TestGame.Find("PremiumModulePopup(Clone)"));
 
-                Setup.Cheat(game, Cheats.CheatType.Level, 1);
-                game.Run("wait 1");
+                // A battle's experience reaches level 4; the offer shows back in the menu.
+                Setup.BuildReadyShip(game);
+                Setup.PlayBattle(game);
+                Assert.Equal(4, Data.PlayerData.Instance.PlayerLevel);
                 Assert.Contains("NameText  Text \"Piercing1x2\"", game.Tree("PremiumModulePopup(Clone)"));
                 game.Run("click PremiumModulePopup(Clone)/GoToBlackMarket");
                 game.Boot("BlackMarket");

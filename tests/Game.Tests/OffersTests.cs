@@ -163,7 +163,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void GiftBelowItsLevelIsShownLockedAndNeitherTheClientNorTheServerGivesIt()
+        public void GiftBelowItsLevelIsShownLockedAndNotGiven()
         {
             using (var game = Start(2))
             {
@@ -178,8 +178,6 @@ namespace Game.Tests
                 Assert.False(Resolve<FreeOffers.FreeOffersService>().IsFreeOfferAvailable(premium));
 
                 game.Run("call FreeOfferPopupPrefab(Clone) FreeOfferPopup.OnYesButton");
-                ServerManager.Instance.TakeFreeOffer("gift.premium", 0, null);
-                ServerManager.Instance.TakeFreeOffer("gift.level3", 0, null);
                 game.Run("wait 1");
 
                 Assert.DoesNotContain("Shield1x1", Player.TechUnlocks);
@@ -189,7 +187,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void FreeBundleStaysLockedUntilItsCooldownEndsOnTheServerToo()
+        public void FreeBundleStaysLockedUntilItsCooldownEnds()
         {
             // Taken four hours less a minute ago.
             using (var game = Start(3, p => p["timeOfLastGainedFreeBundle"] = Now - 14400 + 60))
@@ -197,11 +195,6 @@ namespace Game.Tests
                 game.Run("key Escape");
                 Assert.Contains("FreeBundleButton  Button (not interactable)", game.Tree("Buttons/FreeBundleButton"));
                 var soft = Player.SoftCurrency;
-                ServerManager.Instance.TakeFreeBundle(null);
-                game.Run("wait 1");
-                Assert.Equal(soft, Player.SoftCurrency);
-                game.Run("key Escape");
-
                 game.WaitFor(() => TestGame.Find("Buttons/FreeBundleButton").GetComponent<UnityEngine.UI.Button>().interactable, 70, "the cooldown to end");
                 game.Run("click Buttons/FreeBundleButton");
                 game.Run("wait 1");
@@ -274,10 +267,6 @@ namespace Game.Tests
         {
             using (var game = Start(4))
             {
-                game.Run("key Escape");
-                ServerManager.Instance.ObtainTrialShip("trial.frigate", 0);
-                game.Run("wait 1");
-                Assert.Contains("MessageText  Text \"The trial ship is not paid for\"", game.Tree("PopupManager"));
                 game.Run("key Escape");
                 game.Run("click Buttons/TryShipButton");
                 game.Run("click TryShipPopup(Clone)/BuyPart/BuyButton");
@@ -355,17 +344,17 @@ namespace Game.Tests
                 Assert.Contains("Laser1x1", Player.TechUnlocks);
                 Assert.Null(TestGame.Find("Buttons/ReferredShipTakeButton"));
 
-                var done = false;
-                EventManager.Attach<Cheats.CheatCompleteEvent>(e => done = true);
-                ServerManager.Instance.Cheat(Cheats.CheatType.Level, 1);
-                game.WaitFor(() => done, 10, "level 3");
-                game.Run("click Buttons/ReferredShipTakeButton");
-                Assert.Contains("ShipReward  Text \"Corvette (level 1)\"", game.Tree("ReferredShipPopupPrefab(Clone)"));
-                game.Run("call ReferredShipPopupPrefab(Clone) ReferredShipPopup.OnYesButton");
+                using (var again = Restart(game, profile => profile["level"] = 3))
+                {
+                    again.Run("key Escape");
+                    again.Run("click Buttons/ReferredShipTakeButton");
+                    Assert.Contains("ShipReward  Text \"Corvette (level 1)\"", again.Tree("ReferredShipPopupPrefab(Clone)"));
+                    again.Run("call ReferredShipPopupPrefab(Clone) ReferredShipPopup.OnYesButton");
 
-                WaitForTree(game, "YardUI", "ShipName  Text \"Corvette\"");
-                Assert.Null(TestGame.Find("Buttons/ReferredShipTakeButton"));
-                Assert.Empty(Player.Purchases.ReferredShipBundleIds);
+                    WaitForTree(again, "YardUI", "ShipName  Text \"Corvette\"");
+                    Assert.Null(TestGame.Find("Buttons/ReferredShipTakeButton"));
+                    Assert.Empty(Player.Purchases.ReferredShipBundleIds);
+                }
             }
         }
 

@@ -163,7 +163,7 @@ namespace Game.Tests
                 game.Run("wait 0.5");
                 Assert.Equal("Connect", Text("OptionsTab/GamesServiceLabel"));
 
-                SdkStub.GamesServiceStandIn.AllowLogin("g-17");
+                EngineStub.SocialAccount.AllowLogin("g-17");
                 game.Run("click GamesServiceButton");
                 game.Run("wait 0.5");
                 Assert.Equal("Connected", Text("OptionsTab/GamesServiceLabel"));

@@ -52,8 +52,10 @@ namespace Game.Tests
                 Ui.Drag(buttons[0], TestGame.Find("Ship0/Cell_1_4"));
                 Ui.Drag(buttons[0], TestGame.Find("Ship0/Cell_0_2"));
                 Ui.Drag(buttons[3], TestGame.Find("Ship0/Cell_1_2"));
-
                 Assert.Equal(Layout(ScoutStart), Layout(0));
+
+                Ui.Drag(buttons[0], TestGame.Find("Ship0/Cell_1_2"));
+                Assert.Equal(Layout(ScoutStart + " Ballistic1x1@1,2"), Layout(0));
             }
         }
 

@@ -1,7 +1,6 @@
 namespace Utils.GamesService
 {
 	using System;
-	using SdkStub;
 	using UnityEngine;
 
 	/// <summary>
@@ -21,7 +20,7 @@ namespace Utils.GamesService
 
 		public bool IsLoggedIn()
 		{
-			return GamesServiceStandIn.IsAuthenticated;
+			return Social.localUser.authenticated;
 		}
 
 		/// <summary>
@@ -29,7 +28,7 @@ namespace Utils.GamesService
 		/// </summary>
 		public string GetUserId()
 		{
-			return GamesServiceStandIn.UserId;
+			return IsLoggedIn() ? Social.localUser.id : null;
 		}
 
 		/// <summary>
@@ -37,12 +36,12 @@ namespace Utils.GamesService
 		/// </summary>
 		public void Login(Action<bool> callback)
 		{
-			GamesServiceStandIn.Authenticate(callback);
+			Social.localUser.Authenticate(callback);
 		}
 
 		public void Logout()
 		{
-			GamesServiceStandIn.SignOut();
+			EngineStub.SocialAccount.SignOut();
 		}
 
 		/// <summary>
@@ -50,7 +49,7 @@ namespace Utils.GamesService
 		/// </summary>
 		public void ReportScore(string leaderboardId, long score, Action<bool> callback)
 		{
-			GamesServiceStandIn.ReportScore(leaderboardId, score, callback);
+			Social.ReportScore(score, leaderboardId, callback);
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's device and platform services: SystemInfo, RemoteSettings and Social (no one signed in).
+// Stand-in for the Unity engine's device and platform services: SystemInfo, RemoteSettings and Social (no one signed in unless a test allows it).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -71,23 +71,42 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>
+    /// The platform's games service (Google Play Games on Android, Game Center on iOS): nobody is signed in, and a
+    /// sign-in fails unless a test allows it (<see cref="EngineStub.SocialAccount"/>). Answers come on a later frame.
+    /// </summary>
     public static class Social
     {
         private static readonly LocalUser s_localUser = new LocalUser();
 
-        /// <summary>The local user: never signed in here.</summary>
         public static ILocalUser localUser => s_localUser;
+
+        /// <summary>The score is accepted only while signed in.</summary>
+        public static void ReportScore(long score, string board, Action<bool> callback)
+        {
+            SdkStub.SdkFrames.Later(() =>
+            {
+                var accepted = s_localUser.authenticated;
+                if (accepted) Debug.Log($"[GamesService] score {score} on {board}");
+                callback?.Invoke(accepted);
+            });
+        }
 
         private sealed class LocalUser : ILocalUser
         {
             public string userName => "";
-            public string id => "0";
-            public bool authenticated => false;
+            public string id => SocialAccount.UserId ?? "0";
+            public bool authenticated => SocialAccount.UserId != null;
 
-            /// <summary>Sign-in fails: the callback gets false at the end of the frame.</summary>
+            /// <summary>True when already signed in or when a test allowed it, false otherwise.</summary>
             public void Authenticate(Action<bool> callback)
             {
-                if (callback != null) World.AtEndOfFrame(() => callback(false));
+                var userId = SocialAccount.TakeLogin();
+                SdkStub.SdkFrames.Later(() =>
+                {
+                    SocialAccount.UserId = userId;
+                    callback?.Invoke(userId != null);
+                });
             }
         }
     }
@@ -110,6 +129,31 @@ namespace UnityEngine.SocialPlatforms
 
 namespace EngineStub
 {
+    /// <summary>The account behind Social.localUser: a test's call lets the next sign-in succeed; SignOut is the platform plug-in's.</summary>
+    public static class SocialAccount
+    {
+        private static string s_allowed;
+
+        static SocialAccount()
+        {
+            World.Resetting += () => UserId = s_allowed = null;
+        }
+
+        internal static string UserId { get; set; }
+
+        /// <summary>Test hook: the next sign-in succeeds as <paramref name="userId"/>.</summary>
+        public static void AllowLogin(string userId) => s_allowed = userId;
+
+        public static void SignOut() => UserId = null;
+
+        internal static string TakeLogin()
+        {
+            var userId = UserId ?? s_allowed;
+            s_allowed = null;
+            return userId;
+        }
+    }
+
     /// <summary>The values that RemoteSettings serves, set by the host or a test (cleared when the world resets).</summary>
     public static class RemoteConfig
     {
