@@ -11,7 +11,7 @@ namespace Host
 {
     /// <summary>
     /// The host's commands, one a line: tree, click, call, drag, type, key, pause, resume, wait, quit. PATH matches the end of an
-    /// object's path, e.g. `Popup(Clone)/Window/Ok`.
+    /// object's path, e.g. `Popup(Clone)/Window/Ok`; a name may pick one of its same-named siblings, `MissionHex(Clone)#2`.
     /// </summary>
     public sealed class Commands
     {
@@ -74,7 +74,10 @@ namespace Host
             return result;
         }
 
-        /// <summary>The active object whose path ends with <paramref name="path"/>; the first in tree order.</summary>
+        /// <summary>
+        /// The active object whose path ends with <paramref name="path"/>; the first in tree order. A name followed by #N
+        /// matches only the Nth of the active siblings of that name (counted from 1), as `tree` numbers them.
+        /// </summary>
         public static GameObject Find(string path)
         {
             var go = FindAll(path).FirstOrDefault();
@@ -112,8 +115,18 @@ namespace Host
         {
             var t = go.transform;
             for (var i = want.Length - 1; i >= 0; i--, t = t.parent)
-                if (t == null || t.name != want[i]) return false;
+                if (t == null || t.name != want[i] && !(want[i].StartsWith(t.name + "#") && Label(t.gameObject) == want[i])) return false;
             return true;
+        }
+
+        /// <summary>The object's name, followed by #N when active siblings share it: the Nth of them, counted from 1.</summary>
+        private static string Label(GameObject go)
+        {
+            var siblings = go.transform.parent != null
+                ? go.transform.parent.Cast<Transform>().Select(t => t.gameObject)
+                : go.scene.GetRootGameObjects();
+            var same = siblings.Where(g => g.activeSelf && g.name == go.name).ToList();
+            return same.Count > 1 ? go.name + "#" + (same.IndexOf(go) + 1) : go.name;
         }
 
         private static string Tree(string path)
@@ -137,7 +150,7 @@ namespace Host
         private static void Dump(GameObject go, int depth, StringBuilder sb)
         {
             if (!go.activeSelf) return;
-            sb.Append(' ', depth * 2).Append(go.name);
+            sb.Append(' ', depth * 2).Append(Label(go));
             foreach (var c in go.GetComponents<Component>())
             {
                 var text = Ui.Describe(c);
@@ -161,7 +174,15 @@ namespace Host
             var method = component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
                 .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == argc);
             if (method == null) return "no public " + methodName + " with " + argc + " argument(s) on " + typeName;
-            var args = argc == 0 ? null : new[] { Convert(parts[2], method.GetParameters()[0].ParameterType) };
+            object[] args;
+            try
+            {
+                args = argc == 0 ? null : new[] { Convert(parts[2], method.GetParameters()[0].ParameterType) };
+            }
+            catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException || e is ArgumentException)
+            {
+                return "can't pass \"" + parts[2] + "\" to " + methodName + ": it takes a " + method.GetParameters()[0].ParameterType.Name;
+            }
             try
             {
                 method.Invoke(component, args);

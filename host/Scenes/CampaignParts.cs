@@ -10,7 +10,8 @@ namespace Host
     /// <summary>
     /// Scene data of the campaign tab (PlayerMenu scene): the parts of a CampaignsMenu that placeholders cannot make.
     /// The sector content needs its layout group, and the sector prefab a layout element, a scroll rect around its
-    /// grid and the six hex prefabs (a SimpleHex with its image; the mission hex also has a label).
+    /// grid, its lock's text on the lock and the six hex prefabs (a SimpleHex with its image; the mission hex also has
+    /// a label). "BackButton" leads back to the yard.
     /// </summary>
     public static class CampaignParts
     {
@@ -22,6 +23,12 @@ namespace Host
             Set(menu, "_sectorsView", view.GetComponent<RectTransform>());
             Set(menu, "_sectorsContent", content.GetComponent<RectTransform>());
             Set(menu, "_campaignSectorPrefab", SectorPrefab());
+            Child<Button>("BackButton", menu.transform).onClick.AddListener(menu.GoBackToYard);
+            // The page bubble of the shown sector is white, the others grey.
+            var bubbles = Child<UI.Controls.PageBubbles>("PageBubbles", menu.transform);
+            Set(bubbles, "_activeColor", Color.white);
+            Set(bubbles, "_inactiveColor", Color.grey);
+            Set(menu, "_pageBubbles", bubbles);
         }
 
         private static GameObject SectorPrefab()
@@ -32,6 +39,7 @@ namespace Host
             // The grid scrolls inside the sector.
             var scroll = Child<ScrollRect>("Scroll", sector.transform);
             Get<RectTransform>(panel, "_grid").SetParent(scroll.transform, false);
+            Get<Text>(panel, "_lockText").transform.SetParent(Get<GameObject>(panel, "_lock").transform, false);
             Set(panel, "_hexPrefab", HexPrefab("Hex", false));
             Set(panel, "_missionHexPrefab", HexPrefab("MissionHex", true));
             Set(panel, "_hexConnectorPrefab", HexPrefab("Connector", false));

@@ -11,7 +11,7 @@ namespace Host
     /// <summary>
     /// Prefab data of the daily activities popup (UI.Popup.DailyActivitiesPopup): its quests, which the popup finds
     /// among its children. Quests 1, 2, 3, 5, 6 and 7 are shown; quest 4 (the FFA one) is switched off; the total
-    /// (quest 0) comes last, counts the six shown ones and has no go button.
+    /// (quest 0) comes last, counts the six shown ones and has no go button. A quest's "ButtonPerfom" goes to do it.
     /// </summary>
     public static class DailyQuestParts
     {
@@ -36,6 +36,7 @@ namespace Host
             var task = (DailyTask)Placeholders.Prefab(number == 0 ? "DailyTaskTotal" : "DailyTask" + number, type).GetComponent(type);
             task.transform.SetParent(popupPrefab.transform, false);
             Set(task, "_dailyNumber", number);
+            PrefabButtonCall.Add(Get<Button>(task, "_buttonPerfom"), task, nameof(DailyTask.TaskMove));
             return task;
         }
     }

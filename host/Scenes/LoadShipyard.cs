@@ -132,7 +132,21 @@ namespace Host
                 Set(reward, field, Placeholders.Prefab(field.TrimStart('_'), type).GetComponent(type));
             }
             Get<Component>(Get<TextureRenderController>(reward, "_textureRenderControllerPrefab"), "_textureRenderCamera").gameObject.AddComponent<Camera>();
+            WireYesNo(offer);
             Set(manager, "m_specialOfferPopupPrefab", offer);
+
+            // The yes/no popups answer with their "Yes" and "No" buttons; the free gift's yes is its TakeButton.
+            foreach (var field in new[] { "m_yesNoPopupPrefab", "m_loginConfirmPopupPrefab", "m_notEnoughSoftPopupPrefab", "m_referredShipPopupPrefab", "m_starterPackPopupPrefab", "m_freeOfferPopupPrefab" })
+            {
+                var type = typeof(PopupManager).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).FieldType;
+                var yesNo = (YesNoPopup)Placeholders.Prefab(Placeholders.ObjectName(field), type).GetComponent(type);
+                WireYesNo(yesNo, yesNo is FreeOfferPopup ? Get<Button>(yesNo, "_takeButton") : null);
+                Set(manager, field, yesNo);
+            }
+            var notEnoughHard = Placeholders.Prefab("NotEnoughHardPopupPrefab", typeof(NotEnoughHardPopup)).GetComponent<NotEnoughHardPopup>();
+            PrefabButtonCall.Add(Child<Button>("Shop", notEnoughHard.transform), notEnoughHard, nameof(NotEnoughHardPopup.CloseAndShowShop));
+            PrefabButtonCall.Add(Child<Button>("Close", notEnoughHard.transform), notEnoughHard, nameof(Popup.Close));
+            Set(manager, "m_notEnoughHardPopupPrefab", notEnoughHard);
 
             // A bundle's module icon names the module's modification.
             var purchase = Placeholders.Prefab("PurchasePopup", typeof(PurchasePopup)).GetComponent<PurchasePopup>();
@@ -159,6 +173,13 @@ namespace Host
 
             var premium = go.AddComponent<PremiumModuleMonitor>();
             Set(premium, "_popup", BlackMarketScene.PremiumModulePopupPrefab());
+        }
+
+        /// <summary>A yes/no popup's "Yes" (or the given button) and "No", wired to OnYesButton and OnNoButton.</summary>
+        private static void WireYesNo(YesNoPopup popup, Button yes = null)
+        {
+            PrefabButtonCall.Add(yes ?? Child<Button>("Yes", popup.transform), popup, nameof(YesNoPopup.OnYesButton));
+            PrefabButtonCall.Add(Child<Button>("No", popup.transform), popup, nameof(YesNoPopup.OnNoButton));
         }
 
         /// <summary>
@@ -258,7 +279,7 @@ namespace Host
             var notifications = new List<PushNotificationBase>();
 
             var levelUp = go.AddComponent<LevelUpNotification>();
-            Set(levelUp, "_message", "Your fleet is waiting, %PLAYER%: a new rank is close.");
+            Set(levelUp, "_message", "Your fleet is waiting: a new rank is close.");
             Set(levelUp, "_actionName", "Play");
             Set(levelUp, "_level", 5);
             Set(levelUp, "_time", 3600);

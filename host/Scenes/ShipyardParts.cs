@@ -18,7 +18,8 @@ namespace Host
     ///     ModsButton, BattleButton, PracticeButton, SellShipButton}, BuyTrialShipButton (the trial ship's buy offer)
     ///   Shipyard UI/BuyUI: Categories (one button per ship category), BuyNewShipUI/{Name, Level, SoftPrice, HardPrice,
     ///     Buy, BuyHard, Previous, Next}, Back
-    ///   Shipyard UI/BuildUI: ModulePicker, CostPanel/{Accept, Cancel}, UndoButton
+    ///   Shipyard UI/BuildUI: ModulePicker (a panel of module buttons, or of category buttons "CategoryButton: Weapons"
+    ///     that open the panel "Weapons" with its BackButton), CostPanel/{Accept, Cancel}, UndoButton
     ///   Shipyard UI/ModsUI: Mods (one button per modification), ModName, Purchase/{Cost, Buy}, Back; a bought one shows
     ///     "ModUnlockedPopup(Clone)/Ok"
     /// </summary>
@@ -130,7 +131,13 @@ namespace Host
 
         private static void BuildBuild(ShipyardUI ui, Transform build)
         {
-            Child<RectTransform>("ModulePicker", build).gameObject.AddComponent<ModulePicker>();
+            var picker = Child<RectTransform>("ModulePicker", build).gameObject.AddComponent<ModulePicker>();
+            // A panel's "BackButton" slides it away; a category button opens its panel.
+            var category = Placeholders.Prefab("ModuleCategoryPrefab", typeof(ModuleCategory)).GetComponent<ModuleCategory>();
+            PrefabButtonCall.Add(Get<Button>(category, "m_backButton"), category, nameof(ModuleCategory.Hide));
+            var categoryButton = Get<ModuleCategoryButton>(category, "m_categoryButtonPrefab");
+            PrefabButtonCall.Add(categoryButton.gameObject.AddComponent<Button>(), categoryButton, nameof(ModuleCategoryButton.MouseDown));
+            Set(picker, "m_moduleCategoryPrefab", category);
             var cost = Child("CostPanel", build).transform;
             Set(ui, "m_acceptBuildButton", Button("Accept", cost));
             Set(ui, "m_cancelBuildButton", Button("Cancel", cost));
@@ -142,6 +149,8 @@ namespace Host
         private static void BuildMods(ShipyardUI ui, Transform mods)
         {
             var modUi = mods.gameObject.AddComponent<ModUI>();
+            Set(modUi, "m_defaultColor", Color.white);
+            Set(modUi, "m_ownedColor", new Color(0.4f, 1f, 0.4f, 1f));
             var template = Button("ModButtonTemplate", mods);
             Child<Text>("Text", template.transform);
             template.gameObject.SetActive(false);
@@ -198,12 +207,13 @@ namespace Host
         }
 
         /// <summary>
-        /// The trade popup (PopupManager's prefab): "HardReward", "Yes" trades the ship (and shows "ShipClearedPopup(Clone)"
+        /// The trade popup (PopupManager's prefab): "MessageText", "HardReward", "Yes" trades the ship (and shows "ShipClearedPopup(Clone)"
         /// with its "Ok"), "No" keeps it.
         /// </summary>
         public static UI.Popup.TradeShipPopup TradeShipPopupPrefab()
         {
             var popup = Placeholders.Prefab("TradeShipPopup", typeof(UI.Popup.TradeShipPopup)).GetComponent<UI.Popup.TradeShipPopup>();
+            Get<Text>(popup, "m_messageText").text = "%PLAYER%, trade this ship for celestium? The slot is left empty.";
             PrefabButtonCall.Add(Child<Button>("Yes", popup.transform), popup, nameof(UI.Popup.TradeShipPopup.Yes));
             PrefabButtonCall.Add(Child<Button>("No", popup.transform), popup, nameof(UI.Popup.Popup.Close));
             Object.DestroyImmediate(Get<UI.Popup.Popup>(popup, "m_shipClearedPopup").gameObject);
@@ -242,8 +252,9 @@ namespace Host
     }
 
     /// <summary>
-    /// A button of a prefab wired in the inspector to a method of the prefab: Instantiate copies no runtime listeners,
-    /// so each copy wires its own button, when it wakes, to its own (remapped) target.
+    /// A button of a prefab wired in the inspector to a method of the prefab (its parameters left at their defaults):
+    /// Instantiate copies no runtime listeners, so each copy wires its own button, when it wakes, to its own (remapped)
+    /// target.
     /// </summary>
     public sealed class PrefabButtonCall : MonoBehaviour
     {
@@ -259,8 +270,9 @@ namespace Host
 
         private void Awake()
         {
-            var method = m_target.GetType().GetMethod(m_method, System.Type.EmptyTypes);
-            GetComponent<Button>().onClick.AddListener(() => method.Invoke(m_target, null));
+            var method = System.Linq.Enumerable.First(m_target.GetType().GetMethods(), m => m.Name == m_method && System.Linq.Enumerable.All(m.GetParameters(), p => p.IsOptional));
+            var args = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(method.GetParameters(), p => p.DefaultValue));
+            GetComponent<Button>().onClick.AddListener(() => method.Invoke(m_target, args));
         }
     }
 }

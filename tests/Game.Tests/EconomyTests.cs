@@ -140,10 +140,10 @@ namespace Game.Tests
 
                 Setup.ClosePopups(game);
                 game.Run("click ProfileButton");
-                game.Run("call AchievementList AchievementView.Setup");
+                game.Run("click AchievementsButton");
                 var list = game.Tree("AchievementList");
-                Assert.Contains("AchievementTemplate(Clone)  Image UnlockedAchievement\n        Title  Text \"Iron League\"", list);
-                Assert.Contains("AchievementTemplate(Clone)  Image LockedAchievement\n        Title  Text \"Bronze League\"", list);
+                Assert.Contains("AchievementTemplate(Clone)#1  Image UnlockedAchievement\n        Title  Text \"Iron League\"", list);
+                Assert.Contains("AchievementTemplate(Clone)#2  Image LockedAchievement\n        Title  Text \"Bronze League\"", list);
             }
         }
 

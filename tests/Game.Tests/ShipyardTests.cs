@@ -252,7 +252,7 @@ namespace Game.Tests
                 game.Run("click ModsUI/Purchase/Buy");
                 game.WaitFor(() => TestGame.Find("ModUnlockedPopup(Clone)") != null, 5, "the mod");
 
-                Assert.Equal("ModName  Text \"Wing mounts (owned)\"", game.Tree("ModsUI/ModName"));
+                Assert.Equal("ModName  Text \"Wing mounts (owned)\" #66FF66", game.Tree("ModsUI/ModName"));
                 Assert.Null(TestGame.Find("ModsUI/Purchase"));
                 Assert.Equal((5000, 90), Currencies());
                 Assert.Equal(1, Shipyard.Instance.GetSlotData(0).mods);
@@ -322,6 +322,7 @@ namespace Game.Tests
 
                 game.Run("click YardUI/BottomNav/SellShipButton");
                 Assert.Equal("HardReward  Text \"1\"", game.Tree("TradeShipPopup(Clone)/HardReward"));
+                Assert.Contains("MessageText  Text \"default, trade this ship", game.Tree("TradeShipPopup(Clone)"));
                 game.Run("click TradeShipPopup(Clone)/Yes");
                 game.WaitFor(() => ShipyardUI.Instance.GetShip(0) == null, 5, "the trade");
 

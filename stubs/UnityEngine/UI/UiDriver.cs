@@ -105,7 +105,8 @@ namespace EngineStub
         /// <summary>
         /// What the screen shows of a UI component, for the host's tree: <c>Text "..."</c>, <c>Button (interactable)</c>,
         /// <c>Toggle on (not interactable)</c>, <c>Slider 0.25 (interactable)</c>, <c>InputField "..." (interactable)</c>,
-        /// <c>Image spriteName</c>. Null for other components, disabled graphics and an Image without a sprite.
+        /// <c>Image spriteName</c>; a graphic's colour follows when it is not white (<c>#66FF66</c>, with alpha when not
+        /// opaque). Null for other components, disabled graphics and a white Image without a sprite.
         /// </summary>
         public static string Describe(Component c)
         {
@@ -114,9 +115,9 @@ namespace EngineStub
                 case Graphic g when !g.enabled:
                     return null;
                 case Text t:
-                    return "Text " + Quote(t.text);
+                    return "Text " + Quote(t.text) + Colour(t);
                 case Image i:
-                    return i.sprite != null ? "Image " + i.sprite.name : null;
+                    return i.sprite != null || i.color != Color.white ? "Image" + (i.sprite != null ? " " + i.sprite.name : "") + Colour(i) : null;
                 case Button b:
                     return "Button" + State(b);
                 case Toggle t:
@@ -218,6 +219,14 @@ namespace EngineStub
         {
             try { a(); }
             catch (Exception e) { World.LogException(e); }
+        }
+
+        private static string Colour(Graphic g)
+        {
+            if (g.color == Color.white) return "";
+            int Byte(float v) => (int)Math.Round(Mathf.Clamp01(v) * 255);
+            var c = g.color;
+            return $" #{Byte(c.r):X2}{Byte(c.g):X2}{Byte(c.b):X2}" + (c.a < 1 ? $"{Byte(c.a):X2}" : "");
         }
 
         private static string State(Selectable s) => s.isActiveAndEnabled && s.IsInteractable() ? " (interactable)" : " (not interactable)";
