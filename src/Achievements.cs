@@ -409,6 +409,7 @@ public class Achievements : BehaviourSingleton<Achievements>
 		Increment(DailyClaimRewardsFriendsKey);
 		GetDaily();
 		SaveFile();
+		UploadFile();
 	}
 
 	private void OnDailyFreePurchase(DailyFreePurchasesEvent e)
@@ -416,6 +417,7 @@ public class Achievements : BehaviourSingleton<Achievements>
 		Increment(DailyFreePurchasesKey);
 		GetDaily();
 		SaveFile();
+		UploadFile();
 	}
 
 	private static SavedData Parse(string json)
