@@ -25,6 +25,22 @@ public class DailyQuestMonitor : BehaviourSingleton<DailyQuestMonitor>
         // must use the same culture.
         resetQuestDT = DateTime.Parse(Achievements.Instance.GetDailyQuestData("resetDayQuest"));
     }
+
+    void OnEnable()
+    {
+        EventManager.Attach<Achievements.AchievementsLoadedEvent>(OnAchievementsLoaded);
+    }
+
+    void OnDisable()
+    {
+        EventManager.Detach<Achievements.AchievementsLoadedEvent>(OnAchievementsLoaded);
+    }
+
+    // The login replaces the device's achievements with the server's copy, so the stamp is read again.
+    void OnAchievementsLoaded(Achievements.AchievementsLoadedEvent e)
+    {
+        Start();
+    }
     
     void Update()
     {
@@ -42,6 +58,7 @@ public class DailyQuestMonitor : BehaviourSingleton<DailyQuestMonitor>
         
         Achievements.Instance.ResetDaily();
         Achievements.Instance.SaveFile();
+        Achievements.Instance.UploadFile();
         Achievements.Instance.GetDaily();
         EventManager.Send(new ResetDaily());
 
