@@ -44,9 +44,12 @@ public class DailyQuestMonitor : BehaviourSingleton<DailyQuestMonitor>
     
     void Update()
     {
-        // Fires once a day: only after today's 08:00, and only when the last reset came before it.
-        // For example, last reset 07:59 and now 08:01.
-        if(GetCurrentDate() > GetCurrentResetDateTime() && resetQuestDT < GetCurrentResetDateTime())
+        // Fires when a reset time has passed since the last reset: today's 08:00 once it is past, else
+        // yesterday's. For example, last reset 07:59 and now 08:01, or two days ago at 10:00 and now 00:57.
+        var lastResetTime = GetCurrentResetDateTime();
+        if (GetCurrentDate() <= lastResetTime)
+            lastResetTime = lastResetTime.AddDays(-1);
+        if (resetQuestDT < lastResetTime)
             ResetDaily();
     }
 
