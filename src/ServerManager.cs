@@ -543,7 +543,8 @@ public class ServerManager : BehaviourSingleton<ServerManager>
     // ---------------- ships ----------------
 
     /// <summary>
-    /// Reloads the slots; ends with ShipsLoadedEvent (the repair timers are set on the Shipyard first).
+    /// Reloads the slots; ends with ShipsLoadedEvent (TimersLoadedEvent first, once the repair timers are set on the
+    /// Shipyard).
     /// </summary>
     public void LoadShips()
     {
@@ -552,7 +553,7 @@ public class ServerManager : BehaviourSingleton<ServerManager>
 
     private void ApplyShips(JObject reply)
     {
-        ApplyTimers(reply);
+        ApplyTimersAndSend(reply);
         EventManager.Send(new ShipsLoadedEvent { Ships = reply["ships"].ToObject<string[]>() });
     }
 
