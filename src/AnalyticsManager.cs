@@ -16,7 +16,7 @@ public class AnalyticsManager : BehaviourSingleton<AnalyticsManager>
 	public void TrackLeagueIncrease(string league)
 	{
 		// Not "League": the trackers' required data holds that key already (the league of the new rating).
-		TrackerManager.Instance.SendEvent(TrackEventName.TE_LeagueUp, "NewLeague", league);
+		TrackerManager.Instance.SendEvent(TrackEventName.TE_LeagueUp, "NewLeague", BehaviourSingleton<Utils.Localization.Localizer>.Instance.ConvertLang(league, "english"));
 	}
 
 	public void TrackFacebookLogin(string place)
