@@ -85,10 +85,10 @@ namespace Game.Tests
             {
                 game.Run("click DailyQuestButton");
                 DailyQuestMonitor.Instance.CompleteDaily();
-                var monitor = DailyQuestMonitor.Instance;
-                var tomorrow = monitor.GetCurrentDate().Date.AddDays(1);
+                // The next 08:00 (the login has reset the new player's quests).
+                var eight = DailyQuestMonitor.Instance.GetCurrentDate().AddSeconds(SecondsToEight());
 
-                SetClock(tomorrow.AddHours(8).AddSeconds(-3));
+                SetClock(eight.AddSeconds(-3));
                 game.Run("wait 1");
                 Assert.Equal(20, Achievements.Instance.Get("Daily20Battles"));
 
@@ -100,9 +100,71 @@ namespace Game.Tests
 
                 // Later that day the counters keep what is played.
                 Achievements.Instance.Set("Daily20Battles", 4);
-                SetClock(tomorrow.AddHours(20));
+                SetClock(eight.AddHours(12));
                 game.Run("wait 1");
                 Assert.Equal(4, Achievements.Instance.Get("Daily20Battles"));
+            }
+        }
+
+        [Fact]
+        public void DailyCountersAndTheirResetSurviveARestart()
+        {
+            var game = TestGame.Start();
+            try
+            {
+                game.Boot();
+                game = game.RestartWithProfile(p => p["level"] = 5);
+                game.Boot();
+                game.Run("click FreeBundleButton");
+                game.Run("wait 1");
+
+                game = game.Restart();
+                game.Boot();
+                game.Run("click DailyQuestButton");
+                Assert.Contains("Counter  Text \"1/1\"", game.Tree("DailyTask7"));
+
+                SetClock(DailyQuestMonitor.Instance.GetCurrentDate().Date.AddDays(1).AddHours(8));
+                game.Run("wait 1");
+                game = game.Restart();
+                game.Boot();
+                game.Run("click DailyQuestButton");
+                Assert.Contains("Counter  Text \"0/1\"", game.Tree("DailyTask7"));
+            }
+            finally
+            {
+                game.Dispose();
+            }
+        }
+
+        [Fact]
+        public void DailyQuestsResetAfterAMissedDay()
+        {
+            var day = DateTime.UtcNow.Date.AddDays(1);
+            var game = TestGame.Start();
+            try
+            {
+                game.Boot();
+                // The last reset at 10:00 tomorrow, so that nothing is due at login, and progress since.
+                game = game.RestartWithProfile(p =>
+                {
+                    p["level"] = 5;
+                    var achievements = JObject.Parse((string)p["achievements"]);
+                    achievements["dailyQuestData"]["resetDayQuest"] = day.AddHours(10).ToString("G");
+                    achievements["values"]["Daily20Battles"] = 5;
+                    p["achievements"] = achievements.ToString();
+                });
+                game.Boot();
+                game.Run("click DailyQuestButton");
+                Assert.Contains("Counter  Text \"5/12\"", game.Tree("DailyTask1"));
+
+                // Two days on at 00:57: that day's 08:00 is ahead, the day before's has passed.
+                SetClock(day.AddDays(2).AddMinutes(57));
+                game.Run("wait 1");
+                Assert.Contains("Counter  Text \"0/12\"", game.Tree("DailyTask1"));
+            }
+            finally
+            {
+                game.Dispose();
             }
         }
 
