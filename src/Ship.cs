@@ -816,7 +816,7 @@ public class Ship : MonoBehaviour
 
 	public void ClearUndos()
 	{
-		m_settledData = null;
+		m_settledData = GetData();
 		if (m_undos.Count == 0)
 			return;
 		m_undos.Clear();

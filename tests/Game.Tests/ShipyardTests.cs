@@ -85,6 +85,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnUndoAfterAnAcceptPutsAMovedModuleBack()
+        {
+            using (var game = Veteran())
+            {
+                BuyScout(game);
+                game.Run("click EditShipButton");
+                game.Run("click BuildUI/CostPanel/Accept");
+                game.Run("click EditShipButton");
+                game.Run("drag Ship0/Cell_0_1 Ship0/Cell_0_2 1");
+                Assert.Equal(Layout(ScoutStart.Replace("Armor1x1@0,1", "Armor1x1@0,2")), Layout(0));
+                game.Run("click BuildUI/UndoButton");
+                Assert.Equal(Layout(ScoutStart), Layout(0));
+            }
+        }
+
+        [Fact]
         public void DropsOverOtherModulesReplaceThemAndOffTheHullOrOnTheWrongCellDropNothing()
         {
             using (var game = Veteran())
