@@ -733,10 +733,11 @@ public class FirstTimeFlow : BehaviourSingleton<FirstTimeFlow>
         m_flowDatas[FlowState.Build1].OnEnterYard = ShowDialog;
 
         // Once the ship is modified, the module UI is locked so the player can only accept the
-        // build, and the accept button is highlighted.
+        // build, the state's last dialog shows and the accept button is highlighted.
         m_flowDatas[FlowState.Build1].OnShipModifyComplete = () =>
         {
             NonPersistentSingleton<UI.ModuleUIHandler>.Instance.Locked = true;
+            m_dialogIndex = data.dialogs.Length - 1;
             ShowDialogHighlightAccept();
         };
 

@@ -671,7 +671,8 @@ public class Ship : MonoBehaviour
 
 	/// <summary>
 	/// Puts the module on the ship with its origin at (x, y). A player's placement bounces the module and counts for
-	/// the tutorial, which is told once the ship is as its build step wants it.
+	/// the tutorial, which is told once the ship is as its build step wants it; before that, the first build shows its
+	/// next dialog.
 	/// </summary>
 	public void PlaceModule(int x, int y, Module module, bool byPlayer)
 	{
@@ -727,6 +728,8 @@ public class Ship : MonoBehaviour
 
 		if (complete && flow.OnShipModifyComplete != null)
 			flow.OnShipModifyComplete();
+		else if (flow.isFirstShipBuild)
+			BehaviourSingleton<FirstTimeFlow>.Instance.ShowDialog();
 	}
 
 	/// <summary>

@@ -28,8 +28,13 @@ namespace Game.Tests
 
                 game.Run("click EditShipButton");
                 Assert.Null(TestGame.Find("BuildUI/CostPanel/Accept"));
+                // Each cannon brings the build's next dialog; the last cannon, the one that asks for Accept.
                 game.Run("drag ModuleButtonPrefab(Clone) Ship0/Cell_1_2");
+                game.Run("wait 2");
+                Assert.Contains("Text \"Well done! Add another cannon.\"", game.Tree("PopupManager"));
                 game.Run("drag ModuleButtonPrefab(Clone) Ship0/Cell_1_3");
+                game.Run("wait 2");
+                Assert.Contains("Text \"Your ship is ready. Tap Accept to save it.\"", game.Tree("PopupManager"));
                 game.Run("click BuildUI/CostPanel/Accept");
                 game.WaitFor(() => Slot(game, 0).Value<bool>("battleReady"), 5, "the upload");
 
