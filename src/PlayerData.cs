@@ -72,7 +72,7 @@ public class PlayerData : Singleton<PlayerData>
 	}
 
 	/// <summary>
-	/// Raised when the stored level changes.
+	/// Raised when the stored level changes, but not when the login first fills it.
 	/// </summary>
 	public event Action PlayerLevelChanged;
 
@@ -200,8 +200,9 @@ public class PlayerData : Singleton<PlayerData>
         set
         {
             if (m_playerLevel == value) return;
+            var levelUp = m_playerLevel != 0;
             m_playerLevel = value;
-            PlayerLevelChanged?.Invoke();
+            if (levelUp) PlayerLevelChanged?.Invoke();
         }
 	}
 

@@ -265,7 +265,7 @@ namespace Game.Tests
                     game.WaitFor(() => Scene == "PlayerMenu" && TestGame.Find("YardUI/BottomNav/BattleButton") != null, 30, "the yard");
                 }
 
-                game.Run("click PremiumModulePopup(Clone)/Close");
+                game.Run("wait 1");
                 Assert.Equal("", game.Run("click PlayerMenu/MainMenu/SocialButton"));
                 game.WaitFor(() => TestGame.Find("Leaderboard/PlayerList/LeagueTemplate(Clone)") != null, 10, "the leaderboard");
                 var rows = TestGame.Find("Leaderboard/PlayerList").transform.Cast<Transform>().Select(t => t.gameObject).Where(g => g.activeSelf).ToList();

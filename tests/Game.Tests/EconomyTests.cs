@@ -235,11 +235,8 @@ namespace Game.Tests
         {
             using (var game = Setup.Veteran(2))
             {
-                // Level 3 came with the login: the offer waits for the menu's next load.
-                Assert.Null(TestGame.Find("PremiumModulePopup(Clone)"));
+                // Level 3 came with the login, no level-up: no offer, not even on the menu's next load.
                 ReloadMenu(game);
-                Assert.Contains("NameText  Text \"Missile1x2\"", game.Tree("PremiumModulePopup(Clone)"));
-                game.Run("click PremiumModulePopup(Clone)/Close");
                 Assert.Null(TestGame.Find("PremiumModulePopup(Clone)"));
 
                 Setup.Cheat(game, Cheats.CheatType.Level, 1);
