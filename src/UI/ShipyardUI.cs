@@ -491,25 +491,28 @@ namespace UI
 
 		/// <summary>
 		/// Buys the ship type into the current slot, for soft or hard currency (a ship above the player's level only for
-		/// hard). A player who can't pay gets the not-enough popup; a slot that holds a ship asks first.
+		/// hard). A player short of soft is offered to spend it all and pay the rest in hard (topUp); a player who can't
+		/// pay gets the not-enough popup; a slot that holds a ship asks first.
 		/// </summary>
-		public void BuyShip(Blueprint blueprint, bool useHard)
+		public void BuyShip(Blueprint blueprint, bool useHard, bool topUp = false)
 		{
 			var player = Data.PlayerData.Instance;
 			var locked = blueprint.requiredLevel > player.PlayerLevel;
 			if (locked && !useHard)
 				return;
 
-			if (useHard && blueprint.hardCost > player.HardCurrency)
+			var rest = useHard ? blueprint.hardCost
+				: Mathf.CeilToInt(blueprint.hardCost * (1 - (float) player.SoftCurrency / blueprint.cost));
+			if ((useHard || topUp) && rest > player.HardCurrency)
 			{
 				BehaviourSingleton<PopupManager>.Instance.ShowNotEnoughHard();
 				return;
 			}
 
-			if (!useHard && blueprint.cost > player.SoftCurrency)
+			if (!useHard && !topUp && blueprint.cost > player.SoftCurrency)
 			{
-				BehaviourSingleton<PopupManager>.Instance.ShowNotEnoughSoft(player.SoftCurrency, blueprint.hardCost,
-					() => BuyShip(blueprint, true));
+				BehaviourSingleton<PopupManager>.Instance.ShowNotEnoughSoft(player.SoftCurrency, rest,
+					() => BuyShip(blueprint, false, true));
 				return;
 			}
 
