@@ -334,6 +334,8 @@ namespace Game.Tests
                 Assert.Equal(93f, armour.health, 3);
                 ship.DealDamageAt(10, at, true, 6, true);       // a laser keeps the module's reflect share, 0.3
                 Assert.Equal(90f, armour.health, 3);
+                ship.DealDamageAt(10, new IntVector2(1, 1), true, 6, true); // all of it on the reactor, 1
+                Assert.Equal(20f, ship.GetCell(new IntVector2(1, 1)).GetModule().health, 3);
                 ship.DealDamageAt(5, new IntVector2(2, 1), false); // an empty cell
                 Assert.Equal(90f, armour.health, 3);
 
