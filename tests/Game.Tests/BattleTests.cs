@@ -351,7 +351,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AModuleExplosionHitsEachNeighbourOnceAndAShieldAbsorbsUntilItsRegenerationRunsOut()
+        public void AModuleExplosionHitsEachNeighbourOnceAMineHitsTheHullThatSetsItOffAndAShieldAbsorbsUntilItsRegenerationRunsOut()
         {
             using (var game = PlayerWithShip(Frigate))
             {
@@ -365,6 +365,23 @@ namespace Game.Tests
                 // (armour 3) and the 2x2 reactor at (1,2), which has two cells in reach but is hit once.
                 Assert.Equal(new[] { ("Armor1x1", 12f), ("Engine1x1", 15f), ("Reactor1x1", 1000f), ("Reactor2x2", 15f) },
                     hits.OrderBy(h => h.name));
+
+                // A mine 1.8 beside the enemy Scout's hull, where its cells are empty: the hull sets it off, and it
+                // explodes on the first module on its way to the centre, the cannon at (1,2).
+                BehaviourSingleton<BattleManager>.Instance.ContinueBattle();
+                var enemy = Ships.Single(s => s.Side == BattleManager.EnemySide);
+                var mine = (ShipBuilding.Projectiles.Mine)NonPersistentSingleton<ProjectileCache>.Instance.Spawn(
+                    Field<ShipBuilding.Projectiles.Mine>(ship.GetComponentInChildren<MineLauncher>(), "m_minePrefab"));
+                mine.SetSide(BattleManager.FriendSide);
+                (mine.aliveTime, mine.damage, mine.explosionRadius) = (20f, 25f, 2f);
+                mine.transform.position = enemy.transform.position + enemy.transform.right * 3.3f;
+                hits.Clear();
+                EventManager.Attach(onDamaged);
+                World.Run(1);
+                EventManager.Detach(onDamaged);
+                Assert.False(mine.gameObject.activeSelf);
+                Assert.Contains(("Ballistic1x1", 25f), hits);
+                BehaviourSingleton<BattleManager>.Instance.PauseBattle();
 
                 var shield = UnityEngine.Object.FindObjectsOfType<EnergyShield>().Single(s => s.side == BattleManager.FriendSide);
                 var bubble = shield.GetComponent<CircleCollider2D>();

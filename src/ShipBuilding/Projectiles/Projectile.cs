@@ -162,13 +162,13 @@ namespace ShipBuilding.Projectiles
         }
 
         /// <summary>
-        /// A moving projectile explodes at the first cell along its path that the ship reports; one lying still
-        /// explodes where it is.
+        /// A moving projectile explodes at the first cell along its path that the ship reports; one lying still (a mine,
+        /// which the hull sets off from up to its explosion radius away) at the first such cell on its way to the centre.
         /// </summary>
         private Vector3 ImpactPoint(Ship ship, RaycastHit2D hit, Vector2 move)
         {
             if (move.sqrMagnitude < 1e-8f)
-                return transform.position;
+                move = ship.transform.position - transform.position;
 
             IntVector2 cellPosition = ship.GetCellPos(move.normalized, hit.point, hit.distance);
             ShipCell cell = ship.GetCell(cellPosition);
