@@ -743,9 +743,10 @@ public class ServerManager : BehaviourSingleton<ServerManager>
 
     /// <summary>
     /// Starts an FFA battle with the player's FFA ships; FfaBattleResultsReceived turns true when the server's
-    /// result is in FfaBattleResultData (FFABattle replays it and adds its rewards).
+    /// result is in FfaBattleResultData (FFABattle replays it and adds its rewards). A refusal is shown, then
+    /// onRefused runs.
     /// </summary>
-    public void StartFfaBattle()
+    public void StartFfaBattle(Action onRefused)
     {
         FfaBattleResultsReceived = false;
         FfaBattleResultData = null;
@@ -753,6 +754,10 @@ public class ServerManager : BehaviourSingleton<ServerManager>
         {
             FfaBattleResultData = reply["result"].ToObject<FFADataTorlevik>();
             FfaBattleResultsReceived = true;
+        }, reason =>
+        {
+            ShowError(reason);
+            onRefused();
         });
     }
 

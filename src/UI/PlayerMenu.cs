@@ -157,13 +157,18 @@ namespace UI
         }
 
         /// <summary>
-        /// Starts a fleet arena battle: the server fights it, the replay shows its result.
+        /// Starts a fleet arena battle: the server fights it, the replay shows its result. A refusal leaves the menu as
+        /// it was.
         /// </summary>
         public void GoToFFA()
         {
             Switch(PlayerMenuTabType.FFA);
             SetFFAWindowActive(false);
-            BehaviourSingleton<ServerManager>.Instance.StartFfaBattle();
+            BehaviourSingleton<ServerManager>.Instance.StartFfaBattle(() =>
+            {
+                SetFFAWindowActive(true);
+                _ffaBattle.gameObject.SetActive(false);
+            });
             _ffaBattle.gameObject.SetActive(true);
         }
 
