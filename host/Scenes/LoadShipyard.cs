@@ -135,7 +135,8 @@ namespace Host
             WireYesNo(offer);
             Set(manager, "m_specialOfferPopupPrefab", offer);
 
-            // The yes/no popups answer with their "Yes" and "No" buttons; the free gift's yes is its TakeButton.
+            // The yes/no popups answer with their "Yes" and "No" buttons (the free gift's yes is its TakeButton), the OK
+            // popup with its "Ok".
             foreach (var field in new[] { "m_yesNoPopupPrefab", "m_loginConfirmPopupPrefab", "m_notEnoughSoftPopupPrefab", "m_referredShipPopupPrefab", "m_starterPackPopupPrefab", "m_freeOfferPopupPrefab" })
             {
                 var type = typeof(PopupManager).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).FieldType;
@@ -143,6 +144,9 @@ namespace Host
                 WireYesNo(yesNo, yesNo is FreeOfferPopup ? Get<Button>(yesNo, "_takeButton") : null);
                 Set(manager, field, yesNo);
             }
+            var ok = Placeholders.Prefab("OkPopupPrefab", typeof(GenericPopup)).GetComponent<GenericPopup>();
+            PrefabButtonCall.Add(Child<Button>("Ok", ok.transform), ok, nameof(GenericPopup.OnButton));
+            Set(manager, "m_okPopupPrefab", ok);
             var notEnoughHard = Placeholders.Prefab("NotEnoughHardPopupPrefab", typeof(NotEnoughHardPopup)).GetComponent<NotEnoughHardPopup>();
             PrefabButtonCall.Add(Child<Button>("Shop", notEnoughHard.transform), notEnoughHard, nameof(NotEnoughHardPopup.CloseAndShowShop));
             PrefabButtonCall.Add(Child<Button>("Close", notEnoughHard.transform), notEnoughHard, nameof(Popup.Close));
