@@ -20,14 +20,12 @@ namespace BestHTTP
         public string Message { get; internal set; }
         public bool IsSuccess => StatusCode >= 200 && StatusCode < 300;
         public string DataAsText { get; internal set; }
-        public byte[] Data => System.Text.Encoding.UTF8.GetBytes(DataAsText ?? "");
     }
 
     public class HTTPRequest
     {
         private static readonly HttpClient s_client = new HttpClient();
         private static readonly ConcurrentQueue<Action> s_finished = new ConcurrentQueue<Action>();
-        private static int s_pending;
         private readonly List<KeyValuePair<string, string>> m_fields = new List<KeyValuePair<string, string>>();
 
         static HTTPRequest()
@@ -39,8 +37,6 @@ namespace BestHTTP
             };
         }
 
-        public HTTPRequest(Uri uri) : this(uri, HTTPMethods.Get, null) { }
-        public HTTPRequest(Uri uri, OnRequestFinishedDelegate callback) : this(uri, HTTPMethods.Get, callback) { }
         public HTTPRequest(Uri uri, HTTPMethods method) : this(uri, method, null) { }
 
         public HTTPRequest(Uri uri, HTTPMethods method, OnRequestFinishedDelegate callback)
@@ -58,9 +54,6 @@ namespace BestHTTP
         public Exception Exception { get; private set; }
         public TimeSpan Timeout { get; set; } = TimeSpan.FromSeconds(60);
 
-        /// <summary>Requests sent and not yet answered on the frame loop (a test waits for none).</summary>
-        public static int Pending => s_pending;
-
         public void AddField(string name, string value) => m_fields.Add(new KeyValuePair<string, string>(name, value ?? ""));
 
         /// <summary>
@@ -70,7 +63,6 @@ namespace BestHTTP
         public HTTPRequest Send()
         {
             State = HTTPRequestStates.Processing;
-            System.Threading.Interlocked.Increment(ref s_pending);
             try
             {
                 var message = new HttpRequestMessage(new HttpMethod(MethodType.ToString().ToUpperInvariant()), Uri);
@@ -95,12 +87,9 @@ namespace BestHTTP
             }
             s_finished.Enqueue(() =>
             {
-                System.Threading.Interlocked.Decrement(ref s_pending);
                 Callback?.Invoke(this, Response);
             });
             return this;
         }
-
-        public void Abort() => State = HTTPRequestStates.Aborted;
     }
 }

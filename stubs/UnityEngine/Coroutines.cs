@@ -21,8 +21,6 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -54,13 +52,6 @@ namespace UnityEngine
         private readonly Func<bool> m_predicate;
         public WaitUntil(Func<bool> predicate) { m_predicate = predicate; }
         public override bool keepWaiting => !m_predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_predicate;
-        public WaitWhile(Func<bool> predicate) { m_predicate = predicate; }
-        public override bool keepWaiting => m_predicate();
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -107,12 +98,6 @@ namespace UnityEngine
         internal static void Stop(MonoBehaviour owner, IEnumerator routine)
         {
             foreach (var c in s_running.Where(c => c.m_owner == (object)owner && c.m_root == routine).ToArray())
-                Stop(owner, c);
-        }
-
-        internal static void StopByName(MonoBehaviour owner, string name)
-        {
-            foreach (var c in s_running.Where(c => c.m_owner == (object)owner && c.m_root.GetType().Name.Contains("<" + name + ">")).ToArray())
                 Stop(owner, c);
         }
 
@@ -209,9 +194,6 @@ namespace UnityEngine
 
         internal static void Cancel(MonoBehaviour owner, string method) =>
             s_entries.RemoveAll(e => e.Owner == (object)owner && (method == null || e.Method == method));
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method) =>
-            s_entries.Any(e => e.Owner == (object)owner && (method == null || e.Method == method));
 
         internal static void Run()
         {

@@ -30,13 +30,9 @@ namespace UnityEngine
 
         public static event LogCallback logMessageReceived;
         public static event LogCallback logMessageReceivedThreaded;
-        public static event Action quitting;
 
         public static int targetFrameRate { get; set; } = 30;
-        public static bool isPlaying => true;
         public static RuntimePlatform platform => RuntimePlatform.Android;
-        public static string version => "1.11";
-        public static string identifier => "com.example.game";
 
         public static string persistentDataPath
         {
@@ -69,8 +65,6 @@ namespace UnityEngine
             logMessageReceived?.Invoke(condition, stack, type);
             logMessageReceivedThreaded?.Invoke(condition, stack, type);
         }
-
-        internal static void RaiseQuitting() => quitting?.Invoke();
     }
 
     public static class Debug
@@ -78,20 +72,10 @@ namespace UnityEngine
         public static bool isDebugBuild => true;
 
         public static void Log(object message) => Write(LogType.Log, message);
-        public static void Log(object message, Object context) => Write(LogType.Log, message);
         public static void LogWarning(object message) => Write(LogType.Warning, message);
-        public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
         public static void LogError(object message) => Write(LogType.Error, message);
-        public static void LogError(object message, Object context) => Write(LogType.Error, message);
         public static void LogException(Exception e) => Write(LogType.Exception, e.GetType().Name + ": " + e.Message, e.StackTrace);
-        public static void LogException(Exception e, Object context) => LogException(e);
-        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
 
         /// <summary>Every line logged since the world started: the log a test reads.</summary>
         public static readonly List<string> History = new List<string>();
@@ -104,18 +88,6 @@ namespace UnityEngine
             if (World.EchoLog) Console.WriteLine(line + (type == LogType.Exception ? "\n" + stack : ""));
             Application.RaiseLog(text, stack ?? "", type);
         }
-    }
-
-    public interface ILogger
-    {
-        bool logEnabled { get; set; }
-        void Log(object message);
-    }
-
-    internal class Logger : ILogger
-    {
-        public bool logEnabled { get; set; } = true;
-        public void Log(object message) { if (logEnabled) Debug.Log(message); }
     }
 
     public static class PlayerPrefs
@@ -132,10 +104,8 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) { s_values[key] = (long)value; Save(); }
-        public static void SetFloat(string key, float value) { s_values[key] = (double)value; Save(); }
         public static void SetString(string key, string value) { s_values[key] = value; Save(); }
         public static int GetInt(string key, int defaultValue = 0) => s_values.TryGetValue(key, out var v) && (v is long || v is double) ? Convert.ToInt32(v) : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0) => s_values.TryGetValue(key, out var v) && (v is long || v is double) ? Convert.ToSingle(v) : defaultValue;
         public static string GetString(string key, string defaultValue = "") => s_values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static bool HasKey(string key) => s_values.ContainsKey(key);
         public static void DeleteKey(string key) { s_values.Remove(key); Save(); }
@@ -151,13 +121,7 @@ namespace UnityEngine
         public TextAsset(string text) { m_bytes = System.Text.Encoding.UTF8.GetBytes(text); }
         internal TextAsset(byte[] bytes) { m_bytes = bytes; }
         public string text => System.Text.Encoding.UTF8.GetString(m_bytes).TrimStart('\uFEFF');
-        public byte[] bytes => m_bytes;
         public override string ToString() => text;
-    }
-
-    public class ResourceRequest : AsyncOperation
-    {
-        public Object asset { get; internal set; }
     }
 
     public static class Resources
@@ -173,7 +137,6 @@ namespace UnityEngine
         public static string Folder => Path.Combine(AppContext.BaseDirectory, "Resources");
 
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-        public static Object Load(string path) => Load(path, typeof(Object));
 
         public static Object Load(string path, Type type)
         {
@@ -209,9 +172,6 @@ namespace UnityEngine
             return art;
         }
 
-        public static T[] LoadAll<T>(string path) where T : Object => new T[0];
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object => new ResourceRequest { asset = Load<T>(path), isDone = true };
-        public static ResourceRequest LoadAsync(string path) => new ResourceRequest { asset = Load(path), isDone = true };
         public static void UnloadAsset(Object o) { }
 
         private static TextAsset LoadText(string path)

@@ -9,9 +9,7 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress => isDone ? 1 : allowSceneActivation ? 0 : 0.9f;
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
 
         internal void Complete()
@@ -33,10 +31,7 @@ namespace UnityEngine.SceneManagement
         internal readonly SceneData m_data;
         internal Scene(SceneData data) { m_data = data; }
         public string name => m_data?.Name ?? "";
-        public int buildIndex => m_data?.BuildIndex ?? -1;
         public int handle => m_data?.Handle ?? 0;
-        public bool isLoaded => m_data != null && m_data.IsLoaded;
-        public string path => "Assets/Scenes/" + name + ".unity";
         public bool IsValid() => m_data != null;
         public GameObject[] GetRootGameObjects() => m_data?.Roots.Where(g => !g.m_destroyed).ToArray() ?? new GameObject[0];
         public static bool operator ==(Scene a, Scene b) => a.m_data == b.m_data;
@@ -73,16 +68,10 @@ namespace UnityEngine.SceneManagement
 
         /// <summary>Loads at the end of the current frame, as the engine does.</summary>
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
-        public static void LoadScene(int index) => LoadScene(NameOf(index), LoadSceneMode.Single);
-        public static void LoadScene(int index, LoadSceneMode mode) => LoadScene(NameOf(index), mode);
         public static void LoadScene(string sceneName, LoadSceneMode mode) => Queue(sceneName, mode);
 
         public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(int index) => LoadSceneAsync(NameOf(index), LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(int index, LoadSceneMode mode) => LoadSceneAsync(NameOf(index), mode);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => Queue(sceneName, mode);
-
-        private static string NameOf(int index) => index >= 0 && index < World.SceneNames.Count ? World.SceneNames[index] : null;
 
         private static AsyncOperation Queue(string name, LoadSceneMode mode)
         {
@@ -112,7 +101,6 @@ namespace UnityEngine.SceneManagement
         {
             foreach (var root in data.Roots.ToArray())
                 World.DestroyNow(root);
-            data.IsLoaded = false;
             World.s_scenes.Remove(data);
             sceneUnloaded?.Invoke(new Scene(data));
         }
@@ -139,7 +127,6 @@ namespace UnityEngine.SceneManagement
             Placeholders.FillScene(data.Roots);
             World.Resume();
             if (mode == LoadSceneMode.Additive) World.s_activeScene = previous;
-            data.IsLoaded = true;
             s_levelLoadTime = World.Time;
             sceneLoaded?.Invoke(new Scene(data), mode);
             if (mode == LoadSceneMode.Single) activeSceneChanged?.Invoke(old, new Scene(data));

@@ -19,9 +19,6 @@ namespace UnityEngine
         public override Transform transform => this;
         public Transform parent { get { return m_parent; } set { SetParent(value, true); } }
         public Transform root { get { var t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
-        public int childCount => m_children.Count;
-
-        public Transform GetChild(int index) => m_children[index];
 
         public IEnumerator GetEnumerator() => m_children.ToArray().GetEnumerator();
 
@@ -48,7 +45,6 @@ namespace UnityEngine
         public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; } }
         public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value; } }
         public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; } }
-        public Vector3 localEulerAngles { get { return m_localRotation.eulerAngles; } set { m_localRotation = Quaternion.Euler(value); } }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 
         public Vector3 lossyScale => m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale);
@@ -65,13 +61,9 @@ namespace UnityEngine
             set { m_localPosition = m_parent == null ? value : m_parent.InverseTransformPoint(value); }
         }
 
-        public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
         public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
-        public Vector3 forward => rotation * Vector3.forward;
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
-        public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
 
         public Vector3 InverseTransformPoint(Vector3 p)
         {
@@ -80,9 +72,6 @@ namespace UnityEngine
             return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
         }
 
-        public void Translate(Vector3 t) => Translate(t, Space.Self);
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
-        public void Translate(Vector3 t, Space space) => position += space == Space.Self ? TransformDirection(t) : t;
         public void Rotate(Vector3 euler) => Rotate(euler, Space.Self);
         public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
         public void Rotate(Vector3 euler, Space space)
@@ -91,9 +80,6 @@ namespace UnityEngine
             if (space == Space.Self) m_localRotation = m_localRotation * q;
             else rotation = q * rotation;
         }
-        public void Rotate(Vector3 axis, float angle) => m_localRotation = m_localRotation * Quaternion.AngleAxis(angle, axis);
-        public void LookAt(Vector3 target) { var d = target - position; if (d.sqrMagnitude > 0) rotation = Quaternion.LookRotation(d, Vector3.up); }
-        public void LookAt(Transform target) => LookAt(target.position);
 
         public Transform Find(string n)
         {
@@ -126,9 +112,6 @@ namespace UnityEngine
 
     public partial class RectTransform : Transform
     {
-        public enum Axis { Horizontal, Vertical }
-        public enum Edge { Left, Right, Top, Bottom }
-
         [NonSerialized] public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
         [NonSerialized] public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
         [NonSerialized] public Vector2 pivot = new Vector2(0.5f, 0.5f);
@@ -149,12 +132,6 @@ namespace UnityEngine
         {
             get { return anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot); }
             set { var d = value - offsetMax; sizeDelta += d; anchoredPosition += Vector2.Scale(d, pivot); }
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            if (axis == Axis.Horizontal) sizeDelta = new Vector2(size, sizeDelta.y);
-            else sizeDelta = new Vector2(sizeDelta.x, size);
         }
 
     }

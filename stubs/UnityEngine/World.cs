@@ -13,9 +13,7 @@ namespace EngineStub
     public class SceneData
     {
         public string Name;
-        public int BuildIndex;
         public int Handle;
-        public bool IsLoaded;
         public readonly List<GameObject> Roots = new List<GameObject>();
     }
 
@@ -35,7 +33,6 @@ namespace EngineStub
         private static readonly Dictionary<string, Action> s_sceneBuilders = new Dictionary<string, Action>();
         private static readonly List<string> s_sceneOrder = new List<string>();
         internal static readonly List<SceneData> s_scenes = new List<SceneData>();
-        private static readonly List<Action> s_endOfFrame = new List<Action>();
         private static int s_suspend;
         private static readonly List<Action<List<GameObject>>> s_beforeAwake = new List<Action<List<GameObject>>>();
         private static int s_nextSceneHandle;
@@ -73,7 +70,6 @@ namespace EngineStub
             s_destroyQueue.Clear();
             s_pendingActivation.Clear();
             s_scenes.Clear();
-            s_endOfFrame.Clear();
             s_suspend = 0;
             s_beforeAwake.Clear();
             Coroutines.Clear();
@@ -87,12 +83,12 @@ namespace EngineStub
             DataFolder = System.IO.Path.GetFullPath(dataFolder);
             System.IO.Directory.CreateDirectory(DataFolder);
             PlayerPrefs.Reload();
-            s_ddolScene = new SceneData { Name = "DontDestroyOnLoad", BuildIndex = -1, Handle = -1, IsLoaded = true };
-            s_activeScene = new SceneData { Name = "", BuildIndex = -1, Handle = ++s_nextSceneHandle, IsLoaded = true };
+            s_ddolScene = new SceneData { Name = "DontDestroyOnLoad", Handle = -1 };
+            s_activeScene = new SceneData { Name = "", Handle = ++s_nextSceneHandle };
             s_scenes.Add(s_activeScene);
         }
 
-        /// <summary>Registers the builder that creates the root objects of a scene; the order gives build indices.</summary>
+        /// <summary>Registers the builder that creates the root objects of a scene.</summary>
         public static void RegisterScene(string name, Action builder)
         {
             if (!s_sceneOrder.Contains(name)) s_sceneOrder.Add(name);
@@ -124,7 +120,6 @@ namespace EngineStub
                         CallMessage(b, "LateUpdate");
                 Ticking?.Invoke();
                 Coroutines.Run(true);
-                foreach (var a in s_endOfFrame.ToArray()) { s_endOfFrame.Remove(a); Guard(a); }
                 ProcessDestroys();
                 SceneManager.ProcessLoads();
                 UnityEngine.Input.EndFrame();
@@ -153,8 +148,6 @@ namespace EngineStub
             }
             return true;
         }
-
-        public static void AtEndOfFrame(Action a) => s_endOfFrame.Add(a);
 
         /// <summary>The application goes to the background (true) or comes back (false): OnApplicationPause to every live behaviour.</summary>
         public static void SetPaused(bool paused)
@@ -526,7 +519,7 @@ namespace EngineStub
 
         internal static SceneData NewScene(string name)
         {
-            var data = new SceneData { Name = name, BuildIndex = s_sceneOrder.IndexOf(name), Handle = ++s_nextSceneHandle };
+            var data = new SceneData { Name = name, Handle = ++s_nextSceneHandle };
             s_scenes.Add(data);
             return data;
         }

@@ -118,11 +118,5 @@ namespace Zenject
     public class ConcreteIdBinder : FromBinder
     {
         internal ConcreteIdBinder(Binding binding) : base(binding) { }
-
-        public FromBinder WithId(object identifier)
-        {
-            m_binding.Id = identifier;
-            return new FromBinder(m_binding);
-        }
     }
 }

@@ -92,12 +92,6 @@ namespace Zenject
             return (T)Resolve(typeof(T), null, false, "Resolve<" + PrettyName(typeof(T)) + ">()");
         }
 
-        /// <summary>The bound object, or null when nothing is bound to <typeparamref name="T"/>.</summary>
-        public T TryResolve<T>() where T : class
-        {
-            return (T)Resolve(typeof(T), null, true, "TryResolve<" + PrettyName(typeof(T)) + ">()");
-        }
-
         internal object Resolve(Type contract, object id, bool optional, string requester)
         {
             List<Binding> matches = null;

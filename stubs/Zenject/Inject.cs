@@ -5,7 +5,7 @@ namespace Zenject
 {
     /// <summary>
     /// Marks a field, property, method or constructor that the container fills. An Optional injection that finds no
-    /// binding leaves the member as it was; an Id picks the binding made WithId.
+    /// binding leaves the member as it was.
     /// </summary>
     [AttributeUsage(AttributeTargets.Constructor | AttributeTargets.Method | AttributeTargets.Parameter | AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false)]
     public class InjectAttribute : Attribute
@@ -24,6 +24,5 @@ namespace Zenject
     public class ZenjectException : Exception
     {
         public ZenjectException(string message) : base(message) { }
-        public ZenjectException(string message, Exception innerException) : base(message, innerException) { }
     }
 }

@@ -118,8 +118,6 @@ namespace FyberPlugin
             _appId = appId;
         }
 
-        internal static bool Started => s_started;
-
         public static Fyber With(string appId)
         {
             return new Fyber(appId);

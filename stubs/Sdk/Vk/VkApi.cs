@@ -34,7 +34,6 @@ namespace com.playGenesis.VkUnityPlugin
 
     public class VKList<T>
     {
-        public int count;
         public List<T> items;
     }
 

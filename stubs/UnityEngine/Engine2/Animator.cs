@@ -6,20 +6,6 @@ using UnityEngine;
 
 namespace UnityEngine
 {
-    public struct AnimatorStateInfo
-    {
-        private readonly string m_name;
-
-        internal AnimatorStateInfo(string name) { m_name = name ?? ""; }
-
-        /// <summary>Whether this is the named state, by its short name or as "Layer.State".</summary>
-        public bool IsName(string name)
-        {
-            if (string.IsNullOrEmpty(m_name) || name == null) return false;
-            return name == m_name || name.EndsWith("." + m_name, StringComparison.Ordinal);
-        }
-    }
-
     public class Animator : Behaviour
     {
         /// <summary>Every call made to this animator, in order (for the host and tests).</summary>
@@ -47,19 +33,6 @@ namespace UnityEngine
             EngineStub.AnimationEvents.Schedule(this, m_state);
         }
 
-        public void SetTrigger(string name)
-        {
-            Record("SetTrigger", name, null);
-            m_parameters[name] = true;
-            if (Running) EngineStub.AnimationEvents.Schedule(this, name);
-        }
-
-        public void ResetTrigger(string name)
-        {
-            Record("ResetTrigger", name, null);
-            m_parameters[name] = false;
-        }
-
         public void SetBool(string name, bool value)
         {
             Record("SetBool", name, value);
@@ -68,20 +41,7 @@ namespace UnityEngine
             if (value && !was && Running) EngineStub.AnimationEvents.Schedule(this, name);
         }
 
-        public void SetInteger(string name, int value)
-        {
-            Record("SetInteger", name, value);
-            m_parameters[name] = value;
-        }
-
-        public void SetFloat(string name, float value)
-        {
-            Record("SetFloat", name, value);
-            m_parameters[name] = value;
-        }
-
         public bool GetBool(string name) => m_parameters.TryGetValue(name, out var v) && v is bool b && b;
-        public float GetFloat(string name) => m_parameters.TryGetValue(name, out var v) && v is float f ? f : 0;
 
         private void Record(string method, string name, object value)
         {
@@ -117,7 +77,7 @@ namespace EngineStub
 
     /// <summary>
     /// The animation events that the game's clips would fire, listed by the host: when an Animator on an active object
-    /// plays a listed state (Play), or gets a listed trigger (SetTrigger) or bool turned on (SetBool true), each entry's
+    /// plays a listed state (Play) or gets a listed bool turned on (SetBool true), each entry's
     /// method is sent to the animator's object with SendMessage after its delay in scaled time.
     /// </summary>
     public static class AnimationEvents

@@ -24,9 +24,6 @@ namespace UnityEngine
         [NonSerialized] private bool m_isPlaying;
         [NonSerialized] private float m_playedFor;
 
-        /// <summary>The clips given to PlayOneShot, in order (for the host and tests).</summary>
-        [NonSerialized] public readonly List<AudioClip> OneShots = new List<AudioClip>();
-
         static AudioSource()
         {
             World.Resetting += () => s_playing.Clear();
@@ -59,19 +56,6 @@ namespace UnityEngine
         {
             m_isPlaying = false;
             s_playing.Remove(this);
-        }
-
-        public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1);
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
-            if (clip == null) return;
-            if (!Live())
-            {
-                Debug.LogWarning("Can not play a disabled audio source");
-                return;
-            }
-            OneShots.Add(clip);
         }
 
         private bool Live() => !m_destroyed && m_enabled && m_gameObject != null && m_gameObject.activeInHierarchy;

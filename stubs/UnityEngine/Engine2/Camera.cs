@@ -7,7 +7,6 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        private const float NearClipPlane = 0.3f;
         private static readonly List<Camera> s_all = new List<Camera>();
 
         [SerializeField] private float m_OrthographicSize = 5;

@@ -21,8 +21,6 @@ namespace UnityEngine
             TypeNameHandling = TypeNameHandling.None,
         });
 
-        public static string ToJson(object obj) => ToJson(obj, false);
-
         public static string ToJson(object obj, bool prettyPrint)
         {
             if (obj == null) return "";

@@ -24,7 +24,6 @@ namespace UnityEngine
         }
 
         public bool isPlaying => m_playing;
-        public bool isPaused => m_paused;
         public MainModule main => new MainModule(this);
 
         public void Play(bool withChildren = true)
@@ -154,8 +153,6 @@ namespace UnityEngine
             public Color color { get; set; }
 
             public MinMaxGradient(Color color) { this.color = color; }
-
-            public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
         }
 
         public struct Particle

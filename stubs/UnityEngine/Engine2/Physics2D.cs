@@ -7,7 +7,7 @@ namespace UnityEngine
 {
     public enum ForceMode2D { Force = 0, Impulse = 1 }
 
-    /// <summary>A 2D collider: a box, circle or polygon (a polygon counts as the box of its points) on its object's world transform.</summary>
+    /// <summary>A 2D collider: a box or circle on its object's world transform.</summary>
     public abstract class Collider2D : Behaviour
     {
         internal static readonly List<Collider2D> s_all = new List<Collider2D>();
@@ -26,7 +26,7 @@ namespace UnityEngine
 
         internal abstract Shape2D WorldShape();
 
-        /// <summary>The box (in the collider's local space, before offset) that a box or polygon covers.</summary>
+        /// <summary>The box (in the collider's local space, before offset) that a box covers.</summary>
         internal static Shape2D Box(Transform t, Vector2 center, Vector2 size)
         {
             var q = t.rotation;
@@ -57,8 +57,6 @@ namespace UnityEngine
     {
         [SerializeField] private float m_Radius = 0.5f;
 
-        public float radius { get { return m_Radius; } set { m_Radius = value; } }
-
         internal override Shape2D WorldShape()
         {
             var t = transform;
@@ -69,27 +67,6 @@ namespace UnityEngine
                 Center = t.TransformPoint(offset),
                 Radius = m_Radius * Math.Max(Math.Abs(s.x), Math.Abs(s.y)),
             };
-        }
-    }
-
-    /// <summary>A polygon collider; queries treat it as the box around its points.</summary>
-    public class PolygonCollider2D : Collider2D
-    {
-        [SerializeField] private Vector2[] m_Points = { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) };
-
-        public Vector2[] points { get { return (Vector2[])m_Points.Clone(); } set { m_Points = value != null ? (Vector2[])value.Clone() : new Vector2[0]; } }
-
-        internal override Shape2D WorldShape()
-        {
-            if (m_Points.Length == 0) return Box(transform, offset, Vector2.zero);
-            var min = m_Points[0];
-            var max = m_Points[0];
-            foreach (var p in m_Points)
-            {
-                min = Vector2.Min(min, p);
-                max = Vector2.Max(max, p);
-            }
-            return Box(transform, offset + (min + max) / 2, max - min);
         }
     }
 
@@ -114,9 +91,6 @@ namespace UnityEngine
 
         /// <summary>Degrees per second about z.</summary>
         public float angularVelocity { get { return m_angularVelocity; } set { m_angularVelocity = value; } }
-
-        public float mass { get { return m_Mass; } set { m_Mass = Math.Max(value, 0.0001f); } }
-        public float drag { get { return m_LinearDrag; } set { m_LinearDrag = Math.Max(value, 0); } }
 
         public void AddForce(Vector2 force) => AddForce(force, ForceMode2D.Force);
 
@@ -155,9 +129,7 @@ namespace UnityEngine
         }
 
         public Collider2D collider => m_Collider;
-        public Transform transform => m_Collider != null ? m_Collider.transform : null;
         public Vector2 point { get { return m_Point; } set { m_Point = value; } }
-        public Vector2 normal { get { return m_Normal; } set { m_Normal = value; } }
         public float distance { get { return m_Distance; } set { m_Distance = value; } }
 
         public static implicit operator bool(RaycastHit2D hit) => hit.m_Collider != null;
@@ -167,7 +139,6 @@ namespace UnityEngine
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
 
         static Physics2D()
         {
@@ -201,14 +172,6 @@ namespace UnityEngine
         {
             var hits = Cast(origin, direction, Math.Max(radius, 0), distance, layerMask);
             return hits.Count > 0 ? hits[0] : default(RaycastHit2D);
-        }
-
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers)
-        {
-            foreach (var c in Colliders(layerMask))
-                if (c.WorldShape().Contains(point))
-                    return c;
-            return null;
         }
 
         /// <summary>The colliders that a 3D ray passes through, each at the depth of its transform, nearest first.</summary>

@@ -6,56 +6,17 @@ namespace UnityEngine
 {
     public class Texture : Object
     {
-        [SerializeField] private int m_Width;
-        [SerializeField] private int m_Height;
-
         protected Texture() { }
-
-        internal Texture(int width, int height)
-        {
-            m_Width = width;
-            m_Height = height;
-        }
-
-        public virtual int width => m_Width;
-        public virtual int height => m_Height;
     }
 
     public class Texture2D : Texture
     {
         private Texture2D() { }
-
-        public Texture2D(int width, int height) : base(width, height) { }
     }
 
     public class Sprite : Object
     {
-        [SerializeField] private Texture2D m_Texture;
-        [SerializeField] private Rect m_Rect;
-        [SerializeField] private Vector2 m_Pivot;
-        [SerializeField] private float m_PixelsPerUnit = 100;
-
         private Sprite() { }
-
-        public Texture2D texture => m_Texture;
-        public Rect rect => m_Rect;
-        /// <summary>The pivot in pixels from the rect's corner.</summary>
-        public Vector2 pivot => m_Pivot;
-        public float pixelsPerUnit => m_PixelsPerUnit;
-
-        /// <summary>A sprite over part of a texture; <paramref name="pivot"/> is normalized (0.5, 0.5 is the centre).</summary>
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100)
-        {
-            if (texture == null) throw new ArgumentNullException(nameof(texture));
-            return new Sprite
-            {
-                name = texture.name,
-                m_Texture = texture,
-                m_Rect = rect,
-                m_Pivot = Vector2.Scale(pivot, rect.size),
-                m_PixelsPerUnit = pixelsPerUnit,
-            };
-        }
     }
 
     public class Material : Object

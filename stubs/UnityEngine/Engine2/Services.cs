@@ -1,7 +1,5 @@
 // Stand-in for the Unity engine's device and platform services: SystemInfo, RemoteSettings and Social (no one signed in unless a test allows it).
 using System;
-using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using EngineStub;
 using UnityEngine.SocialPlatforms;
@@ -38,8 +36,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Remote settings: values come from <see cref="EngineStub.RemoteConfig"/>, and Updated fires only when
-    /// ForceUpdate is called (on the next end of frame) or the host or a test raises it.
+    /// Remote settings: Updated fires only when the host or a test raises it (<see cref="EngineStub.RemoteConfig"/>).
     /// </summary>
     public static class RemoteSettings
     {
@@ -47,28 +44,7 @@ namespace UnityEngine
 
         public static event UpdatedEventHandler Updated;
 
-        public static void ForceUpdate() => World.AtEndOfFrame(RaiseUpdated);
-
         internal static void RaiseUpdated() => Updated?.Invoke();
-
-        public static int GetInt(string key, int defaultValue = 0) => Get(key, defaultValue, v => Convert.ToInt32(v, CultureInfo.InvariantCulture));
-        public static float GetFloat(string key, float defaultValue = 0) => Get(key, defaultValue, v => Convert.ToSingle(v, CultureInfo.InvariantCulture));
-        public static bool GetBool(string key, bool defaultValue = false) => Get(key, defaultValue, v => Convert.ToBoolean(v, CultureInfo.InvariantCulture));
-        public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue, v => Convert.ToString(v, CultureInfo.InvariantCulture));
-
-        /// <summary>The value under the key as the asked type; the default when there is none or it does not convert.</summary>
-        private static T Get<T>(string key, T defaultValue, Func<object, T> convert)
-        {
-            if (key == null || !RemoteConfig.Values.TryGetValue(key, out var value) || value == null) return defaultValue;
-            try
-            {
-                return convert(value);
-            }
-            catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException)
-            {
-                return defaultValue;
-            }
-        }
     }
 
     /// <summary>
@@ -154,18 +130,9 @@ namespace EngineStub
         }
     }
 
-    /// <summary>The values that RemoteSettings serves, set by the host or a test (cleared when the world resets).</summary>
+    /// <summary>Test hook for RemoteSettings.</summary>
     public static class RemoteConfig
     {
-        public static readonly Dictionary<string, object> Values = new Dictionary<string, object>();
-
-        static RemoteConfig()
-        {
-            World.Resetting += () => Values.Clear();
-        }
-
-        public static void Set(string key, object value) => Values[key] = value;
-
         /// <summary>Raises RemoteSettings.Updated now, as a fetch from the server would.</summary>
         public static void RaiseUpdated() => World.Guard(UnityEngine.RemoteSettings.RaiseUpdated);
     }

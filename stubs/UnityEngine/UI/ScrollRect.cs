@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.UI's ScrollRect: it holds its scroll position and raises onValueChanged; no content is moved.
-using UnityEngine.Events;
+// Stand-in for UnityEngine.UI's ScrollRect: it holds its scroll position; no content is moved.
 
 namespace UnityEngine.UI
 {
@@ -11,20 +10,15 @@ namespace UnityEngine.UI
     {
         public enum MovementType { Unrestricted, Elastic, Clamped }
 
-        public class ScrollRectEvent : UnityEvent<Vector2> { }
-
         private MovementType m_MovementType = MovementType.Elastic;
         private bool m_Inertia = true;
         private Vector2 m_Velocity;
         private Vector2 m_NormalizedPosition;
-        private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
         public MovementType movementType { get { return m_MovementType; } set { m_MovementType = value; } }
         public bool inertia { get { return m_Inertia; } set { m_Inertia = value; } }
         public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
-        public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
-        /// <summary>A change raises onValueChanged with the new position.</summary>
         public Vector2 normalizedPosition
         {
             get { return m_NormalizedPosition; }
@@ -32,7 +26,6 @@ namespace UnityEngine.UI
             {
                 if (m_NormalizedPosition == value) return;
                 m_NormalizedPosition = value;
-                m_OnValueChanged.Invoke(value);
             }
         }
 

@@ -88,18 +88,11 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
-        public class SliderEvent : UnityEvent<float> { }
-
         private float m_MinValue;
         private float m_MaxValue = 1;
         private float m_Value;
-        private SliderEvent m_OnValueChanged = new SliderEvent();
 
-        public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-        public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value); } }
-        public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value); } }
-
-        /// <summary>Clamped to [minValue, maxValue]; a change raises onValueChanged.</summary>
+        /// <summary>Clamped to [0, 1].</summary>
         public float value { get { return m_Value; } set { Set(value); } }
 
         private void Set(float input)
@@ -107,7 +100,6 @@ namespace UnityEngine.UI
             var v = Mathf.Clamp(input, m_MinValue, m_MaxValue);
             if (m_Value == v) return;
             m_Value = v;
-            m_OnValueChanged.Invoke(v);
         }
     }
 
@@ -117,17 +109,14 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
-        public class OnChangeEvent : UnityEvent<string> { }
         public class SubmitEvent : UnityEvent<string> { }
 
         private string m_Text = "";
-        private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         private SubmitEvent m_OnEndEdit = new SubmitEvent();
 
-        public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
 
-        /// <summary>Null is stored as an empty string; a change raises onValueChanged.</summary>
+        /// <summary>Null is stored as an empty string.</summary>
         public string text
         {
             get { return m_Text; }
@@ -136,7 +125,6 @@ namespace UnityEngine.UI
                 value = value ?? "";
                 if (m_Text == value) return;
                 m_Text = value;
-                m_OnValueChanged.Invoke(value);
             }
         }
     }

@@ -43,8 +43,14 @@ namespace EngineStub
         }
 
         /// <summary>
-        /// A drag from one object's centre to another's (see the screen-position overload). A world object (not under a
-        /// Canvas) is aimed at through the main camera, taken again at every step, as a finger follows what it sees.
+        /// A drag from one object's centre to another's: a press there, held still for <paramref name="hold"/> seconds,
+        /// moved in a straight line to the other over <paramref name="seconds"/>, then released; it runs frames
+        /// (World.Step) meanwhile. A world object (not under a Canvas) is aimed at through the main camera, taken again at
+        /// every step, as a finger follows what it sees. Input sees it all (mouse button 0), so the game's own Update code
+        /// can follow it. The pressed object gets pointer down; once the pointer has moved DragThreshold pixels the drag
+        /// handler gets begin drag and then drag on each move (a press handler that is not the drag handler loses its
+        /// click); at release the press handler gets the click if the pointer is over it still, and the drag handler gets
+        /// end drag. Returns whether a UI handler received the gesture.
         /// </summary>
         public static bool Drag(GameObject from, GameObject to, float seconds = 0.5f, float hold = 0)
         {
@@ -60,35 +66,9 @@ namespace EngineStub
         /// <summary>The screen point of a world object's position through the main camera, or null without one.</summary>
         private static Vector2? WorldPoint(GameObject go) => Camera.main == null ? (Vector2?)null : (Vector2)Camera.main.WorldToScreenPoint(go.transform.position);
 
-        /// <summary>A drag from a UI object's centre to a screen position (see the screen-position overload).</summary>
-        public static bool Drag(GameObject from, Vector2 to, float seconds = 0.5f, float hold = 0)
-        {
-            var a = from == null ? null : ScreenPoint(from);
-            if (a == null)
-            {
-                Debug.LogWarning("Ui.Drag: " + Name(from) + " is not a UI object under a Canvas; give a screen position.");
-                return false;
-            }
-            return Gesture(from, a.Value, null, () => to, seconds, hold);
-        }
-
-        /// <summary>
-        /// A press at <paramref name="from"/>, held still for <paramref name="hold"/> seconds, moved in a straight line
-        /// to <paramref name="to"/> over <paramref name="seconds"/>, then released; it runs frames (World.Step) meanwhile.
-        /// Input sees it all (mouse button 0 and one touch), so the game's own Update code can follow it. The UI
-        /// objects at the ends are the topmost raycast hits there. The pressed object gets pointer down; once the pointer
-        /// has moved DragThreshold pixels the drag handler gets begin drag and then drag on each move (a press handler
-        /// that is not the drag handler loses its click); at release the press handler gets the click if the pointer is
-        /// over it still, and the drag handler gets end drag. Returns whether a UI handler received the gesture.
-        /// </summary>
-        public static bool Drag(Vector2 from, Vector2 to, float seconds = 0.5f, float hold = 0)
-        {
-            return Gesture(EventSystem.Hits(from).FirstOrDefault(), from, null, () => to, seconds, hold);
-        }
-
         /// <summary>
         /// Types <paramref name="text"/> into the InputField on <paramref name="go"/> when it is active and interactable:
-        /// the text is set (raising onValueChanged when it changes), then onEndEdit is raised. Returns whether it was typed.
+        /// the text is set, then onEndEdit is raised. Returns whether it was typed.
         /// </summary>
         public static bool Type(GameObject go, string text)
         {
