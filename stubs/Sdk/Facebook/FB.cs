@@ -1,4 +1,4 @@
-// Stand-in for the Facebook SDK for Unity (Facebook.Unity): Init completes on a later frame; nobody is logged in and a login fails unless a test allowed it (SdkStub.FacebookStandIn); app events are logged (SdkStub.AnalyticsStandIn).
+// Stand-in for the Facebook SDK for Unity (Facebook.Unity): Init completes on a later frame; nobody is logged in and a login fails; app events are logged (SdkStub.AnalyticsStandIn).
 using System;
 using System.Collections.Generic;
 using EngineStub;
@@ -20,7 +20,6 @@ namespace Facebook.Unity
 
     public interface ILoginResult : IResult
     {
-        AccessToken AccessToken { get; }
     }
 
     public interface IShareResult : IResult
@@ -46,7 +45,6 @@ namespace Facebook.Unity
     {
         public string Error { get; set; }
         public bool Cancelled { get; set; }
-        public AccessToken AccessToken { get; set; }
     }
 
     internal class ShareResult : IShareResult
@@ -81,28 +79,17 @@ namespace Facebook.Unity
         }
 
         /// <summary>
-        /// Answers on a later frame: logged in when a test allowed it, cancelled when a test said the player cancels,
-        /// an error otherwise (no Facebook account on this device).
+        /// Answers on a later frame with an error (no Facebook account on this device).
         /// </summary>
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null,
             FacebookDelegate<ILoginResult> callback = null)
         {
-            var outcome = FacebookStandIn.TakeLoginOutcome();
             SdkFrames.Later(() =>
             {
                 var result = new LoginResult();
                 if (!IsInitialized)
                 {
                     result.Error = "The Facebook SDK is not initialized";
-                }
-                else if (outcome.cancel)
-                {
-                    result.Cancelled = true;
-                }
-                else if (outcome.userId != null)
-                {
-                    AccessToken.CurrentAccessToken = new AccessToken("fb-token-" + outcome.userId, outcome.userId);
-                    result.AccessToken = AccessToken.CurrentAccessToken;
                 }
                 else
                 {
@@ -158,39 +145,6 @@ namespace Facebook.Unity
             values["_purchaseAmount"] = logPurchase;
             values["_currency"] = currency;
             AnalyticsStandIn.Receive("Facebook", "purchase", values);
-        }
-    }
-}
-
-namespace SdkStub
-{
-    /// <summary>Test hooks for the Facebook stand-in.</summary>
-    public static class FacebookStandIn
-    {
-        private static string s_allowedUserId;
-        private static bool s_cancelNext;
-
-        static FacebookStandIn()
-        {
-            World.Resetting += () =>
-            {
-                s_allowedUserId = null;
-                s_cancelNext = false;
-            };
-        }
-
-        /// <summary>Test hook: the next login succeeds as <paramref name="userId"/>.</summary>
-        public static void AllowLogin(string userId)
-        {
-            s_allowedUserId = userId ?? throw new ArgumentNullException(nameof(userId));
-        }
-
-        internal static (string userId, bool cancel) TakeLoginOutcome()
-        {
-            var outcome = (s_allowedUserId, s_cancelNext);
-            s_allowedUserId = null;
-            s_cancelNext = false;
-            return outcome;
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the VK Unity plug-in (com.playGenesis.VkUnityPlugin): nobody is logged in and a login is denied unless a test allowed it; API calls answer on a later frame, with an error unless a test supplied the response (SdkStub.VkStandIn).
+// Stand-in for the VK Unity plug-in (com.playGenesis.VkUnityPlugin): nobody is logged in and a login is denied unless a test allowed it (SdkStub.VkStandIn); API calls answer on a later frame, with an error.
 using System;
 using System.Collections.Generic;
 using EngineStub;
@@ -83,19 +83,15 @@ namespace com.playGenesis.VkUnityPlugin
         }
 
         /// <summary>
-        /// Answers on a later frame: an authorization error when nobody is logged in, the test's response for the
-        /// method when there is one, an error otherwise.
+        /// Answers on a later frame: an authorization error when nobody is logged in, an error otherwise.
         /// </summary>
         public void Call(VKRequest request)
         {
             var method = request.url.Split('?')[0];
             SdkFrames.Later(() =>
             {
-                string json;
                 if (!IsUserLoggedIn)
                     request.error = VkStandIn.Error(5, "User authorization failed: no access_token passed.");
-                else if ((json = VkStandIn.ResponseFor(method)) != null)
-                    request.response = "{\"response\":" + json + "}";
                 else
                     request.error = VkStandIn.Error(1, "Unknown error occurred: the stand-in has no answer for " + method);
                 UnityEngine.Debug.Log("[VK] " + request.url + (request.error != null ? " -> error " + request.error.error_code : ""));
@@ -111,14 +107,12 @@ namespace SdkStub
     public static class VkStandIn
     {
         private static string s_allowedUserId;
-        private static readonly Dictionary<string, string> s_responses = new Dictionary<string, string>();
 
         static VkStandIn()
         {
             World.Resetting += () =>
             {
                 s_allowedUserId = null;
-                s_responses.Clear();
             };
         }
 
@@ -134,9 +128,6 @@ namespace SdkStub
             s_allowedUserId = null;
             return userId;
         }
-
-        internal static string ResponseFor(string method) =>
-            s_responses.TryGetValue(method, out var json) ? json : null;
 
         internal static com.playGenesis.VkUnityPlugin.VKError Error(int code, string message) =>
             new com.playGenesis.VkUnityPlugin.VKError
