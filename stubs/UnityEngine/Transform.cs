@@ -61,6 +61,7 @@ namespace UnityEngine
             set { m_localPosition = m_parent == null ? value : m_parent.InverseTransformPoint(value); }
         }
 
+        public Vector3 right => rotation * Vector3.right;
         public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
