@@ -109,12 +109,9 @@ namespace Game.Tests
         [Fact]
         public void DailyCountersAndTheirResetSurviveARestart()
         {
-            var game = TestGame.Start();
+            var game = Setup.Veteran();
             try
             {
-                game.Boot();
-                game = game.RestartWithProfile(p => p["level"] = 5);
-                game.Boot();
                 game.Run("click FreeBundleButton");
                 game.Run("wait 1");
 
@@ -140,20 +137,16 @@ namespace Game.Tests
         public void DailyQuestsResetAfterAMissedDay()
         {
             var day = DateTime.UtcNow.Date.AddDays(1);
-            var game = TestGame.Start();
+            // The last reset at 10:00 tomorrow, so that nothing is due at login, and progress since.
+            var game = Setup.Veteran(4, p =>
+            {
+                var achievements = JObject.Parse((string)p["achievements"]);
+                achievements["dailyQuestData"]["resetDayQuest"] = day.AddHours(10).ToString("G");
+                achievements["values"]["Daily20Battles"] = 5;
+                p["achievements"] = achievements.ToString();
+            });
             try
             {
-                game.Boot();
-                // The last reset at 10:00 tomorrow, so that nothing is due at login, and progress since.
-                game = game.RestartWithProfile(p =>
-                {
-                    p["level"] = 5;
-                    var achievements = JObject.Parse((string)p["achievements"]);
-                    achievements["dailyQuestData"]["resetDayQuest"] = day.AddHours(10).ToString("G");
-                    achievements["values"]["Daily20Battles"] = 5;
-                    p["achievements"] = achievements.ToString();
-                });
-                game.Boot();
                 game.Run("click DailyQuestButton");
                 Assert.Contains("Counter  Text \"5/12\"", game.Tree("DailyTask1"));
 
