@@ -13,9 +13,9 @@ public static class ConsoleProDebug
     /// <param name="inFilterName">The command to name the filter.</param>
     public static void LogToFilter(string inLog, string inFilterName)
     {
-        // inLog becomes part of the format string, so any { or } in it must be doubled or
-        // string.Format throws. The doubled braces here print as single ones.
-        var msg = string.Format(inLog + "\nCPAPI:{{\"cmd\":\"Filter\" \"name\":\"{0}\"}}", inFilterName);
+        // inLog stays out of the format string, so its braces print as they are. The doubled
+        // braces here print as single ones.
+        var msg = inLog + string.Format("\nCPAPI:{{\"cmd\":\"Filter\" \"name\":\"{0}\"}}", inFilterName);
         Debug.Log(msg);
     }
 

@@ -29,6 +29,11 @@ public class ErrorSender : MonoBehaviour
 		Application.logMessageReceived += OnError;
 	}
 
+	private void OnDestroy()
+	{
+		Application.logMessageReceived -= OnError;
+	}
+
 	private void OnError(string condition, string stacktrace, LogType type)
 	{
 		// Excluded messages are neither buffered nor reported, even when they are errors.

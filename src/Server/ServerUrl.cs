@@ -13,10 +13,7 @@ namespace Server
 		private const string DevUrl = "https://" + ServerVersion + "-dot-dev.game-backend.example";
 		private const string ProdUrl = "https://" + ServerVersion + "-dot-production.game-backend.example";
 
-		/// <summary>
-		/// Has a trailing slash, so building "Default/ext" yields a double slash.
-		/// </summary>
-		private const string DefaultUrl = "https://production.game-backend.example/";
+		private const string DefaultUrl = "https://production.game-backend.example";
 
 		private static readonly Dictionary<ServerType, string> ServerPaths = new Dictionary<ServerType, string>{
 			{ ServerType.Local, LocalUrl },

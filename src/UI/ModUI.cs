@@ -153,7 +153,7 @@ namespace UI
 
             TrackerManager.Instance.PrepareEvent(TrackEventName.TE_BuyShipUpgrade);
             TrackerManager.Instance.AddEventAttribute("Ship", ship.blueprintId);
-            TrackerManager.Instance.AddEventAttribute("ShipUpgrade", NonPersistentSingleton<ShipyardUI>.Instance.CurrentSlot);
+            TrackerManager.Instance.AddEventAttribute("ShipUpgrade", m_lastModIndex);
             TrackerManager.Instance.FlushPreparedEvent();
         }
 

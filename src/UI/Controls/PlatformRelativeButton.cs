@@ -21,8 +21,7 @@ namespace UI.Controls
 		{
 			_thisButton = GetComponent<Button>();
 
-			// Only the Android pair is applied here; the iOS pair is never used.
-			SetSprites(_onAndroid);
+			SetSprites(Application.platform == RuntimePlatform.IPhonePlayer ? _onIos : _onAndroid);
 		}
 
 		private void SetSprites(ButtonSprites buttonSprites)

@@ -33,7 +33,7 @@ namespace UI.Popup
                 // Seconds are split into h:m:s, e.g. 3725 gives 01:02:05.
                 int sec = Mathf.FloorToInt(timeToRepair % 60);
                 int min = Mathf.FloorToInt(timeToRepair / 60 % 60);
-                int hour = Mathf.FloorToInt(timeToRepair / 60 / 60 % 60);
+                int hour = Mathf.FloorToInt(timeToRepair / 60 / 60);
                 _repairTimer.text = Utils.StringUtil.WrapZeroFront(hour.ToString(), 2) + ":" + Utils.StringUtil.WrapZeroFront(min.ToString(), 2) + ":" + Utils.StringUtil.WrapZeroFront(sec.ToString(), 2);
 
                 var blueprint = _blueprintDatabase.GetMainBlueprint(_shipyard.GetSlotData(_shipyard.CurrentActiveSlot));
