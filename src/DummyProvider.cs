@@ -4,7 +4,7 @@ using UnityEngine;
 /// Test provider that logs each call and reports immediate success instead of loading real ads.
 /// </summary>
 public class DummyProvider : BaseAdvertisingProvider {
-	private string m_currentCurrencyId;
+	private string m_currentCurrencyId = "";
 	
 	public override void PrepareInterstitial() {
 		Debug.Log(m_typeName + ": PrepareInterstitial");
@@ -32,5 +32,8 @@ public class DummyProvider : BaseAdvertisingProvider {
 		// used up when the result arrives.
 		RaiseRewardedVideoAvailableChanged(m_currentCurrencyId, false);
 		RaiseRewardedVideoResultReceived(m_currentCurrencyId, true);
+		if (afterShowRewardedAction != null) {
+			afterShowRewardedAction(true);
+		}
 	}
 }

@@ -159,8 +159,7 @@ public class FyberProvider : BaseAdvertisingProvider {
 			DebugWrapper.Log ("Fyber: ad not available.");
 			interstitialAd = null;
 			if (OnAdRequestEnd != null) {
-				// Reports true even though no ad came back.
-				OnAdRequestEnd.Invoke (true);
+				OnAdRequestEnd.Invoke (false);
 				OnAdRequestEnd = null;
 			}
 			break;
@@ -209,14 +208,11 @@ public class FyberProvider : BaseAdvertisingProvider {
 			break;
 		case AdFormat.REWARDED_VIDEO:
 			DebugWrapper.Log("ADS_Fyber interstitial closed with result: " + result.Status + "and message: " + result.Message);
-			// The reward callback fires and a new video is requested only on a completed view; any
-			// other close leaves the callback unsent.
-			if(result.Status == AdStatus.OK && result.Message == "CLOSE_FINISHED") {
-				if (this.OnRewardShowEnd != null) {
-					this.OnRewardShowEnd.Invoke(true);
-				}
-				PrepareRewardedVideo ();
+			// The reward callback gets true only on a completed view; any close requests a new video.
+			if (this.OnRewardShowEnd != null) {
+				this.OnRewardShowEnd.Invoke(result.Status == AdStatus.OK && result.Message == "CLOSE_FINISHED");
 			}
+			PrepareRewardedVideo ();
 			DebugWrapper.Log("ADS_Fyber rewarded video closed with result: " + result.Status + "and message: " + result.Message);
 			break;
 		}

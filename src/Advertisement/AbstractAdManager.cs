@@ -157,10 +157,12 @@ namespace Advertisement
 		}
 
 		/// <summary>
-		/// Clears callbacks so a reused manager never calls back to an earlier requester.
+		/// Stops a running request and clears callbacks so a reused manager never calls back to an
+		/// earlier requester.
 		/// </summary>
 		public void Reset ()
 		{
+			Unsubscribe ();
 			Status = AdManagerStatus.None;
 			OnRequestSuccess = null;
 			OnFailure = null;

@@ -97,6 +97,7 @@ namespace Advertisement
             _onSuccess = onSuccess;
             _onFailure = onFailure;
             _onCompletionTimeout = onCompletionTimeout;
+            _completionTimeout = false;
 
             // Stored callbacks are replaced, so a request still in flight would report to the new
             // caller.
@@ -124,6 +125,7 @@ namespace Advertisement
             _onCompletionTimeout = onCompletionTimeout;
             _isRequestSuccess = false;
             _isRequestTimedOut = false;
+            _completionTimeout = false;
             ResetPauseState();
 
             CurrentPriority = priority;
@@ -147,8 +149,8 @@ namespace Advertisement
             // (None), or when the preferred one has already failed.
             var isPrioritySuccess = managerType == CurrentPriority;
             var isAnyManager = CurrentPriority == AdManagerType.None;
-            // First throws if CurrentPriority names a network that is not in Managers.
-            var isPriorityFailed = CurrentPriority != AdManagerType.None && Managers.First(x => x.Type == CurrentPriority).Status == AdManagerStatus.Failed;
+            // A preferred network that is not in Managers (it failed to initialise) counts as failed.
+            var isPriorityFailed = CurrentPriority != AdManagerType.None && Managers.Where(x => x.Type == CurrentPriority).All(x => x.Status == AdManagerStatus.Failed);
             if (isPrioritySuccess || isAnyManager || isPriorityFailed)
             {
                 PlayAd(managerType);
@@ -370,7 +372,6 @@ namespace Advertisement
             _adStarted = false;
             _timeoutStarted = false;
             _appWasPaused = false;
-            _completionTimeout = false;
             _delayer.CancelInvoke();
         }
 

@@ -77,6 +77,8 @@ namespace Advertisement
 
             FyberPlugin.FyberCallback.AdAvailable += OnAdAvailable;
             FyberPlugin.FyberCallback.AdNotAvailable += OnAdNotAvailable;
+            // An offer wall's play is never unsubscribed, so its error handler may still be there.
+            FyberPlugin.FyberCallback.NativeError -= OnNativeError;
             FyberPlugin.FyberCallback.NativeError += OnNativeError;
             FyberPlugin.FyberCallback.RequestFail += OnRequestFail;
 

@@ -293,6 +293,43 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void RewardedVideoPlaysTheReadyNetworkWhenFyberFailedToInitialise()
+        {
+            using (var game = TestGame.Start())
+            {
+                game.Boot();
+                var holder = new GameObject("Ads");
+                var rewarded = new RewardedAssistantAdManager(new List<IAdManager> { holder.AddComponent<ChartboostAdManager>() });
+                rewarded.SetDelayer(holder.AddComponent<Delayer>());
+                AdsStandIn.SetFill(AdNetwork.Chartboost, true);
+                // A plain request still prefers Fyber, which is not there.
+                Assert.True(Show(game, r => rewarded.Request(() => r(true), () => r(false))));
+                Assert.Equal(new[] { "Chartboost RewardedVideo" }, AdsStandIn.Shown);
+            }
+        }
+
+        [Fact]
+        public void InterstitialAfterOneThatTimedOutWaitsForItsOwnRequest()
+        {
+            using (var game = TestGame.Start())
+            {
+                game.Boot();
+                var ads = AdvertisingManager.Instance;
+                // At the battle's x5 speed the interstitial times out while Unity Ads is still loading.
+                Time.timeScale = 5;
+                Assert.False(Show(game, ads.ShowInterstitial));
+                Time.timeScale = 1;
+                bool? result = null;
+                ads.ShowInterstitial(r => result = r);
+                game.Host.RunUntil(() => result != null, 13);
+                AdsStandIn.SetFill(AdNetwork.UnityAds, true);
+                game.WaitFor(() => result != null, 2, "the interstitial");
+                Assert.True(result);
+                Assert.Equal(new[] { "UnityAds video" }, AdsStandIn.Shown);
+            }
+        }
+
+        [Fact]
         public void FiveDefeatsPromoCountsOnlyUnmoddedLossesInARowAndOnlyThreeTimes()
         {
             using (var game = Start(6, GiveShip))
