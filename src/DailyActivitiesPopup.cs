@@ -30,14 +30,15 @@ public class DailyActivitiesPopup : Popup
     /// </summary>
     public void RefreshDaily(RefreshDaily e)
     {
+        _refreshTask?.ForEach(x => x.ResetUI());
         _refreshTask?.ForEach(x => x.Init());
     }
     
     public void ResetDaily(ResetDaily e)
     {
-        // Init runs on every task before ResetUI.
-        _refreshTask?.ForEach(x => x.Init());
+        // ResetUI runs on every task before Init, so the shared count of completed quests starts from zero.
         _refreshTask?.ForEach(x => x.ResetUI());
+        _refreshTask?.ForEach(x => x.Init());
     }
     
     void Start()

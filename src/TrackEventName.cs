@@ -35,6 +35,7 @@ public enum TrackEventName
 	TE_OfferShow,
 	TE_ShopOpen,
 	TE_ShopTryBuy,
+	TE_ShopBuy,
 	TE_EnterBlackMarket,
 	TE_GoToFacebookGroup,
 	TE_FacebookConnect,

@@ -60,10 +60,8 @@ public class TrackPermissions : BehaviourSingleton<TrackPermissions>
 		permissions.Add(new Permission(TrackEventName.TE_LevelUp_16, "level_up_16", 8));
 
 		permissions.Add(new Permission(TrackEventName.TE_ShopOpen, "shop_open", 8));
-		// Both entries share TE_ShopTryBuy, so GetTrackEventName returns "shop_buy " for it; the
-		// trailing spaces are part of the names sent.
-		permissions.Add(new Permission(TrackEventName.TE_ShopTryBuy, "shop_try_buy ", 8));
-		permissions.Add(new Permission(TrackEventName.TE_ShopTryBuy, "shop_buy ", 8));
+		permissions.Add(new Permission(TrackEventName.TE_ShopTryBuy, "shop_try_buy", 8));
+		permissions.Add(new Permission(TrackEventName.TE_ShopBuy, "shop_buy", 8));
 	}
 
 	/// <summary>

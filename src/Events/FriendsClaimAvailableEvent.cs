@@ -1,7 +1,8 @@
 namespace Events
 {
 	/// <summary>
-	/// Sent by FriendsClaimMonitor when the friends' reward locks (false) or its interval ends (true).
+	/// Sent by FriendsClaimMonitor when the friends' reward locks (false) or its interval ends at a
+	/// level that allows the claim (true).
 	/// </summary>
 	public class FriendsClaimAvailableEvent : EventManager.IEvent
 	{

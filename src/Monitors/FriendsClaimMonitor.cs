@@ -20,8 +20,8 @@ namespace Monitors
         private void Awake()
         {
             EventManager.Attach<ClaimRewardsFriends>(OnRewardClaimed);
-            // When locked by level, the timer still runs to the claim interval's end, with no
-            // level recheck.
+            // When locked by level, the timer still runs to the claim interval's end, and the claim
+            // opens then only if the level allows it.
             SetClaimLocked(ClaimLocked);
         }
 
@@ -60,7 +60,7 @@ namespace Monitors
         private IEnumerator ClaimDelayCoroutine(long delay)
         {
             yield return new WaitForSecondsRealtime(delay);
-            SetClaimLocked(false);
+            if (!ClaimLockedByLevel) SetClaimLocked(false);
         }
     }
 }

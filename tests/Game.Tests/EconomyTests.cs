@@ -240,6 +240,8 @@ namespace Game.Tests
                 Assert.Contains("Ballistic1x2", player.TechUnlocks);
                 Assert.Equal(soft - 1000, player.SoftCurrency);
                 Assert.Null(Item("Ballistic1x2"));
+                // The panels moved up one: the one that priced Scrap1x1 in hard currency now holds a locked module.
+                Assert.False(Item("HeavyArmor2x2").transform.Find("HardPriceRoot").gameObject.activeSelf);
 
                 // The next two modules above the player's level are offered for hard currency only.
                 Assert.True(Item("Shotgun1x1").IsAvailableByHardCost);

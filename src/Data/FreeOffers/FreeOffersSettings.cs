@@ -60,10 +60,10 @@ namespace Data.FreeOffers
         public string PushText;
 
         /// <summary>
-        /// A null ShipId counts as existing here; only an empty string means no ship.
+        /// A null or empty ShipId means no ship.
         /// </summary>
         [JsonIgnore]
-        public bool ShipExists { get => ShipId != ""; }
+        public bool ShipExists { get => !string.IsNullOrEmpty(ShipId); }
 
         /// <summary>
         /// Relies on ModuleIds staying non-null; a JSON null would make this throw.

@@ -41,8 +41,8 @@ namespace Data.SpecialOffer {
         /// Copies the sequence into a new list, so later changes to the caller's collection are not
         /// seen.
         /// </summary>
-        public SpecialOffersSettings(IEnumerable<SpecialOfferSettings> starterPacks) {
-            this.Offers = new List<SpecialOfferSettings>(starterPacks);
+        public SpecialOffersSettings(IEnumerable<SpecialOfferSettings> offers) {
+            this.Offers = new List<SpecialOfferSettings>(offers);
         }
 
         /// <summary>

@@ -35,11 +35,11 @@ namespace Data.SpecialOffer
 		}
 
 		/// <summary>
-		/// Moving to Unavailable is rejected with an exception.
+		/// A pack that is unavailable keeps that state; changing it is rejected with an exception.
 		/// </summary>
 		public void SetState(StarterPackState state)
 		{
-			if (state == StarterPackState.Unavailable)
+			if (State == StarterPackState.Unavailable)
 			{
 				throw new Exception($"Starter pack {BundleId} is unavailable. Can't change state to {state}");
 			}

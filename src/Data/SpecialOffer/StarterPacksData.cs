@@ -52,10 +52,9 @@ namespace Data.SpecialOffer
 		}
 
 		/// <summary>
-		/// Hash is by list reference while Equals compares contents, so equal objects can hash
-		/// differently.
+		/// Hash is by the packs in order, as Equals compares them, so equal objects hash alike.
 		/// </summary>
-		public override int GetHashCode() =>  _starterPacks?.GetHashCode() ?? 0;
+		public override int GetHashCode() =>  _starterPacks?.Aggregate(0, (hash, x) => hash * 397 ^ x.GetHashCode()) ?? 0;
 		public override string ToString() => $"{nameof(_starterPacks)}: {string.Join(";", _starterPacks.Select(x => x.ToString()).ToArray())}";
 	}
 }

@@ -202,9 +202,9 @@ namespace UI.BlackMarket
 
         private void UpdatePrice()
         {
-            // Only the soft root is reset; the hard root keeps whatever state it had from an
-            // earlier Configure.
+            // Both roots are reset, so a reused panel shows no price from an earlier Configure.
             _softPriceRoot.SetActive(false);
+            _hardPriceRoot.SetActive(false);
 
             if (IsAvailable)
             {

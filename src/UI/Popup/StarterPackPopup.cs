@@ -36,7 +36,7 @@ namespace UI.Popup
 	        _starterPackSettings = starterPackSettings;
 			
 	        var blueprint = _blueprintDatabase.GetBlueprint(starterPackSettings.ShipId);
-	        _shipReward.text = _localizer.Convert("%SP_SHIP_REWARD%", starterPackSettings.ShipId, blueprint.requiredLevel);
+	        _shipReward.text = _localizer.Convert("%SP_SHIP_REWARD%", _localizer.Convert(blueprint.bpName), blueprint.requiredLevel);
 	        _hardCurrencyReward.text = _starterPackSettings.HardCurrency.ToString();
 	        // Chest currency is per day over its duration in seconds, integer division truncates.
 	        // Example: 100 + 20 * 259200 / 86400 = 100 + 60 = 160.

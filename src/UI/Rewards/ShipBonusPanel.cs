@@ -27,7 +27,7 @@ namespace UI.Rewards
         private BlueprintDatabase _blueprintDatabase;
 
 
-        public void SetShip(string shipId)
+        public virtual void SetShip(string shipId)
         {
             var blueprint = _blueprintDatabase.GetBlueprint(shipId);
             // The template receives the ship id and the blueprint's required level; the blueprint

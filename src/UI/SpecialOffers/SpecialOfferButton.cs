@@ -44,16 +44,16 @@ namespace UI.SpecialOffers
 
         private void Start()
         {
-            // Runs before the shown check, so on the first entry it opens the popup and marks it
-            // shown, and the return below then skips the tracking events.
+            // The shown flag is read before the update opens the new-offer popup and marks it shown.
+            bool shownBefore = _specialOfferService.NewSpecialOfferShown;
             OnSpecialOfferUpdated();
-            if (_specialOfferService.NewSpecialOfferShown)
+            if (shownBefore)
             {
                 return;
             }
 
-            // One show event per available offer, sent only when the new-offer popup was already
-            // shown before this Start.
+            // One show event per available offer, sent only when this Start opened the new-offer
+            // popup.
             foreach (SpecialOffer specialOffer in _specialOfferService.GetAvailableSpecialOffers())
             {
                 TrackerManager trackerManager = TrackerManager.Instance;
