@@ -19,7 +19,7 @@ public class HelpModuleDrag : NonPersistentSingleton<HelpModuleDrag> {
     private Transform _transform;
 
     /// <summary>
-    /// While true, mouse clicks do not hide the hand; only EndScalingSequence clears it.
+    /// While true, mouse clicks do not hide the hand; EndScalingSequence and DragPoints clear it.
     /// </summary>
     private bool _scalingSequence;
     private bool _playingDrag;
@@ -50,6 +50,7 @@ public class HelpModuleDrag : NonPersistentSingleton<HelpModuleDrag> {
         {
             pos = TransferCoordinates(pos, "UI Camera");
         }
+        m_imageRotate.transform.localRotation = Quaternion.identity;
         StartSequence(pos);
     }
 
@@ -60,6 +61,7 @@ public class HelpModuleDrag : NonPersistentSingleton<HelpModuleDrag> {
         {
             pos = TransferCoordinates(pos, "Camera");
         }
+        m_imageRotate.transform.localRotation = Quaternion.identity;
         StartSequence(pos);
     }
 
@@ -70,7 +72,7 @@ public class HelpModuleDrag : NonPersistentSingleton<HelpModuleDrag> {
             pos = TransferCoordinates(pos, "Camera");
         }
 
-        // This turn is never reset here, so later plays keep the 180 degree head.
+        // ScaleAtPosition, ScaleAtPositionCamera and DragPoints turn it back.
         m_imageRotate.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, 180f));
 
         StartSequence(pos);
@@ -79,13 +81,15 @@ public class HelpModuleDrag : NonPersistentSingleton<HelpModuleDrag> {
     public void DragPoints(Transform start, Transform stop)
     {
         this.gameObject.SetActive(true);
+        m_imageRotate.transform.localRotation = Quaternion.identity;
         // The start point is used unconverted, while the stop point goes through the UI camera.
         _transform.position = start.position;
         var stopPos = TransferCoordinates(stop.position, "UI Camera");
         DebugWrapper.Log("start");
         _playingDrag = true;
-        // The old sequence is not killed here, so calling this during a pulse leaves both tweens
-        // running.
+        // A drag ends any pulse, so clicks dismiss it, and kills the running drag or pulse first.
+        _scalingSequence = false;
+        _sequence.SafeKill();
         _sequence = DOTween.Sequence()
             .AppendInterval(1f)
             .Append(_transform.DOScale(1.4f, 0.1f))

@@ -71,6 +71,7 @@ namespace Audio
 
 		public void StopMusic ()
 		{
+			StopAllCoroutines ();
 			if (m_musicSource != null)
 				StartCoroutine (FadeMusicOut (m_musicSource));
 		}
@@ -101,6 +102,7 @@ namespace Audio
 				clips = m_musicDefeat;
 				break;
 			}
+			StopAllCoroutines ();
 			StartCoroutine (FadeMusicIn (clips, loop));
 		}
 

@@ -68,15 +68,15 @@ namespace IntegrationTests
 
             public void Mock(Vector2 position, TouchPhase phase)
             {
-                // Delta is only computed on the first mock after a release; while the touch is
-                // active it stays zero.
+                // Delta is zero on the first mock after a release; while the touch is active it is
+                // the move since the last mock.
                 if (!Use)
                 {
-                    Value.deltaPosition = Value.position - position;
+                    Value.deltaPosition = Vector2.zero;
                 }
                 else
                 {
-                    Value.deltaPosition = Vector2.zero;
+                    Value.deltaPosition = position - Value.position;
                 }
 
                 Value.position = position;

@@ -171,6 +171,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void MusicStoppedWhileFadingInFadesOutAndStops()
+        {
+            using (var game = TestGame.Start())
+            {
+                game.Boot();
+                var audio = Audio.AudioManager.Instance;
+                audio.PlayMusic(Audio.AudioManager.Music.Menu);
+                game.Run("wait 0.5");
+                audio.StopMusic();
+                game.Run("wait 3");
+                Assert.DoesNotContain(audio.GetComponentsInChildren<AudioSource>(), s => s.isPlaying && s.clip.name == "MenuMusic");
+            }
+        }
+
+        [Fact]
         public void APracticeBattleGivesNoRewardAndGoesBackToItsSlotWithoutRepair()
         {
             using (var game = PlayerWithShip(Frigate))

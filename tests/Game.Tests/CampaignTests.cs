@@ -1,9 +1,12 @@
+using System.Collections.Generic;
 using System.Linq;
 using Campaign;
+using Campaign.Settings;
 using Campaign.Data;
 using Campaigns.UI;
 using EngineStub;
 using Newtonsoft.Json.Linq;
+using UI.Popup;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -265,6 +268,22 @@ namespace Game.Tests
                     Assert.False(sector.transform.Find("Lock").gameObject.activeSelf);
                     Assert.Equal(CampaignActionState.Available, Hex<CampaignMissionButton>("c3m1").Data.State);
                 }
+            }
+        }
+
+        [Fact]
+        public void MissionDialogTappedWhileSlidingOutShowsTheNextPhraseAndStays()
+        {
+            using (var game = TestGame.Start())
+            {
+                game.Boot();
+                PopupManager.Instance.ShowDialogs(new List<PhraseSettings> { new PhraseSettings { TextId = "%TUTORIAL_2%" }, new PhraseSettings { TextId = "%TUTORIAL_3%" } });
+                game.Run("wait 2");
+                // Escape starts the slide-out; a tap during it brings the next phrase, which stays.
+                game.Run("key Escape");
+                game.Run("click DialogPopupPrefab(Clone)");
+                game.Run("wait 1");
+                Assert.Contains("Text \"[BOTTOM]Your new ship is empty. Tap Build to fit it out.\"", game.Tree("DialogPopupPrefab(Clone)"));
             }
         }
 

@@ -65,6 +65,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void DragHintOverAPulseStopsThePulse()
+        {
+            using (var game = TestGame.Start())
+            {
+                game.Boot();
+                BuyScout(game);
+                game.Run("click EditShipButton");
+                var help = NonPersistentSingleton<HelpModuleDrag>.Instance;
+                help.ScaleAtPosition(Vector3.zero, false);
+                game.Run("wait 0.3");
+                help.DragPoints(ModuleButtons()[0].transform, TestGame.Find("Ship0/Cell_1_2").transform);
+                var scale = help.transform.localScale;
+                // The drag hint holds still for its first second.
+                game.Run("wait 0.5");
+                Assert.Equal(scale, help.transform.localScale);
+            }
+        }
+
+        [Fact]
         public void FreeBuildingPlacesMovesTapsAndUndoes()
         {
             using (var game = Veteran())

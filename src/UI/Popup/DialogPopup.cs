@@ -44,8 +44,8 @@ namespace UI.Popup
         public event Action<DialogPopup> Clicked = (popup) => { };
 
         /// <summary>
-        /// Can be called again on a live popup: it stops the previous typing sound and text tween
-        /// and resets both flags before starting over.
+        /// Can be called again on a live popup: it stops the previous typing sound, text tween and
+        /// slide (with a slide-out's pending destroy) and resets both flags before starting over.
         /// </summary>
         public void Show(string textId, string portraitId, bool instant = false)
         {
@@ -55,6 +55,7 @@ namespace UI.Popup
             }
 
             _textField.DOKill();
+            _content.DOKill();
 
             _isClicked = false;
             _isClosing = false;
