@@ -16,9 +16,9 @@ public class ProjectileCache : NonPersistentSingleton<ProjectileCache>
 
     public Projectile Spawn(Projectile projectile, UnityEngine.Transform parent = null)
     {
-        // A prefab missing from m_poolList gets index -1, so all such prefabs share one bucket.
-        int projectileIndex = m_poolList.IndexOf(projectile);
+        // A prefab missing from m_poolList is added to it, so each prefab has its own bucket.
         AssertPool(projectile);
+        int projectileIndex = m_poolList.IndexOf(projectile);
         foreach (Projectile p in m_pool[projectileIndex])
         {
             if (!p.gameObject.activeSelf)
@@ -40,6 +40,8 @@ public class ProjectileCache : NonPersistentSingleton<ProjectileCache>
 
     private void AssertPool(Projectile projectile)
     {
+        if (!m_poolList.Contains(projectile))
+            m_poolList.Add(projectile);
         int projectileIndex = m_poolList.IndexOf(projectile);
         if (false == m_pool.ContainsKey(projectileIndex))
         {

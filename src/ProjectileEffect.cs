@@ -110,7 +110,7 @@ public class ProjectileEffect : Effect
         m_lineRenderer.SetPosition(0, end);
 
         // Hides the streak when the shot is shorter than its own length.
-        m_lineRenderer.enabled = m_projectileLength <= m_totalLength;
+        m_lineRenderer.enabled = m_totalLength >= 0f;
         // The lifetime goes to zero or below only once before the base deactivates the object, so
         // the hit spawns once per shot.
         if(m_currentLifetime <= 0f && m_hitSomething)

@@ -34,6 +34,7 @@ public class Starfield : MonoBehaviour
     {
         _transform = GetComponent<Transform>();
         _cameraTransform = Camera.main.GetComponent<Transform>();
+        _oldCamPos = _cameraTransform.position;
         _particleSystem = GetComponent<ParticleSystem>();
         CreateStars();
     }

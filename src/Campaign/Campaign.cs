@@ -199,9 +199,9 @@ namespace Campaign {
             // campaign.
             if (CampaignData.IsCompleted) return;
 
-            // Only actions already recorded in CampaignData.Actions are checked, and All returns
-            // true for an empty list.
-            var isCompleted = CampaignData.Actions.All(x => x.IsCompleted);
+            // Every reward is looked up, so one not yet recorded counts as unfinished; of the
+            // missions, those recorded in CampaignData.Actions are checked.
+            var isCompleted = RewardSettingsList.All(x => GetHexData(x.Id).IsCompleted) && CampaignData.Actions.All(x => x.IsCompleted);
 
             if (isCompleted) {
                 CampaignData.IsCompleted = true;

@@ -354,8 +354,8 @@ namespace Campaign
 
 		public void Dispose()
 		{
-			// Only the config handler is detached here.
 			EventManager.Detach<ConfigApplied>(OnConfigApplied);
+			EventManager.Detach<StartBattleEvent>(OnStartBattle);
 		}
 
 		void OnConfigApplied(ConfigApplied e)

@@ -433,6 +433,50 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void APiercingShotThatArmourStopsLeavesTheScrapBehindItAsItWas()
+        {
+            using (var game = PlayerWithShip(PiercingScout))
+            {
+                game.Run("click YardUI/BottomNav/BattleButton");
+                WaitForOpponent(game);
+                Fight(game, false);
+                var enemy = Ships.Single(s => s.Side == BattleManager.EnemySide);
+                foreach (var module in enemy.GetComponentsInChildren<Module>())
+                    module.armor = 100;
+                var gun = Ships.Single(s => s.Side == BattleManager.FriendSide).GetComponentInChildren<PiercingBallistic>();
+                var cache = NonPersistentSingleton<ProjectileCache>.Instance;
+                var scrap = (Scrap)cache.Spawn(Field<List<ShipBuilding.Projectiles.Projectile>>(cache, "m_poolList").OfType<Scrap>().First());
+                scrap.SetSide(BattleManager.EnemySide);
+                scrap.SetLayer(BattleManager.EnemySide);
+                scrap.SetHp(30);
+                scrap.SetLifeTime(100);
+                scrap.transform.localScale = Vector3.one * 6;
+                var hp = new List<float>();
+                game.WaitFor(() =>
+                {
+                    // The junk stays on the gun's line, just behind the enemy's centre.
+                    scrap.transform.position = enemy.transform.position + (enemy.transform.position - gun.transform.position).normalized * 2;
+                    hp.Add(Field<float>(scrap, "m_hp"));
+                    return hp.Count > 300;
+                }, 30, "shots at the enemy");
+                Assert.Equal(30f, hp.Max());
+            }
+        }
+
+        [Fact]
+        public void AShotLongerThanItsStreakShowsTheStreak()
+        {
+            using (var game = PlayerWithShip(Frigate))
+            {
+                var (ship, gun) = PausedBattleAt(game, "Piercing1x2");
+                var prefab = Field<ProjectileEffect>(gun, "m_projectilePrefab");
+                var shot = NonPersistentSingleton<EffectManager>.Instance.SpawnProjectile(prefab, Vector3.zero, new Vector3(9, 0, 0));
+                World.Run(1);
+                Assert.True(Field<LineRenderer>(shot, "m_lineRenderer").enabled, "a 9-unit shot shows its 6-unit streak");
+            }
+        }
+
         // ---------------- helpers ----------------
 
         /// <summary>

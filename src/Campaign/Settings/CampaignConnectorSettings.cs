@@ -39,9 +39,9 @@ namespace Campaign.Settings
             return offsets.Select(offset => offset + new HexCoord(Column, Row)).ToList();
         }
 
-        private List<HexCoord> OffsetsForCurved()
+        private List<HexCoord> OffsetsForStraight()
         {
-            // Rotation wraps every 6 steps; a curved piece looks the same after 3 steps, so
+            // Rotation wraps every 6 steps; a straight piece looks the same after 3 steps, so
             // opposite rotations share offsets.
             switch (Rotation % 6)
             {
@@ -63,7 +63,7 @@ namespace Campaign.Settings
             }
         }
 
-        private List<HexCoord> OffsetsForStraight()
+        private List<HexCoord> OffsetsForCurved()
         {
             // Each of the 6 rotations links a distinct pair of neighbours.
             switch (Rotation % 6)

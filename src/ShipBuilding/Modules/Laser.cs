@@ -203,9 +203,9 @@ namespace ShipBuilding.Modules
 					}
 					else
 					{
-						// Endpoint is the direction times ten ranges, not offset from the gun, so
-						// the beam end reaches far past any target.
-						m_beam.SetPoints(Transform.position, m_shootVector * m_range * 10);
+						// Endpoint is ten ranges from the gun along the direction, so the beam end
+						// reaches far past any target.
+						m_beam.SetPoints(Transform.position, Transform.position + m_shootVector * m_range * 10);
 					}
 				}
 
@@ -239,7 +239,7 @@ namespace ShipBuilding.Modules
             }
             else
             {
-                if (m_audioSource && m_audioSource.isPlaying) m_audioSource.Stop();
+                if (m_audioSource && m_audioSource.isPlaying) { m_audioSource.Stop(); m_audioSource = null; }
             }
         }
 

@@ -557,10 +557,12 @@ namespace ShipBuilding.Modules
 
         public void Bounce()
         {
+            // A bounce still running is finished first, so the scale captured here is the full one.
+            Transform.DOKill(true);
             var scale = Transform.localScale;
             // Quick squash to 75% scale over 0.05s, then back to the scale captured here over
             // 0.15s.
-            var seq = DOTween.Sequence();
+            var seq = DOTween.Sequence().SetTarget(Transform);
             seq = seq.Append(Transform.DOScale(scale * 0.75f, 0.05f));
             seq = seq.Append(Transform.DOScale(scale, 0.15f));
             seq.Play();

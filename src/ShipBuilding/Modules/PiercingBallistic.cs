@@ -105,7 +105,7 @@ namespace ShipBuilding.Modules
                                 // 4 and falloff 0.5 leave 8 for the next module. The loop stops
                                 // once the remaining damage drops below 1.
                                 ship.DealDamageToModule(mod, dmg);
-                                dmg -= mod.armor;
+                                dmg = Mathf.Max(0, dmg - mod.armor);
                                 dmg *= m_damageDropOff;
                                 if (dmg < 1)
                                 {
@@ -126,7 +126,7 @@ namespace ShipBuilding.Modules
                                 shield.TakeDamage(dmg);
                                 // A shield reduces the carried damage by its armor and then the
                                 // falloff, but the loop over further hits continues.
-                                dmg -= shield.armor;
+                                dmg = Mathf.Max(0, dmg - shield.armor);
                                 dmg *= m_damageDropOff;
                             }
                         }
