@@ -199,9 +199,9 @@ namespace Campaign {
             // campaign.
             if (CampaignData.IsCompleted) return;
 
-            // Every reward is looked up, so one not yet recorded counts as unfinished; of the
-            // missions, those recorded in CampaignData.Actions are checked.
-            var isCompleted = RewardSettingsList.All(x => GetHexData(x.Id).IsCompleted) && CampaignData.Actions.All(x => x.IsCompleted);
+            // Every reward must be recorded as completed, so one not yet recorded counts as
+            // unfinished; of the missions, those recorded in CampaignData.Actions are checked.
+            var isCompleted = RewardSettingsList.All(x => CampaignData.Actions.Any(a => a.Id == x.Id && a.IsCompleted)) && CampaignData.Actions.All(x => x.IsCompleted);
 
             if (isCompleted) {
                 CampaignData.IsCompleted = true;
