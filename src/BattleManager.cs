@@ -297,6 +297,9 @@ public class BattleManager : BehaviourSingleton<BattleManager>
 
     public void Forfeit()
     {
+        // A popup confirmed after the match already ended changes nothing.
+        if (_isGameOver)
+            return;
         // Engine is set as the killing category so the tip lookup has a defined value.
         _killingBlowName = "Forfeit";
         _killingModuleCategory = ModuleCategories.Engine;

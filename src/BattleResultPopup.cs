@@ -330,13 +330,13 @@ public class BattleResultPopup : NonPersistentSingleton<BattleResultPopup>
 		}
         m_playerRatingText.text = _newRating.ToString();
 		
-		LeagueData league = Singleton<PlayerData>.Instance.GetLeagueForRating(_oldRating);
+		LeagueData league = Singleton<PlayerData>.Instance.GetLeagueForRating(_newRating);
 		LeagueData nextLeague = Singleton<PlayerData>.Instance.GetNextLeague(league);
 		if (nextLeague != null)
 		{
-			// This is progress from the old league's minimum toward the next league's minimum,
-			// measured with the new rating. For example, minimums of 1000 and 1500 with a new
-			// rating of 1250 give 0.5, shown as "50%".
+			// This is progress from the new rating's league minimum toward the next league's
+			// minimum. For example, minimums of 1000 and 1500 with a new rating of 1250 give 0.5,
+			// shown as "50%".
 			float leagueAmount = (_newRating - league.minRating) / ((float)nextLeague.minRating - league.minRating);
 			m_leagueProgressPercentageText.text = Mathf.FloorToInt((leagueAmount * 100)) + "%";
 			m_leagueProgressFill.DOFillAmount(leagueAmount, .5f).Play();

@@ -248,7 +248,8 @@ public class RerollManager : NonPersistentSingleton<RerollManager>
             if (!isFirst)
             {
                 // Clearing m_ship keeps the reroll button disabled until the next ship loads.
-                Destroy(m_ship.gameObject);
+                if (m_ship != null)
+                    Destroy(m_ship.gameObject);
                 m_ship = null;
                 m_animator.Play("RerollIconsHide");
                 if (!forAd && !free)
@@ -264,8 +265,16 @@ public class RerollManager : NonPersistentSingleton<RerollManager>
 
     private void OnError(string result)
     {
-        // Drops the handler attached by Reroll. Nothing else is reset, so the loading graphic and
-        // disabled buttons remain.
+        // Drops the handler attached by Reroll. After a failed reroll the last opponent stays, with
+        // Fight and its countdown; with no opponent yet, the player goes back to the slot.
         EventManager.Detach<EnemyShipLoaded>(OnEnemyShipLoaded);
+        m_loadingGraphic.SetActive(false);
+        if (m_enemyData != null)
+        {
+            m_fightButton.interactable = true;
+            m_countingDown = true;
+        }
+        else
+            UI.Doors.Instance.CloseChangeAndOpenSlot("PlayerMenu", m_battleSlot);
     }
 }

@@ -60,6 +60,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AFailedRerollKeepsTheLastOpponentAndItsCountdown()
+        {
+            using (var game = PlayerWithShip(Frigate))
+            {
+                game.Run("click YardUI/BottomNav/BattleButton");
+                WaitForOpponent(game);
+                GameServer.GameServerStandIn.Stop();
+                game.Run("click Reroll/RerollButton");
+                game.Run("wait 1");
+                game.Run("click Reroll/RerollButton");
+                game.WaitFor(() => Ships.Count == 2, 15, "the fight against the last opponent");
+                Assert.Empty(World.Exceptions);
+            }
+        }
+
+        [Fact]
+        public void AFailedFirstFetchGoesBackToTheSlot()
+        {
+            using (var game = PlayerWithShip(Frigate))
+            {
+                GameServer.GameServerStandIn.Stop();
+                game.Run("click YardUI/BottomNav/BattleButton");
+                game.WaitFor(() => Scene == "RerollScene", 10, "the opponent screen");
+                game.WaitFor(() => Scene == "PlayerMenu" && UI.Doors.Instance.IsOpen, 30, "the yard");
+            }
+        }
+
+        [Fact]
         public void BothShipsFireEveryWeaponAndUseTheirShieldsUntilOneSideHasNoGuns()
         {
             using (var game = PlayerWithShip(Frigate))
@@ -180,6 +208,11 @@ namespace Game.Tests
                 game.WaitFor(() => Ships.Count == 2, 30, "the practice fight without a countdown");
                 game.Run("click BattleUI/TimeScale");
                 game.Run("click BattleUI/TimeScale");
+                // The forfeit popup, still open as the enemy falls, confirmed then: the win stands.
+                game.Run("key Escape");
+                game.WaitFor(() => BehaviourSingleton<BattleManager>.Instance.PlayerWonLastMatch, 600, "the win");
+                Assert.Equal("", game.Run("call YesNoPopupPrefab(Clone) YesNoPopup.OnYesButton"));
+                Assert.True(BehaviourSingleton<BattleManager>.Instance.PlayerWonLastMatch);
                 game.WaitFor(() => Scene == "PlayerMenu" && TestGame.Find("YardUI/BottomNav/BattleButton") != null, 600, "the yard");
                 game.Run("wait 1");
 

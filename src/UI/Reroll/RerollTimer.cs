@@ -47,16 +47,19 @@ namespace UI.Reroll
             // Fill goes from 1 down to 0; with CountDownAmount 10 and 2.5 s left it is 0.25.
             _timerProgressImage.fillAmount = _countDownTime / NonPersistentSingleton<RerollManager>.Instance.CountDownAmount;
             
-            // StartBattle is called on every frame while the time stays at or below zero, until a
-            // reroll or new enemy stops or resets the countdown.
+            // StartBattle is called once when the time reaches zero; a new enemy starts counting again.
             if (_countDownTime <= 0f)
             {
+                _countingDown = false;
                 NonPersistentSingleton<RerollManager>.Instance.StartBattle();
             }
         }
         private void OnDestroy()
         {
             EventManager.Detach<EnemyShipLoaded>(OnEnemyShipLoaded);            
+            var rerollManager = NonPersistentSingleton<RerollManager>.Instance;
+            if (rerollManager != null)
+                rerollManager.RerollStarted -= OnRerollStarted;
         }
 
         private void OnEnemyShipLoaded(EnemyShipLoaded e)
