@@ -158,10 +158,10 @@ public class BattleResultPopup : NonPersistentSingleton<BattleResultPopup>
         _replayFinishedEvent = new ReplayRecordController.OnRecordFinishEvent()
         {
             battleResult = victory? "Win" : "Lose",
-            opName = opponentName,
-            pl = playerLevel,
-            pr = playerRating,
-            er = enemyRating
+            opponentName = opponentName,
+            playerLevel = playerLevel,
+            playerRating = playerRating,
+            enemyRating = enemyRating
         };
 
         _isBattleEnd = true;

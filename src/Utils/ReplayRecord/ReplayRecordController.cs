@@ -16,14 +16,14 @@ namespace Utils.ReplayRecord
             /// <summary>
             /// The opponent's name.
             /// </summary>
-            public string opName;
+            public string opponentName;
 
             /// <summary>
             /// Player level, player rating and enemy rating.
             /// </summary>
-            public int pl;
-            public int pr;
-            public int er;
+            public int playerLevel;
+            public int playerRating;
+            public int enemyRating;
         }
     }
 }
