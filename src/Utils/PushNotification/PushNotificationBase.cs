@@ -24,9 +24,9 @@ namespace Utils.PushNotification
 
 		protected abstract NotificationData[] ProcessNotifications();
 
-		protected string GetLocalizedTextString(string text_id)
+		protected string GetLocalizedTextString(string textId)
 		{
-			return Localizer.Instance.Convert(text_id);
+			return Localizer.Instance.Convert(textId);
 		}
 
 		/// <summary>
@@ -51,8 +51,8 @@ namespace Utils.PushNotification
 				}
 
 				var releaseTime = MoveToMorningIfNeed(notification.ReleaseTimeInSeconds, DateTime.Now.ToLocalTime());
-				var plugin_notification = new NotificationData(notification.Id, notification.Text, notification.ActionName, releaseTime);
-				PushNotificationPluginWrapper.Instance.RegisterNotification(plugin_notification);
+				var pluginNotification = new NotificationData(notification.Id, notification.Text, notification.ActionName, releaseTime);
+				PushNotificationPluginWrapper.Instance.RegisterNotification(pluginNotification);
 			}
 		}
 
@@ -76,9 +76,7 @@ namespace Utils.PushNotification
 				targetTime = targetTime.Date + TimeSpan.FromHours(24 + 10);
 			}
 
-			var realReleaseTime = (int)(targetTime - currentTime).TotalSeconds;
-
-			return realReleaseTime;
+			return (int)(targetTime - currentTime).TotalSeconds;
 		}
 
 		public virtual void DrawInspector() { }

@@ -31,7 +31,7 @@ namespace Utils.PushNotification
 			foreach (var notification in _notifications) notification.Init();
 			// Clears anything scheduled by the previous session so reminders don't fire while the
 			// game is running.
-			RemoveRegistredNotifications();
+			RemoveRegisteredNotifications();
 		}
 
 		public void Deinit()
@@ -50,20 +50,20 @@ namespace Utils.PushNotification
 		private void OnApplicationPause(bool isPaused)
 		{
 			if(isPaused == false)
-				RemoveRegistredNotifications();
+				RemoveRegisteredNotifications();
 			else
 				RegisterNotifications();
 		}
 
 		private void RegisterNotifications()
 		{
-			foreach (var ntf in _notifications) ntf.RegisterNotifications();
+			foreach (var notification in _notifications) notification.RegisterNotifications();
 			Debug.Log("Push Notifications Was Registered !");
 		}
 
-		private void RemoveRegistredNotifications()
+		private void RemoveRegisteredNotifications()
 		{
-			PushNotificationPluginWrapper.Instance.RemoveRegistredNotifications();
+			PushNotificationPluginWrapper.Instance.RemoveRegisteredNotifications();
 			Debug.Log("Push Notifications Was Removed !");
 		}
 

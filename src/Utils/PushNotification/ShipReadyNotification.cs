@@ -21,10 +21,10 @@ namespace Utils.PushNotification
 		{
 			// Converts the stored absolute time to seconds still remaining; already passed timers
 			// come out negative and are skipped at registration.
-			var localNotifcations = from n in _notifications
+			var localNotifications = from n in _notifications
 									select new NotificationData(n.Id, n.Text, n.ActionName, (int)(n.ReleaseTimeInSeconds - Time.realtimeSinceStartup));
 
-			return localNotifcations.ToArray();
+			return localNotifications.ToArray();
 		}
 
 		public override void Init()

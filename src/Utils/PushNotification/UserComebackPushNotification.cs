@@ -21,8 +21,8 @@ namespace Utils.PushNotification
 			int notifId = id;
 			foreach (var data in _timers)
 			{
-				var notifaction = new NotificationData(notifId++, GetLocalizedTextString(data.TextStringId), data.ActionNameStringId, data.TimeData);
-				notifications.Add(notifaction);
+				var notification = new NotificationData(notifId++, GetLocalizedTextString(data.TextStringId), data.ActionNameStringId, data.TimeData);
+				notifications.Add(notification);
 			}
 			
 			return notifications.ToArray();

@@ -26,7 +26,7 @@ namespace Utils.PushNotification.PluginWrapper
 			Core.RegisterNotification(data.Id, data.Text, data.ActionName, data.ReleaseTimeInSeconds);
 		}
 
-		public void RemoveRegistredNotifications()
+		public void RemoveRegisteredNotifications()
 		{
 			Core.UnregisterNotifications();
 		}
