@@ -17,10 +17,10 @@ public static class EnumExtension
         Type type = value.GetType();
 
         // Get fieldinfo for this type
-        System.Reflection.FieldInfo fileInfo = type.GetField(value.ToString());
+        System.Reflection.FieldInfo fieldInfo = type.GetField(value.ToString());
 
         // Get the stringvalue attributes
-        StringValue[] attribs = fileInfo.GetCustomAttributes(typeof (StringValue), false) as StringValue[];
+        StringValue[] attribs = fieldInfo.GetCustomAttributes(typeof (StringValue), false) as StringValue[];
 
         // Return the first if there was a match.
         return attribs != null && attribs.Length > 0 ? attribs[0].Value : null;
@@ -37,10 +37,10 @@ public static class EnumExtension
         Type type = value.GetType();
 
         // Get fieldinfo for this type
-        System.Reflection.FieldInfo fileInfo = type.GetField(value.ToString());
+        System.Reflection.FieldInfo fieldInfo = type.GetField(value.ToString());
 
         // Get the objectvalue attributes
-        ObjectValue[] attribs = fileInfo.GetCustomAttributes(typeof (ObjectValue), false) as ObjectValue[];
+        ObjectValue[] attribs = fieldInfo.GetCustomAttributes(typeof (ObjectValue), false) as ObjectValue[];
 
         // Return the first if there was a match.
         return attribs != null && attribs.Length > 0 ? (T) attribs.First().Value : default(T);
@@ -66,10 +66,10 @@ public static class EnumExtension
 
         // ToUInt64 throws on negative values of signed enums, so this test works only for
         // non-negative flags. A zero flag always returns true.
-        ulong num = Convert.ToUInt64(value);
-        ulong num2 = Convert.ToUInt64(variable);
+        ulong flagBits = Convert.ToUInt64(value);
+        ulong variableBits = Convert.ToUInt64(variable);
 
-        return (num2 & num) == num;
+        return (variableBits & flagBits) == flagBits;
     }
 
     /// <summary>

@@ -84,7 +84,7 @@ public class ErrorSender : MonoBehaviour
 				break;
 		}
 
-		var request = new HTTPRequest(new Uri($"{"https://game-server.example"}/UploadClientError"), HTTPMethods.Post);
+		var request = new HTTPRequest(new Uri("https://game-server.example/UploadClientError"), HTTPMethods.Post);
 		foreach (var keyValue in formFields)
 		{
 			request.AddField(keyValue.Key, keyValue.Value);
@@ -95,13 +95,13 @@ public class ErrorSender : MonoBehaviour
 
 	private string CreateLogString()
 	{
-		var stringBulder = new StringBuilder();
+		var stringBuilder = new StringBuilder();
 
 		foreach (var logLine in _log)
 		{
-			stringBulder.AppendLine(logLine);
+			stringBuilder.AppendLine(logLine);
 		}
 
-		return stringBulder.ToString();
+		return stringBuilder.ToString();
 	}
 }

@@ -14,10 +14,10 @@ public class MouseOverFix : NonPersistentSingleton<MouseOverFix>
         {
             PointerEventData data = new PointerEventData(EventSystem.current);
             data.position = Input.mousePosition;
-            List<RaycastResult> rco = new List<RaycastResult>();
-            EventSystem.current.RaycastAll(data, rco);
+            List<RaycastResult> results = new List<RaycastResult>();
+            EventSystem.current.RaycastAll(data, results);
 
-            if (rco.Count > 0)
+            if (results.Count > 0)
             {
                 return true;
             }

@@ -16,8 +16,7 @@ public class TimeCounter : Singleton<TimeCounter>
         get
         {
             // Divides a seconds total by 60 to get minutes; 150 seconds becomes 2.5.
-            var timeSpanResult = BehaviourSingleton<Achievements>.Instance.TimeFromStart() / 60;
-            return timeSpanResult;
+            return BehaviourSingleton<Achievements>.Instance.TimeFromStart() / 60;
         }
     }
 }

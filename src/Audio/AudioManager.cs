@@ -250,11 +250,11 @@ namespace Audio
 			}
 		}
 
-		internal void SetSoundEnabled (bool p)
+		internal void SetSoundEnabled (bool enabled)
 		{
 			// 0 dB is full volume and -80 dB is effectively silent. This needs "masterVolume" to
 			// be exposed as a parameter on the mixer.
-			m_masterMixer.SetFloat ("masterVolume", (p ? 0 : -80.0f));
+			m_masterMixer.SetFloat ("masterVolume", (enabled ? 0 : -80.0f));
 		}
 	}
 }

@@ -20,8 +20,8 @@ namespace UI.Tweens
         /// </summary>
         public void MoveTo(Vector3 waypoint)
         {
-            var sequence = DOTween.Sequence().Append(transform.transform.DOMove(waypoint, _duration))
-                .Insert(0f, transform.transform.DOScale(_endScale, _duration));
+            var sequence = DOTween.Sequence().Append(transform.DOMove(waypoint, _duration))
+                .Insert(0f, transform.DOScale(_endScale, _duration));
 
             if (_destroyOnEnd)
             {
