@@ -65,10 +65,10 @@ public partial class EventManager
     {
         // Each delayed send creates its own GameObject. The timing and sending are left to
         // DelayedEventSender.
-        var g = new GameObject("DelayedEventSender");
-        var des = (DelayedEventSender)g.AddComponent(typeof(DelayedEventSender));
-        des.evnt = evnt;
-        des.delay = delay;
+        var senderObject = new GameObject("DelayedEventSender");
+        var sender = senderObject.AddComponent<DelayedEventSender>();
+        sender.evnt = evnt;
+        sender.delay = delay;
     }
 }
 

@@ -12,14 +12,14 @@ namespace UI
         {
             base.Awake();
             _canvas = GetComponentInChildren<Canvas>();
-            foreach(var go in _dinamicComponents) {
-                var g = GameObject.Instantiate(go);
-                g.transform.SetParent(_canvas.transform);
+            foreach(var prefab in _dinamicComponents) {
+                var instance = GameObject.Instantiate(prefab);
+                instance.transform.SetParent(_canvas.transform);
                 // SetParent keeps the world transform by default, so reset the scale the canvas
                 // would otherwise distort.
-                g.transform.localScale = Vector3.one;
+                instance.transform.localScale = Vector3.one;
                 // This sets world position, not position relative to the canvas.
-                g.transform.position = Vector3.zero;
+                instance.transform.position = Vector3.zero;
             }
         }
     }
