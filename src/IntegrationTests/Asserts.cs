@@ -44,10 +44,10 @@ namespace IntegrationTests
             private Func<object> Expected { get; }
             private Func<object> Actual { get; }
 
-            public EqualAssert(object expected, object second)
+            public EqualAssert(object expected, object actual)
             {
                 Expected = () => expected;
-                Actual = () => second;
+                Actual = () => actual;
             }
 
             public EqualAssert(object expected, Func<object> actual)

@@ -13,10 +13,10 @@ namespace IntegrationTests
         /// This overload stores both values as they are, so the actual value is fixed when the
         /// assert is built.
         /// </summary>
-        public EqualAssert(object expected, object second)
+        public EqualAssert(object expected, object actual)
         {
             Expected = () => expected;
-            Actual = () => second;
+            Actual = () => actual;
         }
         
         public EqualAssert(object expected, Func<object> actual)

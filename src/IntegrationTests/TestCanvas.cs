@@ -164,7 +164,7 @@ namespace IntegrationTests
 
             // Reads the left-button pointer state from the test input module, so the values
             // reflect mocked touches as well.
-            PointerEventData state = TestInputModule.Instance.GetMState().buttonData;
+            PointerEventData state = TestInputModule.Instance.GetMouseState().buttonData;
 
             string chunk = $"delta: {state.delta}{Environment.NewLine}Pos {state.position}";
 

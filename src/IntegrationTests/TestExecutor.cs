@@ -163,8 +163,8 @@ namespace IntegrationTests
         {
             // Keeps game time from dropping below the set floor during a run; the default of -1
             // never triggers.
-            bool log = _isRunning && Time.timeScale < _minimalTimeScale;
-            if (log)
+            bool belowMinimum = _isRunning && Time.timeScale < _minimalTimeScale;
+            if (belowMinimum)
             {
                 Time.timeScale = _minimalTimeScale;
             }

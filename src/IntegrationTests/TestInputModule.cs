@@ -26,7 +26,7 @@ namespace IntegrationTests
             m_InputOverride = input;
         }
 
-        public PointerInputModule.MouseButtonEventData GetMState()
+        public PointerInputModule.MouseButtonEventData GetMouseState()
         {
             // Builds the left-button pointer data for the overlay; each call recomputes that data
             // from current input.

@@ -48,8 +48,8 @@ namespace IntegrationTests.Steps
 			{
 				// GameObject.Find only returns active objects, so a hidden popup does not count as
 				// shown.
-				var objWait = names.FirstOrDefault(x => GameObject.Find(x) != null);
-				if (objWait != null)
+				var shownName = names.FirstOrDefault(x => GameObject.Find(x) != null);
+				if (shownName != null)
 				{
 					break;
 				}
