@@ -64,7 +64,7 @@ namespace Server
 
 			// Zero matches AuthResult.ConflictNotResolved, so an unresolved attempt sends no
 			// resolve code at all.
-			if(ConflictResolveCode != 0)
+			if(ConflictResolveCode != AuthResult.ConflictNotResolved)
 			{
 				result[ConflictResolveCodeParam] = ConflictResolveCode.ToString();
 			}

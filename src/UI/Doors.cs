@@ -31,8 +31,8 @@ namespace UI
         private bool m_isOpen = true;
         private bool m_isClosing = false;
 
-        private bool m_shuffleToSlot = false;
-        private int m_slotToShuffle = 0;
+        private bool m_hasSlotToOpen = false;
+        private int m_slotToOpen = 0;
 
         public bool IsOpen
         {
@@ -65,8 +65,8 @@ namespace UI
 
             m_isClosing = true;
 
-            m_shuffleToSlot = true;
-            m_slotToShuffle = slot;
+            m_hasSlotToOpen = true;
+            m_slotToOpen = slot;
         }
 
         public void CloseAndChangeScene(string scene, Action onComplete = null)
@@ -175,10 +175,10 @@ namespace UI
         /// </summary>
         public int TryToOpenSlot()
         {
-            if (m_shuffleToSlot)
+            if (m_hasSlotToOpen)
             {
-                m_shuffleToSlot = false;
-                return m_slotToShuffle;
+                m_hasSlotToOpen = false;
+                return m_slotToOpen;
             }
             return -1;
         }
