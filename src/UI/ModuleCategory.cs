@@ -62,19 +62,19 @@ namespace UI
             }
             else if (display.Count > 10 && !BitmaskUtil.OnlyOneBitSet((int)m_moduleMask))
             {
-                if (((int)m_moduleMask & 0x7) > 0)
+                if (((int)m_moduleMask & (int)ModuleCategories.Weapons) > 0)
                 {
                     CreateSubcategory(0, ModuleCategories.Ballistic);
                     CreateSubcategory(1, ModuleCategories.Energy);
                     CreateSubcategory(2, ModuleCategories.Missile);
                 }
-                else if (((int)m_moduleMask & (0x7 << 3)) > 0)
+                else if (((int)m_moduleMask & (int)ModuleCategories.Defense) > 0)
                 {
                     CreateSubcategory(0, ModuleCategories.Armor);
                     CreateSubcategory(1, ModuleCategories.Shield);
                     CreateSubcategory(2, ModuleCategories.System);
                 }
-                else if (((int)m_moduleMask & (0x7 << 6)) > 0)
+                else if (((int)m_moduleMask & (int)ModuleCategories.Utility) > 0)
                 {
                     CreateSubcategory(0, ModuleCategories.Engine);
                     CreateSubcategory(1, ModuleCategories.Power);
@@ -146,7 +146,7 @@ namespace UI
             rectTransform.anchorMin = new Vector2(0.5f, 0.5f);
             rectTransform.anchorMax = new Vector2(0.5f, 0.5f);
             var parentRt = transform.parent as RectTransform;
-            rectTransform.offsetMin = new Vector2(-parentRt.rect.width / 2, -parentRt.rect.height / 2); ;
+            rectTransform.offsetMin = new Vector2(-parentRt.rect.width / 2, -parentRt.rect.height / 2);
             rectTransform.offsetMax = new Vector2(parentRt.rect.width / 2, parentRt.rect.height / 2);
             rectTransform.localScale = new Vector3(1f, 1f, 1f);
 
