@@ -128,12 +128,12 @@ public class PlayerData : Singleton<PlayerData>
 	};
 
 	/// <summary>
-	/// Ring of remembered opponent names, saved to PlayerPrefs. ms_currentIndex is the next slot
+	/// Ring of remembered opponent names, saved to PlayerPrefs. m_enemyNameIndex is the next slot
 	/// InsertEnemyName writes.
 	/// </summary>
-	private List<string> ms_enemyNames = new List<string>();
+	private List<string> m_enemyNames = new List<string>();
 
-	private int ms_currentIndex = 0;
+	private int m_enemyNameIndex = 0;
 	
 	public string Title
 	{
@@ -212,25 +212,25 @@ public class PlayerData : Singleton<PlayerData>
     /// </summary>
     public string GetEnemyName()
     {
-        if (ms_enemyNames.Count == 0)
+        if (m_enemyNames.Count == 0)
         {
-            InstansiateEnemyNames();
+            LoadEnemyNames();
         }
-        return ms_enemyNames[UnityEngine.Random.Range(0, ms_enemyNames.Count)];
+        return m_enemyNames[UnityEngine.Random.Range(0, m_enemyNames.Count)];
     }
 
-    private void InstansiateEnemyNames()
+    private void LoadEnemyNames()
     {
         // The saved list and index are restored together. With nothing saved, it starts from five
         // built-in names and index 0.
         if (PlayerPrefs.HasKey("EnemyNames"))
         {
-            ms_enemyNames = JsonConvert.DeserializeObject<List<string>>(PlayerPrefs.GetString("EnemyNames"));
-            ms_currentIndex = PlayerPrefs.GetInt("EnemyIndex");
+            m_enemyNames = JsonConvert.DeserializeObject<List<string>>(PlayerPrefs.GetString("EnemyNames"));
+            m_enemyNameIndex = PlayerPrefs.GetInt("EnemyIndex");
         }
         else
         {
-            ms_enemyNames = new List<string>
+            m_enemyNames = new List<string>
             {
                 "EO Ribatzki",
                 "EO Admiral",
@@ -248,32 +248,32 @@ public class PlayerData : Singleton<PlayerData>
         {
             return;
         }
-        if (ms_enemyNames.Count == 0)
+        if (m_enemyNames.Count == 0)
         {
-            InstansiateEnemyNames();
+            LoadEnemyNames();
         }
         // A name already in the list is skipped and the index does not advance.
-        if (ms_enemyNames.Contains(name))
+        if (m_enemyNames.Contains(name))
             return;
         // While the index is inside the list a slot is overwritten, otherwise a name is appended.
         // Starting from the 5 defaults, the first five inserts replace them and the next ten
         // append. At index 15 it wraps to 0, so the list never exceeds 15 names.
-        if (ms_currentIndex < ms_enemyNames.Count)
+        if (m_enemyNameIndex < m_enemyNames.Count)
         {
-            ms_enemyNames[ms_currentIndex] = name;
+            m_enemyNames[m_enemyNameIndex] = name;
         }
         else
         {
-            ms_enemyNames.Add(name);
+            m_enemyNames.Add(name);
         }
-        ms_currentIndex += 1;
-        if (ms_currentIndex >= 15)
+        m_enemyNameIndex += 1;
+        if (m_enemyNameIndex >= 15)
         {
-            ms_currentIndex = 0;
+            m_enemyNameIndex = 0;
         }
         // The index and list are saved after every insert so a reload resumes at the same slot.
-        PlayerPrefs.SetInt("EnemyIndex", ms_currentIndex);
-        PlayerPrefs.SetString("EnemyNames", JsonConvert.SerializeObject(ms_enemyNames));
+        PlayerPrefs.SetInt("EnemyIndex", m_enemyNameIndex);
+        PlayerPrefs.SetString("EnemyNames", JsonConvert.SerializeObject(m_enemyNames));
     }
 	
 	public int timeToNextDaily = -1;
@@ -384,13 +384,13 @@ public class PlayerData : Singleton<PlayerData>
     /// </summary>
     internal bool AddExperience(long p)
     {
-		var nextLevel = PlayerExperience + p;
-		var current = Settings.Instance.GetXPRequirementForLevel(PlayerLevel + 1);
+		var newExperience = PlayerExperience + p;
+		var required = Settings.Instance.GetXPRequirementForLevel(PlayerLevel + 1);
         PlayerExperience += p;
-		if (nextLevel < current) return false;
+		if (newExperience < required) return false;
     
 			PlayerLevel++;
-			PlayerExperience = nextLevel - current;
+			PlayerExperience = newExperience - required;
 			BehaviourSingleton<AnalyticsManager>.Instance.TrackLevelUp();
 			return true;
     }
