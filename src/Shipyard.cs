@@ -233,11 +233,11 @@ public class Shipyard : BehaviourSingleton<Shipyard>
     }
 
     /// <summary>
-    /// How much time is left in the slot.
+    /// When the repair of the ship in the slot ends.
     /// </summary>
     /// <param name="slot"> Shipyard slot number.</param>
-    /// <returns> How much time is left in the slot.</returns>
-    public float GetTimeleftInSlot(int slot)
+    /// <returns> The repair's end, in realtimeSinceStartup seconds.</returns>
+    public float GetRepairEndTime(int slot)
     {
         // This returns the stored absolute expiry time, or -1 for a slot with no timer, not the
         // seconds left.
@@ -253,7 +253,7 @@ public class Shipyard : BehaviourSingleton<Shipyard>
     {
         // Seconds until the repair ends; a negative result means the repair is finished. For a
         // slot with no timer it gives -1 minus the current time.
-        return GetTimeleftInSlot(slot) - Time.realtimeSinceStartup;
+        return GetRepairEndTime(slot) - Time.realtimeSinceStartup;
     }
 
     /// <summary>
@@ -590,7 +590,7 @@ public class Shipyard : BehaviourSingleton<Shipyard>
         return _slotDatas[i].mods;
     }
 
-    internal void SetSlotMask(int i, int mask)
+    internal void SetMods(int i, int mask)
     {
         _slotDatas[i].mods = mask;
     }

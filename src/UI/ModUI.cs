@@ -174,7 +174,7 @@ namespace UI
                 var mask = 1 << m_lastModIndex;
                 ship.ShowMod(mask);
                 m_purchaseContainer.SetActive(false);
-                Shipyard.Instance.SetSlotMask(NonPersistentSingleton<ShipyardUI>.Instance.CurrentSlot, ship.Mods);
+                Shipyard.Instance.SetMods(NonPersistentSingleton<ShipyardUI>.Instance.CurrentSlot, ship.Mods);
                 m_modName.color = m_ownedColor;
                 // Appends the owned suffix to the name shown by SelectMod instead of rebuilding
                 // it.
