@@ -52,7 +52,7 @@ public class ContainerPanel : MonoBehaviour
         
         _freeOffersService.ChestsAvailable       += OnChestsAvailable;
         _freeOffersService.ChestOpened           += OnChestOpened;
-        VisibleButton();
+        UpdateToggleButton();
     }
 
     /// <summary>
@@ -71,7 +71,7 @@ public class ContainerPanel : MonoBehaviour
     /// <summary>
     /// The notification is on when any chest button is interactable, and off only when none is.
     /// </summary>
-    private void IsChestRestored()
+    private void UpdateNotification()
     {
         if (_starterPackChestButton.interactable)
             NotificationSprite.SetActive(true);
@@ -88,19 +88,19 @@ public class ContainerPanel : MonoBehaviour
     /// </summary>
     private void OnChestOpened(string str)
     {
-        VisibleButton();
+        UpdateToggleButton();
     }
     
     private void OnChestsAvailable(List<string> list)
     {
-        VisibleButton();
+        UpdateToggleButton();
     }
     
     private void OnStarterPacksUpdated()
     {
-        VisibleButton();
+        UpdateToggleButton();
     }
-    private void VisibleButton()
+    private void UpdateToggleButton()
     {
         // isActiveAndEnabled is false for an inactive object or a disabled button, so the toggle
         // hides only when all three are off.
@@ -109,7 +109,7 @@ public class ContainerPanel : MonoBehaviour
         else
             toggleButton.gameObject.SetActive(true);
 
-        IsChestRestored();
+        UpdateNotification();
     }
 
     
