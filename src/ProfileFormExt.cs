@@ -67,17 +67,17 @@ public class ProfileFormExt : MonoBehaviour
 		m_playerTitle.text = Data.PlayerData.Instance.Title;
 		m_playerName.text = Data.PlayerData.Instance.Nickname;
 
-		Data.LeagueData PreviousLeague = null;
+		Data.LeagueData NextLeague = null;
 		Data.LeagueData CurrentLeague = null;
 
 		int CurrentLeagueIndex = -1;
 
-		//C: iterate leagues in inverted order. Find current and previous. previous can stay null if current has index 0;
+		//C: iterate leagues in inverted order. Find current and next. next can stay null if current has index 0;
 		for (int i = Data.PlayerData.Instance.Leagues.Count - 1; i >= 0; --i)
 		{
 			if (Data.PlayerData.Instance.Leagues[i].minRating > Data.PlayerData.Instance.Rating)
 			{
-				PreviousLeague = Data.PlayerData.Instance.Leagues[i];
+				NextLeague = Data.PlayerData.Instance.Leagues[i];
 				continue;
 			}
 
@@ -95,11 +95,11 @@ public class ProfileFormExt : MonoBehaviour
 			m_character.sprite = GetProgressionSprite(Data.PlayerData.Instance.Gender);
 
 			//C: Preserve original height-width ratio. Otherwise sprites may look weird
-			((Graphic)m_character).SetNativeSize();
+			m_character.SetNativeSize();
 		}
 
 		/*** Leagues ***/
-		if (PreviousLeague == null)
+		if (NextLeague == null)
 		{
 			// No league above the current one, so the bar shows empty.
 			m_leagueProgress.fillAmount = 0f;
@@ -108,7 +108,7 @@ public class ProfileFormExt : MonoBehaviour
 		{
 			// Fraction of the gap to the next league. With current min 1000, next min 1500 and
 			// rating 1200, 200 / 500 = 0.4.
-			float Progress = (float)(Data.PlayerData.Instance.Rating - CurrentLeague.minRating) / (PreviousLeague.minRating - CurrentLeague.minRating);
+			float Progress = (float)(Data.PlayerData.Instance.Rating - CurrentLeague.minRating) / (NextLeague.minRating - CurrentLeague.minRating);
 			m_leagueProgress.fillAmount = Progress;
 		}
 
