@@ -147,9 +147,8 @@ public class HelpModuleDrag : NonPersistentSingleton<HelpModuleDrag> {
     /// </summary>
     private Vector3 TransferCoordinates(Vector3 pos, string cameraName = "UI Camera") {
         Camera uiCamera = GameObject.Find(cameraName).GetComponent<Camera>();
-        Vector3 screenPosPunchScale = Camera.main.WorldToScreenPoint(pos);
-        Vector3 uiposPunchScale = uiCamera.ScreenToWorldPoint(screenPosPunchScale);
-        return uiposPunchScale;
+        Vector3 screenPos = Camera.main.WorldToScreenPoint(pos);
+        return uiCamera.ScreenToWorldPoint(screenPos);
     }
 
     public bool IsPlaying() {
