@@ -40,16 +40,16 @@ namespace UI.Popup
             // texts and no listeners.
             switch (authResult.ConflictCode)
             {
-                case -1: //Device confliction 
+                case AuthResult.DeviceAndGameServiceConflict:
                     PrepareViewForConflictWithGameService(authResult);
                     break;
-                case -2: //Social confliction
+                case AuthResult.SocialAndGameServiceConflict:
                     PrepareViewForConflictWithSocial(authResult);
                     break;
-                case -3:
+                case AuthResult.PlayerIdAndGameServiceConflict:
                     PrepareViewForConflictWithGameService(authResult);
                     break;
-                case -4:
+                case AuthResult.SocialAndPlayerIdConflict:
                     PrepareViewForConflictWithSocial(authResult);
                     break;
             }
@@ -84,7 +84,7 @@ namespace UI.Popup
 
         private void ProcessFirstVariant()
         {
-            ServerManager.Instance.Login(2);
+            ServerManager.Instance.Login(AuthResult.GameServiceAccountResolveCode);
             // Closes the doors only when open before closing this popup.
             if (Doors.Instance.IsOpen)
             {
@@ -97,7 +97,7 @@ namespace UI.Popup
         {
             // Signs out of the games service before logging in with the second variant.
             Utils.GamesService.GamesServiceManager.Instance.Logout();
-            ServerManager.Instance.Login(1);
+            ServerManager.Instance.Login(AuthResult.DeviceOrSocialResolveCode);
             if (Doors.Instance.IsOpen)
             {
                 Doors.Instance.Close();
