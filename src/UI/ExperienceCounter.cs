@@ -71,19 +71,19 @@ namespace UI
 
             // The gain is split into about targetFrameRate steps; a rate of -1 or 0 would make
             // this a negative step or a division by zero.
-            var maxExperiencePerFrame = Application.targetFrameRate;
+            var stepCount = Application.targetFrameRate;
             // For example 3000 gained at 60 gives steps of 50; gains below the rate are stepped by
             // 1.
-            var xpPerFrame = experienceGained / maxExperiencePerFrame;
+            var xpPerFrame = experienceGained / stepCount;
             if (xpPerFrame < 1) xpPerFrame = 1;
             int level = m_playerLevel;
 
             // The shown number tweens separately over half a second while the loop below drives
             // the circle.
-            TweenExtensions.Play(
-                DOVirtual
+            DOVirtual
                   .Float(Convert.ToInt32(m_experienceAmount.text), m_experienceGained, 0.5f, value => SetExperienceAmount((int)value))
-                  .SetTarget(m_experienceAmount));
+                  .SetTarget(m_experienceAmount)
+                  .Play();
             // Callers poll isDone to know when all popups have been queued.
             isDone = false;
             while (experienceGained > 0)
@@ -129,7 +129,7 @@ namespace UI
                 {
                     // Steps are spaced so the whole run takes about half a second, matching the
                     // number tween.
-                    yield return new WaitForSeconds(0.5f / maxExperiencePerFrame);
+                    yield return new WaitForSeconds(0.5f / stepCount);
                 }
             }
 
