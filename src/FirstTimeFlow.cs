@@ -572,12 +572,6 @@ public class FirstTimeFlow : BehaviourSingleton<FirstTimeFlow>
     private TutorialPopup m_oldNonBlockingPopup;
     private TutorialPopup m_popup;
 
-    public FirstTimeFlow()
-    {
-
-    }
-
-
     public class FlowLoadedEvent : EventManager.IEvent
     {
         public FlowState state;
@@ -638,7 +632,7 @@ public class FirstTimeFlow : BehaviourSingleton<FirstTimeFlow>
         // Enum comparisons depend on declaration order. "> Tech1" covers Build2 through
         // AlmostDone, which includes AfterFlow, AllDone and AlmostDone. That is where the tech
         // unlocked in Tech1 is considered owned.
-        if ((int) m_flowState > (int) FlowState.Tech1) fakeTechs.Add("Ballistic1x2");
+        if (m_flowState > FlowState.Tech1) fakeTechs.Add("Ballistic1x2");
 
 
         // A missing "ftf_level" key reads back as 0, and fake levels start at 1.
@@ -715,7 +709,7 @@ public class FirstTimeFlow : BehaviourSingleton<FirstTimeFlow>
 
         // The health grid only becomes clickable once Battle2 is passed, or once EnterHGTutorial
         // has run.
-        m_canClickHealthGrid = (int) m_flowState > (int) FlowState.Battle2;
+        m_canClickHealthGrid = m_flowState > FlowState.Battle2;
 			
 
         // Listeners get this after state, fake values and callbacks are all in place.
