@@ -3,7 +3,4 @@
 /// </summary>
 public class ShipInstantRepairEvent : PurchaseEvent
 {
-    public ShipInstantRepairEvent()
-    {
-    }
 }
