@@ -153,7 +153,7 @@ public class ModuleInfoPopup : UI.Popup.Popup
 	/// indices in range.
 	/// </summary>
 	[System.Serializable]
-	private class ModuleInfoStringFormates
+	private class ModuleInfoStringFormats
 	{
 		/// <summary>
 		/// {0} is the ModuleStats name in upper case. For example, Good becomes
@@ -177,7 +177,7 @@ public class ModuleInfoPopup : UI.Popup.Popup
 	private ModuleInfoLocales 		locales;
 
 	[SerializeField]
-	private ModuleInfoStringFormates formates;
+	private ModuleInfoStringFormats formates;
 
 	private	ShipBuilding.Modules.Module	m_module = null;
 
