@@ -103,7 +103,7 @@ public class NicknamePrompt : NonPersistentSingleton<NicknamePrompt>
         // Valid names are 3 to 12 characters with no spaces; gender is checked first.
         if (text.Length <= 2)
         {
-            this.NameFailed(LocErrorTooShort);
+            NameFailed(LocErrorTooShort);
             return;
         }
 

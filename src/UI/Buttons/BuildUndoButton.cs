@@ -25,7 +25,7 @@ namespace UI.Buttons
             EventManager.Attach<UndoListForShipChangedEvent>(OnUndoListForShipChanged);
         }
 
-        private void OnUndoListForShipChanged(UndoListForShipChangedEvent obj)
+        private void OnUndoListForShipChanged(UndoListForShipChangedEvent e)
         {
             OnFlowStateChanged(BehaviourSingleton<FirstTimeFlow>.Instance.GetCurrentState());
         }
