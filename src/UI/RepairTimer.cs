@@ -64,9 +64,9 @@ namespace UI {
                 _timeText.text = StringUtil.TimeToString(time);
                 var blueprint = ship.Blueprint;
                 // Cost scales with the remaining share of repair time, in minutes: 300 s left of a
-                // 10-minute repair costing 100 gives k 0.5 and cost 50, rounded up.
-                var k = time / (blueprint.repairTime * 60f);
-                _costText.text = StringUtil.DotFormat(Mathf.CeilToInt(blueprint.repairCost * k));
+                // 10-minute repair costing 100 gives a ratio of 0.5 and cost 50, rounded up.
+                var repairRatio = time / (blueprint.repairTime * 60f);
+                _costText.text = StringUtil.DotFormat(Mathf.CeilToInt(blueprint.repairCost * repairRatio));
             } else {
                 StopTimer();
             }
