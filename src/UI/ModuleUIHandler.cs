@@ -121,9 +121,9 @@ namespace UI
             }
             else
             {
-                var f = m_mouseDownTimer / m_mouseHoldDownTime;
-                if (buttonDownAmount > 0) f = buttonDownAmount;
-                m_holdCircleImage.fillAmount = f;
+                var fill = m_mouseDownTimer / m_mouseHoldDownTime;
+                if (buttonDownAmount > 0) fill = buttonDownAmount;
+                m_holdCircleImage.fillAmount = fill;
             }
 
             var flow = BehaviourSingleton<FirstTimeFlow>.Instance.data;
@@ -254,8 +254,8 @@ namespace UI
                 if (cell)
                 {
                     var p = cell.GridPosition;
-                    var size2 = m_dragModule.GetSize();
-                    switch (m_ship.CanPlace(p.x, p.y, size2.x, size2.y, m_dragModule))
+                    var moduleSize = m_dragModule.GetSize();
+                    switch (m_ship.CanPlace(p.x, p.y, moduleSize.x, moduleSize.y, m_dragModule))
                     {
                         case Ship.ModulePlacement.Valid:
                             m_ship.AddCurrentToUndo();
@@ -265,7 +265,7 @@ namespace UI
                             // The undo point is saved before the blocking modules are cleared, so
                             // undo brings them back.
                             m_ship.AddCurrentToUndo();
-                            m_ship.ClearModules(p.x, p.y, size2.x, size2.y);
+                            m_ship.ClearModules(p.x, p.y, moduleSize.x, moduleSize.y);
                             m_ship.PlaceModule(p.x, p.y, m_dragModule, true);
                             break;
                         case Ship.ModulePlacement.Invalid:
