@@ -32,8 +32,8 @@ public class PortraitSelector : MonoBehaviour
         // Start.
         _malePosInactive = _maleTransform.anchoredPosition;
         _femalePosInactive = _femaleTransform.anchoredPosition;
-        _maleScaleInactive = (Vector2)_maleTransform.localScale;
-        _femaleScaleInactive = (Vector2)_femaleTransform.localScale;
+        _maleScaleInactive = _maleTransform.localScale;
+        _femaleScaleInactive = _femaleTransform.localScale;
     }
 
     public void Choose(Data.Genders gender)

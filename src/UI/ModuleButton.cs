@@ -210,7 +210,6 @@ namespace UI
                 PlayerMenu.SetModalWindowActive(true);
                 BehaviourSingleton<PopupManager>.Instance.ShowModuleInfo(m_modulePrefab);
             }
-            return;
         }
 
         Vector3 m_mouseStartDragPosition;
@@ -220,7 +219,6 @@ namespace UI
             // this point.
             m_mouseStartDragPosition = Input.mousePosition;
             m_isDrag = false;
-            return;
         }
     }
 }
