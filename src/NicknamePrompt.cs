@@ -43,10 +43,10 @@ public class NicknamePrompt : NonPersistentSingleton<NicknamePrompt>
         {
             if (GamesServiceManager.Instance.IsLoggedIn() && UnityEngine.Social.localUser != null)
             {
-                string safeName = UnityEngine.Social.localUser.userName;
+                string userName = UnityEngine.Social.localUser.userName;
                 // Prefills with the platform user name cut to 12 characters, the same maximum
                 // TryName enforces.
-                _inputField.text = safeName.Substring(0, Math.Min(safeName.Length, 12));
+                _inputField.text = userName.Substring(0, Math.Min(userName.Length, 12));
             }
         }
 
