@@ -110,10 +110,10 @@ namespace Host
             Set(manager, "m_dailyActivitiesPopupPrefab", daily.GetComponent<DailyActivitiesPopup>());
 
             var shop = Placeholders.Prefab("ShopPopup", typeof(ShopPopup)).GetComponent<ShopPopup>();
-            var pairs = new List<ShopPopup.BandlePicPair>();
+            var pairs = new List<ShopPopup.BundlePicPair>();
             foreach (var bundle in ShopBundles)
             {
-                pairs.Add(new ShopPopup.BandlePicPair { bundle = bundle, picture = Resources.Load<Sprite>("Shop/" + bundle) });
+                pairs.Add(new ShopPopup.BundlePicPair { bundle = bundle, picture = Resources.Load<Sprite>("Shop/" + bundle) });
                 var button = Placeholders.Prefab("ShopButton", typeof(ShopButton));
                 button.name = bundle;
                 button.transform.SetParent(shop.transform, false);

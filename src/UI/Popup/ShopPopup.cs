@@ -21,7 +21,7 @@ namespace UI.Popup
 	public class ShopPopup : Popup
 	{
 		[SerializeField]
-		private List<BandlePicPair> m_bundlePicPair;
+		private List<BundlePicPair> m_bundlePicPair;
 
 		[SerializeField]
 		private ScrollRect m_scrollRect;
@@ -116,7 +116,7 @@ namespace UI.Popup
 		}
 
 		[System.Serializable]
-		public class BandlePicPair
+		public class BundlePicPair
 		{
 			[SerializeField]
 			public string bundle;
