@@ -25,7 +25,7 @@ namespace FreeOffers
 		/// Empty default handlers let the events be raised with no subscribers and no null check.
 		/// </summary>
 		public event Action<FreeOfferSettings> FreeOfferAvailable = settings => { };
-		public event Action<FreeOfferSettings> FreeOfferNeedToSHow = settings => { };
+		public event Action<FreeOfferSettings> FreeOfferNeedToShow = settings => { };
 		public event Action FreeOfferUnavailable = () => { };
 
 		[Inject]
@@ -46,7 +46,7 @@ namespace FreeOffers
 				return;
 			}
 
-			FreeOfferNeedToSHow(freeOfferSettings);
+			FreeOfferNeedToShow(freeOfferSettings);
 			if (IsFreeOfferAvailable(freeOfferSettings))
 			{
 				FreeOfferAvailable(freeOfferSettings);

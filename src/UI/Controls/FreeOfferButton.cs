@@ -30,7 +30,7 @@ namespace UI.Controls
             // it hides itself.
             _freeOffersService.FreeOfferAvailable += OnFreeOfferAvailable;
             _freeOffersService.FreeOfferUnavailable += OnFreeOfferUnavailable;
-            _freeOffersService.FreeOfferNeedToSHow += OnFreeOfferNeedToSHow;
+            _freeOffersService.FreeOfferNeedToShow += OnFreeOfferNeedToShow;
         }
 
         private void OnEnable()
@@ -43,10 +43,10 @@ namespace UI.Controls
         {
             _freeOffersService.FreeOfferAvailable -= OnFreeOfferAvailable;
             _freeOffersService.FreeOfferUnavailable -= OnFreeOfferUnavailable;
-            _freeOffersService.FreeOfferNeedToSHow -= OnFreeOfferNeedToSHow;
+            _freeOffersService.FreeOfferNeedToShow -= OnFreeOfferNeedToShow;
         }
 
-        private void OnFreeOfferNeedToSHow(FreeOfferSettings freeOfferSettings)
+        private void OnFreeOfferNeedToShow(FreeOfferSettings freeOfferSettings)
         {
             Refresh();
         }
