@@ -31,7 +31,7 @@ namespace UI.Controls
 		protected PopupManager _popupManager;
 
 		private Button _thisButton;
-		private bool _onLogining;
+		private bool _loggingIn;
 
 		private void Awake()
 		{
@@ -48,7 +48,7 @@ namespace UI.Controls
 		private void OnClick()
 		{
 			// Ignores clicks while this button or the server manager is already logging in.
-			if (_onLogining || _serverManager.LoginGoingOn)
+			if (_loggingIn || _serverManager.LoginGoingOn)
 			{
 				return;
 			}
@@ -64,15 +64,15 @@ namespace UI.Controls
 		private void YesCallback()
 		{
 			_popupManager.ShowLoadPopup();
-			_onLogining = true;
+			_loggingIn = true;
 			SocialLogin();
 		}
 
 		private void OnLogin(SocialLoginEvent e)
 		{
 			// Every login event resets the state and closes the popup, whatever button started it.
-			var started = _onLogining;
-			_onLogining = false;
+			var started = _loggingIn;
+			_loggingIn = false;
 			_popupManager.HideLoadPopup();
 			// Only the button that started the login reports its result (else each shows the failure).
 			if (started)
