@@ -26,7 +26,7 @@ namespace UI.Controls
 		private void Awake()
 		{
 			_thisButton = GetComponent<Button>();
-			_thisButton.onClick.AddListener(OnCLick);
+			_thisButton.onClick.AddListener(OnClick);
 			// Unsubscribed in OnDestroy so the player data holds no reference to a destroyed
 			// button.
 			_playerData.PlayerLevelChanged += OnPlayerLevelChanged;
@@ -53,7 +53,7 @@ namespace UI.Controls
 			Refresh();
 		}
 
-		private void OnCLick()
+		private void OnClick()
 		{
 			AdvertisingManager.Instance.ShowRewardedVideoWithCallback(AfterShowActionCallback);
 		}
