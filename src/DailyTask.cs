@@ -113,7 +113,7 @@ public class DailyTask: MonoBehaviour
     		} 
             else if (BehaviourSingleton<Achievements>.Instance.daily20Battles >= 12) 
             {
-				GetRew();
+				ShowClaim();
 			}
 		} 
         else if (_dailyNumber == 2) 
@@ -125,7 +125,7 @@ public class DailyTask: MonoBehaviour
     		} 
             else if (BehaviourSingleton<Achievements>.Instance.daily10BattlesWin >= 5) 
             {
-				GetRew();
+				ShowClaim();
 			}
 		} 
         else if (_dailyNumber == 3) 
@@ -138,7 +138,7 @@ public class DailyTask: MonoBehaviour
     		} 
             else if (BehaviourSingleton<Achievements>.Instance.dailyWins3 >= 3) 
             {
-				GetRew();
+				ShowClaim();
 			}
 		}
         else if (_dailyNumber == 5)
@@ -151,7 +151,7 @@ public class DailyTask: MonoBehaviour
     		} 
             else if (BehaviourSingleton<Achievements>.Instance.dailyLosing >= 1) 
             {
-				GetRew();
+				ShowClaim();
 			}
 		}
         else if (_dailyNumber == 6)
@@ -163,7 +163,7 @@ public class DailyTask: MonoBehaviour
     		} 
             else if (BehaviourSingleton<Achievements>.Instance.dailyClaimRewardsFriends >= 1) 
             {
-				GetRew();
+				ShowClaim();
 			}
 		}
         else if (_dailyNumber == 7)
@@ -176,7 +176,7 @@ public class DailyTask: MonoBehaviour
     		} 
             else if (BehaviourSingleton<Achievements>.Instance.dailyFreePurchases >= 1) 
             {
-				GetRew();
+				ShowClaim();
 			}
 		}
 	}
@@ -189,7 +189,7 @@ public class DailyTask: MonoBehaviour
 		if (_buttonPerfom != null) _buttonPerfom.gameObject.SetActive(true);
 	}
 
-	void GetRew() 
+	void ShowClaim() 
 	{
 		_buttonPerfom.gameObject.SetActive(false);
 		_buttonClaim.gameObject.SetActive(true);
