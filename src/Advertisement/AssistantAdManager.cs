@@ -54,13 +54,13 @@ namespace Advertisement
                 return;
             }
 
-            // Despite the name, this collects managers that are neither Ready nor already
+            // Collects the managers that are neither Ready nor already
             // Preloading, so each preload only asks networks that still need an ad.
-            var readyManagers =
+            var managersToPreload =
                 Managers.Where(x => x.Status != AdManagerStatus.Ready && x.Status != AdManagerStatus.Preloading)
                     .ToList();
 
-            if (readyManagers.Count <= 0)
+            if (managersToPreload.Count <= 0)
             {
                 return;
             }
@@ -69,7 +69,7 @@ namespace Advertisement
             // The first preload callback returns the state to Idle, so later callbacks from other
             // networks do not change it.
             _currentState = State.Preloading;
-            foreach (var manager in readyManagers)
+            foreach (var manager in managersToPreload)
             {
                 manager.RequestAd(Type,
                     managerType => OnPreloadingComplete(),
