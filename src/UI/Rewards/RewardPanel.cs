@@ -92,10 +92,10 @@ namespace UI.Rewards
         {
             // A simple-icon main reward stands for soft currency: its amount replaces the text
             // description and is left out of the bonus list.
-            bool differentCase = rewardSettings.MainIconType == MainIconType.SimpleIcon;
-            _description.gameObject.SetActive(!differentCase);
-            _descriptionForCurrency.gameObject.SetActive(differentCase);
-            if (differentCase)
+            bool isSimpleIcon = rewardSettings.MainIconType == MainIconType.SimpleIcon;
+            _description.gameObject.SetActive(!isSimpleIcon);
+            _descriptionForCurrency.gameObject.SetActive(isSimpleIcon);
+            if (isSimpleIcon)
             {
                 // "N0" adds group separators and no decimals, for example 12500 becomes "12,500"
                 // in an English culture.
@@ -171,11 +171,11 @@ namespace UI.Rewards
                         InitTextureRenderer();
                     }
 
-                    Blueprint bp = _blueprintDatabase.GetBlueprint(_rewardSettings.MainIcon);
+                    Blueprint blueprint = _blueprintDatabase.GetBlueprint(_rewardSettings.MainIcon);
                     // The ship is shown through the render controller as a texture, so the plain
                     // image root is hidden and the raw image root shown.
                     _ship = _textureRenderController.Show(_shipPrefab);
-                    _ship.LoadBlueprint(bp, false, false, true);
+                    _ship.LoadBlueprint(blueprint, false, false, true);
                     _textureRenderController.ConfigureCameraSizeFor(_ship);
                     // Reset to the origin with no rotation so the render camera, sized for this
                     // ship above, frames it.
@@ -251,12 +251,12 @@ namespace UI.Rewards
         /// </summary>
         private void AddAmountBonus<T>(T prefab, int amount) where T : AmountBonusPanel
         {
-            var mBonusPanel = _instantiator.InstantiatePrefabForComponent<T>(prefab);
-            mBonusPanel.SetAmount(amount);
+            var bonusPanel = _instantiator.InstantiatePrefabForComponent<T>(prefab);
+            bonusPanel.SetAmount(amount);
 
             // worldPositionStays false makes the tile take the layout of the bonus root instead of
             // keeping its prefab world position.
-            mBonusPanel.transform.SetParent(_bonusesRoot, false);
+            bonusPanel.transform.SetParent(_bonusesRoot, false);
         }
     }
 }
