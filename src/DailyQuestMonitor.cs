@@ -72,7 +72,7 @@ public class DailyQuestMonitor : BehaviourSingleton<DailyQuestMonitor>
     {
         for (int i = 1; i <= 7; i++)
         {
-            var sync = Achievements.Instance.Set("DailyQuestComplete" + i, 1);
+            Achievements.Instance.Set("DailyQuestComplete" + i, 1);
         }
         Achievements.Instance.Set("Daily20Battles", 20);
         Achievements.Instance.Set("Daily10BattlesWin", 10);
@@ -99,9 +99,9 @@ public class DailyQuestMonitor : BehaviourSingleton<DailyQuestMonitor>
     
     public DateTime GetCurrentResetDateTime()
     {
-        var ct = GetCurrentDate();
+        var currentDate = GetCurrentDate();
         // Today's 08:00, which may lie ahead of or behind the current time.
-        return new DateTime(ct.Year, ct.Month, ct.Day, 8, 0 , 0);
+        return new DateTime(currentDate.Year, currentDate.Month, currentDate.Day, 8, 0 , 0);
     }
 
     string[] GetUncompletedQuests()

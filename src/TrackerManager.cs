@@ -37,10 +37,10 @@ public class TrackerManager : BehaviourSingleton<TrackerManager>
 		reqDict.Add("Ships", new TrackValue(BehaviourSingleton<Shipyard>.Instance.GetActualShipsCount()));
 		// Sent as the league name if no league matches the rating.
 		string league_name = "error language";
-		Data.LeagueData lname = Singleton<Data.PlayerData>.Instance.GetLeagueForRating(Singleton<Data.PlayerData>.Instance.Rating);
-		if( lname != null )
+		Data.LeagueData league = Singleton<Data.PlayerData>.Instance.GetLeagueForRating(Singleton<Data.PlayerData>.Instance.Rating);
+		if( league != null )
 		{
-			league_name = BehaviourSingleton<Utils.Localization.Localizer>.Instance.ConvertLang(lname.name, "english");
+			league_name = BehaviourSingleton<Utils.Localization.Localizer>.Instance.ConvertLang(league.name, "english");
 		}
 		reqDict.Add("League", new TrackValue(league_name));
 		reqDict.Add("Techs", new TrackValue(Singleton<Data.PlayerData>.Instance.TechUnlocks.Count));

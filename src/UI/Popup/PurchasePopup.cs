@@ -124,8 +124,8 @@ namespace UI.Popup
             foreach (var module in _purchaseSettings.Modules)
             {
                 var moduleIcon = _instantiator.InstantiatePrefabForComponent<ModuleIcon>(_modulePrefab);
-                var moudelPrefab = CustomScriptableObject<ModuleDatabase>.Instance.GetModulePrefab(module);
-                moduleIcon.SetModule(moudelPrefab);
+                var modulePrefab = CustomScriptableObject<ModuleDatabase>.Instance.GetModulePrefab(module);
+                moduleIcon.SetModule(modulePrefab);
                 // worldPositionStays is false, so the icon takes the root's local layout instead
                 // of keeping the prefab's world placement.
                 moduleIcon.transform.SetParent(_modulesRoot, false);

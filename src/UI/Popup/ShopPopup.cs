@@ -56,13 +56,13 @@ namespace UI.Popup
 
 			m_scrollRect.DOHorizontalNormalizedPos(0, 0.7f).Play();
 
-			var _buttons = GetComponentsInChildren<ShopButton>();
+			var buttons = GetComponentsInChildren<ShopButton>();
 
 			// Buttons and bundle pairs are matched by order; extra buttons or extra pairs are left
 			// without a bundle.
-			for (int i = 0; i < Mathf.Min(_buttons.Length, m_bundlePicPair.Count); i++)
+			for (int i = 0; i < Mathf.Min(buttons.Length, m_bundlePicPair.Count); i++)
 			{
-				_buttons[i].Init(m_bundlePicPair[i].bundle, this);
+				buttons[i].Init(m_bundlePicPair[i].bundle, this);
 			}
 		}
 
