@@ -46,7 +46,7 @@ public class AmplitudeTracker : BaseTracker
         {
             var sku = attr_val.ToString();
             float price = GetPriceBySKU(sku);
-            amplitude.logRevenue(attr_val.ToString(), 1, (double)price);
+            amplitude.logRevenue(attr_val.ToString(), 1, price);
             result = true;
         }
         return result;
