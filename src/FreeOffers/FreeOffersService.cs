@@ -73,7 +73,7 @@ namespace FreeOffers
 		/// </summary>
 		public void TakeAvailableFreeOffer(string id, Action onSuccess)
 		{
-			if (!IsFreeOfferAvailable(_settings.FreeOffers.GetStarterPack(id)))
+			if (!IsFreeOfferAvailable(_settings.FreeOffers.GetFreeOffer(id)))
 			{
 				return;
 			}
@@ -90,7 +90,7 @@ namespace FreeOffers
 
 		public override ChestSettings GetChestSettings(ChestData chestData)
 		{
-			var freeOfferSettings = _settings.FreeOffers.GetStarterPack(chestData.BundleId);
+			var freeOfferSettings = _settings.FreeOffers.GetFreeOffer(chestData.BundleId);
 			if (freeOfferSettings != null) return freeOfferSettings.Chest;
 			throw new Exception($"Chest settings {chestData.BundleId} not exists");
 		}

@@ -174,7 +174,7 @@ namespace Game.Tests
                 Assert.Contains("LockedGraphic", gift);
                 Assert.Contains("LevelRequirement  Text \" 3\"", gift);
                 // The premium gift (from level 2) is not for a player who never paid.
-                var premium = Settings.Instance.FreeOffers.GetStarterPack("gift.premium");
+                var premium = Settings.Instance.FreeOffers.GetFreeOffer("gift.premium");
                 Assert.False(Resolve<FreeOffers.FreeOffersService>().IsFreeOfferAvailable(premium));
 
                 game.Run("call FreeOfferPopupPrefab(Clone) FreeOfferPopup.OnYesButton");

@@ -97,7 +97,7 @@ namespace Data.FreeOffers
         /// <summary>
         /// Returns null when no offer has this id.
         /// </summary>
-        public FreeOfferSettings GetStarterPack(string id)
+        public FreeOfferSettings GetFreeOffer(string id)
         {
             return FreeOffers.FirstOrDefault(x => x.Id == id);
         }
