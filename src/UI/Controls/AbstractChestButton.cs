@@ -74,10 +74,10 @@ namespace UI.Controls
         {
             // Time left is LastOpenedTime + Restoration - ServerTime; e.g. 1000 + 3600 - 4000 =
             // 600. Below zero the chest is restored and the text keeps its last value.
-            var serverTime = _chestData.LastOpenedTime + _chestSettings.Restoration - Singleton<PlayerData>.Instance.ServerTime;
-            if(serverTime < 0) return;
+            var timeLeft = _chestData.LastOpenedTime + _chestSettings.Restoration - Singleton<PlayerData>.Instance.ServerTime;
+            if(timeLeft < 0) return;
             
-            _timeLeft.text = StringUtil.TimeToString(serverTime);
+            _timeLeft.text = StringUtil.TimeToString(timeLeft);
         }
 
         private void OnDestroy()
