@@ -78,11 +78,11 @@ namespace Monitors
             PlayerPrefs.Save();
             
             // Only a black market module needing exactly the current level is offered.
-            var testModule = Data.CustomScriptableObject<Data.ModuleDatabase>.Instance.values.FirstOrDefault(m => m.Visible == VisibilityType.BlackMarket && m.requiredPlayerLevel == Data.PlayerData.Instance.PlayerLevel);
-            if (testModule != null)
+            var module = Data.CustomScriptableObject<Data.ModuleDatabase>.Instance.values.FirstOrDefault(m => m.Visible == VisibilityType.BlackMarket && m.requiredPlayerLevel == Data.PlayerData.Instance.PlayerLevel);
+            if (module != null)
             {
                 var popup = _instantiator.InstantiatePrefabForComponent<PremiumModulePopup>(_popup);
-                popup.SetModule(testModule);
+                popup.SetModule(module);
                 BehaviourSingleton<PopupManager>.Instance.ShowCustomPopup(popup, false);
             }
         }
