@@ -40,23 +40,23 @@ namespace UI.Popup
         /// </summary>
         public void SetChestData(ChestData chestData)
         {
-            var purchaseSettings = AbstractChestsService.FindChestSettings(chestData);
+            var chestSettings = AbstractChestsService.FindChestSettings(chestData);
 
-            if (purchaseSettings == null)
+            if (chestSettings == null)
             {
                 throw new Exception(string.Format("Purchase settings {0} not exists", chestData.BundleId));
             }
 
-            _softPlate.SetActive(purchaseSettings.SoftCurrency > 0);
-            _softCount.text = TextNumberDotDivider.Convert(purchaseSettings.SoftCurrency.ToString());
+            _softPlate.SetActive(chestSettings.SoftCurrency > 0);
+            _softCount.text = TextNumberDotDivider.Convert(chestSettings.SoftCurrency.ToString());
 
-            _hardPlate.SetActive(purchaseSettings.HardCurrency > 0);
-            _hardCount.text = TextNumberDotDivider.Convert(purchaseSettings.HardCurrency.ToString());
+            _hardPlate.SetActive(chestSettings.HardCurrency > 0);
+            _hardCount.text = TextNumberDotDivider.Convert(chestSettings.HardCurrency.ToString());
 
-            _repairsPlate.SetActive(purchaseSettings.FreeRepairsCount > 0);
+            _repairsPlate.SetActive(chestSettings.FreeRepairsCount > 0);
             _repairsCount.text = chestData.FreeRepairsCountLeft.ToString();
 
-            _rerollsPlate.SetActive(purchaseSettings.FreeOpponentsAvoidCount > 0);
+            _rerollsPlate.SetActive(chestSettings.FreeOpponentsAvoidCount > 0);
             _rerollsCount.text = chestData.FreeOpponentsAvoidLeft.ToString();
         }
     }
