@@ -58,12 +58,12 @@ namespace UI.Controls
 			var request = new VKRequest
 			{
 				url = string.Format("apps.sendRequest?type=invite&user_id={0}&text={1}", _friendVkData.Id, _localizer.Convert("%FB_INVITE_MESSAGE%")),
-				CallBackFunction = VkFriendCallback
+				CallBackFunction = VkFriendInviteCallback
 			};
 			VkApi.VkApiInstance.Call(request);
 		}
 
-		private void VkFriendCallback(VKRequest request)
+		private void VkFriendInviteCallback(VKRequest request)
 		{
 			// On error the button stays enabled so the invite can be retried.
 			if (request.error != null)
