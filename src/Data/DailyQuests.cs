@@ -17,9 +17,9 @@ namespace Data
     [System.Serializable]
     public class DailyQuests
     {
-        public DailyQuests(IEnumerable<DailyQuestsSettings> dq)
+        public DailyQuests(IEnumerable<DailyQuestsSettings> quests)
         {
-            dailyQuests = new List<DailyQuestsSettings>(dq);
+            dailyQuests = new List<DailyQuestsSettings>(quests);
         }
 
         [Newtonsoft.Json.JsonProperty("dailyQuest")]
