@@ -25,7 +25,7 @@ namespace FreeOffers
 		/// Empty default handlers let the events be raised with no subscribers and no null check.
 		/// </summary>
 		public event Action<FreeOfferSettings> FreeOfferAvailable = settings => { };
-		public event Action<FreeOfferSettings> FreeOfferNeedToSHow = settings => { };
+		public event Action<FreeOfferSettings> FreeOfferNeedToShow = settings => { };
 		public event Action FreeOfferUnavailable = () => { };
 
 		[Inject]
@@ -46,7 +46,7 @@ namespace FreeOffers
 				return;
 			}
 
-			FreeOfferNeedToSHow(freeOfferSettings);
+			FreeOfferNeedToShow(freeOfferSettings);
 			if (IsFreeOfferAvailable(freeOfferSettings))
 			{
 				FreeOfferAvailable(freeOfferSettings);
@@ -73,7 +73,7 @@ namespace FreeOffers
 		/// </summary>
 		public void TakeAvailableFreeOffer(string id, Action onSuccess)
 		{
-			if (!IsFreeOfferAvailable(_settings.FreeOffers.GetStarterPack(id)))
+			if (!IsFreeOfferAvailable(_settings.FreeOffers.GetFreeOffer(id)))
 			{
 				return;
 			}
@@ -90,7 +90,7 @@ namespace FreeOffers
 
 		public override ChestSettings GetChestSettings(ChestData chestData)
 		{
-			var freeOfferSettings = _settings.FreeOffers.GetStarterPack(chestData.BundleId);
+			var freeOfferSettings = _settings.FreeOffers.GetFreeOffer(chestData.BundleId);
 			if (freeOfferSettings != null) return freeOfferSettings.Chest;
 			throw new Exception($"Chest settings {chestData.BundleId} not exists");
 		}
