@@ -8,7 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
 
-namespace UI.Canpaigns
+namespace UI.Campaigns
 {
     /// <summary>
     /// Binds a hex button to settings of type T and the action data found for their Id; every Data

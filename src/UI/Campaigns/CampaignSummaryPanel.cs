@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
 
-namespace UI.Canpaigns {
+namespace UI.Campaigns {
 	public class CampaignSummaryPanel : MonoBehaviour {
         [SerializeField]
         private Text _summarySoftCurrency;

@@ -3,7 +3,7 @@ using Campaign;
 using Campaign.Data;
 using UnityEngine;
 
-namespace UI.Canpaigns
+namespace UI.Campaigns
 {
 	/// <summary>
 	/// Base for campaign map action buttons placed on a hex.

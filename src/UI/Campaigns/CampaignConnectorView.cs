@@ -2,7 +2,7 @@ using DG.Tweening;
 using UnityEngine;
 using Campaign.Settings;
 
-namespace UI.Canpaigns
+namespace UI.Campaigns
 {
     public class CampaignConnectorView : AbstractCampaignActionButton<CampaignConnectorSettings>
     {
