@@ -81,7 +81,7 @@ public enum ModuleStats
 
 namespace ShipBuilding.Modules
 {
-    public class Module : DestryoableObject
+    public class Module : DestroyableObject
     {
         /// <summary>
         /// One extra line of a module's description: a localization id and the value shown beside it.
