@@ -90,7 +90,7 @@ public class EffectManager : NonPersistentSingleton<EffectManager>
     {
         // Listeners such as the backdrop luminator hear about the explosion even when the pool has
         // no free instance and nothing is shown.
-        EventManager.Send(new ExplosionOccuredEvent {explosionRadius = explosionRadius});
+        EventManager.Send(new ExplosionOccurredEvent {explosionRadius = explosionRadius});
         return Spawn(effect, position);
     }
 }

@@ -16,15 +16,15 @@ public class ExplosionSpriteLuminator : MonoBehaviour
     {
         // Attached in Start and detached in OnDestroy, so the bus does not keep calling a
         // destroyed object.
-        EventManager.Attach<ExplosionOccuredEvent>(OnExplosionOccurred);
+        EventManager.Attach<ExplosionOccurredEvent>(OnExplosionOccurred);
     }
 
     private void OnDestroy()
     {
-        EventManager.Detach<ExplosionOccuredEvent>(OnExplosionOccurred);
+        EventManager.Detach<ExplosionOccurredEvent>(OnExplosionOccurred);
     }
 
-    private void OnExplosionOccurred(ExplosionOccuredEvent e)
+    private void OnExplosionOccurred(ExplosionOccurredEvent e)
     {
         // Explosions stack. Two radius-2 blasts with a multiplier of 0.1 add 0.4, capped at
         // m_maxAlpha.

@@ -1,7 +1,7 @@
 /// <summary>
 /// Sent for every explosion the effect manager is asked for, shown or not.
 /// </summary>
-public class ExplosionOccuredEvent : EventManager.IEvent
+public class ExplosionOccurredEvent : EventManager.IEvent
 {
     public float explosionRadius;
 }
