@@ -260,7 +260,7 @@ namespace Data
                 // Categories are combined as bit flags, so a module matches when it shares any bit
                 // with the query. Passing a combined value returns modules from all of its
                 // categories, and passing zero returns none.
-                if ((value.gategory & category) > 0)
+                if ((value.category & category) > 0)
                 {
                     list.Add(value);
                 }

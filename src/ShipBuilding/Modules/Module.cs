@@ -414,15 +414,6 @@ namespace ShipBuilding.Modules
             return m_cost - soft;
         }
 
-
-        public ModuleCategories gategory
-        {
-            get
-            {
-                return m_category;
-            }
-        }
-
         #region Getters & Setters
         public int side
         {
