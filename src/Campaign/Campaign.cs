@@ -151,11 +151,11 @@ namespace Campaign {
         /// Each check returns with its own popup. Any pending repair time blocks the start, and
         /// only ship statuses other than empty or not ready get through.
         /// </summary>
-        private void OnMissionClick(CampaignMissionButton mono) {
-            if (mono.Settings == null || !IsAvailable || !mono.IsAvailable)
+        private void OnMissionClick(CampaignMissionButton button) {
+            if (button.Settings == null || !IsAvailable || !button.IsAvailable)
                 return;
 
-            var missionId = _campaignService.GetNextMission(CampaignData.Id, mono.Settings.Id);
+            var missionId = _campaignService.GetNextMission(CampaignData.Id, button.Settings.Id);
             if (missionId == null) {
                 _popupManager.ShowPilotsHiredPopup();
                 return;
@@ -177,18 +177,18 @@ namespace Campaign {
 
             // The mission is recorded as started before the battle is set up and the scene
             // changes.
-            _campaignService.StartMission(_settings.Id, mono.Settings.Id);
+            _campaignService.StartMission(_settings.Id, button.Settings.Id);
             _battleManager.GoToBattleMission(_shipyard.CurrentActiveSlot);
             BehaviourSingleton<Doors>.Instance.CloseAndChangeScene("PrepareMission");
         }
 
-        private void OnRewardClick(CampaignRewardButton mono) {
-          if (mono.Settings == null || !IsAvailable || !mono.IsAvailable)
+        private void OnRewardClick(CampaignRewardButton button) {
+          if (button.Settings == null || !IsAvailable || !button.IsAvailable)
               return;
-          _campaignService.TakeReward(Settings.Id, mono.Settings.Id, () => {
+          _campaignService.TakeReward(Settings.Id, button.Settings.Id, () => {
             // The state is set before CheckCompletion so that this reward counts toward
             // completion. The grid is refreshed last so it shows both changes.
-            GetHexData(mono.Settings.Id).State = CampaignActionState.Completed;
+            GetHexData(button.Settings.Id).State = CampaignActionState.Completed;
             CheckCompletion();
             UpdateGrid();
           });

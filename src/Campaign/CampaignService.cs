@@ -132,7 +132,7 @@ namespace Campaign
 			return GetRewardsLeft(campaign).Sum(r => r.HardCurrency);
 		}
 
-		public int GetSummaryExpierenceCurrency(CampaignSettings campaign)
+		public int GetSummaryExperience(CampaignSettings campaign)
 		{
 			return GetRewardsLeft(campaign).Sum(r => r.Experience);
 		}
@@ -177,15 +177,15 @@ namespace Campaign
 				return null;
 
 			var mission				= campaign.Missions.FirstOrDefault(a => a.Id == id);
-			// An unknown id gives index -1, so indexOutter becomes 0 and the first mission is
+			// An unknown id gives index -1, so nextIndex becomes 0 and the first mission is
 			// returned.
 			var index               = campaign.Missions.IndexOf(mission);
-			var indexOutter         = index + 1;
+			var nextIndex           = index + 1;
 			var max                 = campaign.Missions.Count() - 1;
 			// The last mission has no successor; with 5 missions, index 4 gives 5 > 4 and null.
-			if(indexOutter > max || indexOutter < 0)
+			if(nextIndex > max || nextIndex < 0)
 				return null;
-			return campaign.Missions[indexOutter].Id;
+			return campaign.Missions[nextIndex].Id;
 		}
 
 		public CampaignSettings GetCampaignSettings(string id)

@@ -18,10 +18,10 @@ namespace Campaign.Settings
 		{
 			// The start is the mission in the highest row, taking the lowest column if several
 			// share that row. The walk over linked hexes begins there.
-			List<CampaignMissionSettings> mssComparer = _campaign.Missions.OrderByDescending (m => m.Row).ThenBy (m => m.Column).ToList ();
-			if (mssComparer.Count == 0)
+			List<CampaignMissionSettings> orderedMissions = _campaign.Missions.OrderByDescending (m => m.Row).ThenBy (m => m.Column).ToList ();
+			if (orderedMissions.Count == 0)
 				throw new Exception ("0 missions in campaign");
-			CampaignMissionSettings mission = mssComparer.First ();
+			CampaignMissionSettings mission = orderedMissions.First ();
 			SetMissionId (mission, mission.Id);
 			ValidateResult ();
 		}

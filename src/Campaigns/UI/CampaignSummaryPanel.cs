@@ -64,7 +64,7 @@ namespace Campaigns.UI
 
             _summarySoftCurrency.text = _campaignService.GetSummarySoftCurrency(campaignSettings).ToString();
             _summaryHardCurrency.text = _campaignService.GetSummaryHardCurrency(campaignSettings).ToString();
-            _summaryExpierence.text = _campaignService.GetSummaryExpierenceCurrency(campaignSettings).ToString();
+            _summaryExpierence.text = _campaignService.GetSummaryExperience(campaignSettings).ToString();
 
             var module = _campaignService.GetFirstModuleInRewards(campaignSettings);
             if (!string.IsNullOrEmpty(module))

@@ -45,7 +45,7 @@ namespace UI.Campaigns {
 	        CampaignSettings = campaignSettings;
 	        _summarySoftCurrency.text = _campaignService.GetSummarySoftCurrency(campaignSettings).ToString();
 	        _summaryHardCurrency.text = _campaignService.GetSummaryHardCurrency(campaignSettings).ToString();
-	        _summaryExpierence.text = _campaignService.GetSummaryExpierenceCurrency(campaignSettings).ToString();
+	        _summaryExpierence.text = _campaignService.GetSummaryExperience(campaignSettings).ToString();
 	        var module = _campaignService.GetFirstModuleInRewards(campaignSettings);
 	        // Only the first module reward is shown; with none the icon is hidden.
 	        if (!string.IsNullOrEmpty(module)) {
