@@ -28,14 +28,14 @@ public class BattleDataUI : NonPersistentSingleton<BattleDataUI> {
 
 	void OnModuleDestroyed(UI.ModuleDestroyedEvent e){
 		// Side 9 is treated as the player's side; every other side counts as enemy.
-		if(e.module.ship.Side == 9)
+		if(e.module.ship.Side == BattleManager.FriendSide)
 			m_modulesLost++;
 		else
 			m_enemyModulesDestroyed++;
 	}
 	
 	void OnModuleDamaged(UI.ModuleDamagedEvent e){
-		if(e.module.ship.Side == 9)
+		if(e.module.ship.Side == BattleManager.FriendSide)
 			m_dmgReceived += e.damage;
 		else
 			m_dmgDone += e.damage;

@@ -22,8 +22,7 @@ public class BattleManager : BehaviourSingleton<BattleManager>
     public event Action BattleInitialized = () => { };
 
     /// <summary>
-    /// ShipDestroyed compares against the literals 8 and 9, which must stay equal to these
-    /// constants.
+    /// The two battle sides; a ship's side is also its physics layer.
     /// </summary>
     public const int FriendSide = 9;
     public const int EnemySide = 8;
@@ -651,11 +650,11 @@ public class BattleManager : BehaviourSingleton<BattleManager>
 
     public void ShipDestroyed(Ship ship)
     {
-        if (ship.Side == 8)
+        if (ship.Side == EnemySide)
         {
             EventManager.Send(new ShipDestroyedEvent());
         }
-        else if (ship.Side == 9)
+        else if (ship.Side == FriendSide)
         {
             EventManager.Send(new ShipLostEvent());
         }

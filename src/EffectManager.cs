@@ -76,7 +76,7 @@ public class EffectManager : NonPersistentSingleton<EffectManager>
                 Effect e = item;
                 // Pulls the effect 5 units toward the camera on z so it draws in front of the
                 // ships.
-                e.transform.position = position + new Vector3(0, 0, -5);
+                e.transform.position = position + new Vector3(0, 0, -Effect.Z_DEPTH);
                 e.ResetLifetime();
                 e.gameObject.SetActive(true);
                 e.Spawned();

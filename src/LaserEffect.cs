@@ -79,8 +79,8 @@ public class LaserEffect : Effect
     public void SetPoints(Vector3 start, Vector3 end)
     {
         //we need to make lasers in front of objects
-        start.z = start.z - 5;
-        end.z = end.z - 5;
+        start.z = start.z - Z_DEPTH;
+        end.z = end.z - Z_DEPTH;
         SetStartPoint(start);
         SetEndPoint(end);
 
