@@ -32,7 +32,7 @@ public class ProjectileCache : NonPersistentSingleton<ProjectileCache>
 
         // A new instance is added to the pool while active, and is found for reuse only after it
         // is deactivated.
-        Projectile newProjectile = Object.Instantiate(projectile) as Projectile;
+        Projectile newProjectile = Object.Instantiate(projectile);
         newProjectile.transform.parent = parent;
         m_pool[projectileIndex].Add(newProjectile);
         return newProjectile;

@@ -165,7 +165,7 @@ public class RerollManager : NonPersistentSingleton<RerollManager>
 
         // The camera fits whichever is larger, grid width divided by aspect or grid height, plus a
         // 20% margin. A 10x8 grid at 16:9 gives max(5.6, 8) * 1.2 = 9.6.
-        float aspectRatio = (float) Screen.width / (float) Screen.height;
+        float aspectRatio = (float) Screen.width / Screen.height;
         float horizontalFOV = gridSizeX / aspectRatio;
         float verticalFOV = gridSizeY;
         float desiredFov = (horizontalFOV > verticalFOV ? horizontalFOV : verticalFOV) * 1.2f;

@@ -56,7 +56,7 @@ namespace UI
             {
                 m_damagedModuleCount += 1;
                 // For example 3 damaged of 12 modules gives a fill of 0.25.
-                float fillAmount = ((float)m_damagedModuleCount / (float)m_totalModules);
+                float fillAmount = (float)m_damagedModuleCount / m_totalModules;
                 m_yellowBar.DOFillAmount(fillAmount, m_tweenDuration).SetEase(m_easeType).Play();
             }
         }
@@ -66,7 +66,7 @@ namespace UI
             if (e.module.ship.IsMainPlayer)
             {
                 m_brokenModuleCount += 1;
-                float fillAmount = ((float)m_brokenModuleCount / (float)m_totalModules);
+                float fillAmount = (float)m_brokenModuleCount / m_totalModules;
                 m_redBar.DOFillAmount(fillAmount, m_tweenDuration).SetEase(m_easeType).Play();
             }
         }

@@ -60,7 +60,7 @@ namespace ShipBuilding.Modules
             m_shootVector = (enemy.transform.position - Transform.position).normalized;
             m_shootVector = Quaternion.Euler(0, 0, m_angleRandom) * m_shootVector;
             // Unlike Gun, only the enemy's own layer is tested here.
-            RaycastHit2D hit = Physics2D.Raycast(Transform.position, m_shootVector, m_range, (int)enemy.LayerMask);
+            RaycastHit2D hit = Physics2D.Raycast(Transform.position, m_shootVector, m_range, enemy.LayerMask);
 
             if (hit.collider != null)
             {
@@ -138,7 +138,7 @@ namespace ShipBuilding.Modules
 
                 // Twice the firing range, so a tracked target slightly out of range can still be
                 // hit.
-                RaycastHit2D hit = Physics2D.Raycast(Transform.position, m_shootVector, m_range * 2, (int)m_enemy.LayerMask);
+                RaycastHit2D hit = Physics2D.Raycast(Transform.position, m_shootVector, m_range * 2, m_enemy.LayerMask);
 
                 bool hitSomething = false;
                 if (hit.collider != null && m_shootDuration > 0)

@@ -399,9 +399,8 @@ namespace ShipBuilding.Modules
             int soft1 = m_cost;
             int hard1 = m_hardCost;
 
-            float progress = 1 - (float)soft / (float)soft1;
-            int value = Mathf.CeilToInt(hard1 * progress);
-            return value;
+            float progress = 1 - (float)soft / soft1;
+            return Mathf.CeilToInt(hard1 * progress);
         }
 
         /// <summary>

@@ -26,7 +26,7 @@ namespace ShipBuilding.Modules
             // The difference of two uniform samples stays in (-spread, spread) and clusters around
             // 0.
             float randomSpread = Random.value * m_shootSpread - Random.value * m_shootSpread;
-            Vector3 dir = (((Component)enemy).transform.position - Transform.position).normalized;
+            Vector3 dir = (enemy.transform.position - Transform.position).normalized;
             dir = Quaternion.Euler(0, 0, randomSpread) * dir;
 
             LayerMask mask = enemy.LayerMask;
@@ -53,7 +53,7 @@ namespace ShipBuilding.Modules
                 {
                     NonPersistentSingleton<EffectManager>.Instance.SpawnProjectile(m_projectilePrefab, Transform.position, hit.point);
 
-                    Ship ship = ((Component)hit.collider).gameObject.GetComponent<Ship>();
+                    Ship ship = hit.collider.gameObject.GetComponent<Ship>();
 
                     if (ship != null)
                     {
@@ -116,7 +116,7 @@ namespace ShipBuilding.Modules
                     }
                     else
                     {
-                        EnergyShield shield = ((Component)hit.collider).GetComponent<EnergyShield>();
+                        EnergyShield shield = hit.collider.GetComponent<EnergyShield>();
 
                         if(shield != null)
                         {
@@ -131,7 +131,7 @@ namespace ShipBuilding.Modules
                             }
                         }
 
-                        Scrap scrap = ((Component)hit.collider).GetComponent<Scrap>();
+                        Scrap scrap = hit.collider.GetComponent<Scrap>();
 
                         if (scrap != null)
                         {

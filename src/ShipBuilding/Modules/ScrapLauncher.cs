@@ -33,7 +33,7 @@ namespace ShipBuilding.Modules
             for (int i = 0; i < m_junkCount; i++)
             {
                 float randomSpread = Random.value * m_shootSpread - Random.value * m_shootSpread;
-                Vector3 dir = (((Component)enemy).transform.position - Transform.position).normalized;
+                Vector3 dir = (enemy.transform.position - Transform.position).normalized;
                 dir = Quaternion.Euler(0, 0, randomSpread) * dir;
 
                 Scrap scrap = NonPersistentSingleton<ProjectileCache>.Instance.Spawn(m_scrapPrefab) as Scrap;

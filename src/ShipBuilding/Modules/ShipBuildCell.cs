@@ -130,24 +130,24 @@ namespace ShipBuilding.Modules
             // goes to the half renderer, with Weapon checked first.
             if (m_moduleTypeFlags > ModuleTypes.None)
             {
-                if (((ModuleTypes)m_moduleTypeFlags & ModuleTypes.Internal) > 0)
+                if ((m_moduleTypeFlags & ModuleTypes.Internal) > 0)
                 {
                     baseColor = m_internalColor;
 
-                    if (((ModuleTypes)m_moduleTypeFlags & ModuleTypes.Weapon) > 0)
+                    if ((m_moduleTypeFlags & ModuleTypes.Weapon) > 0)
                     {
                         halfColor = m_externalColor;
                     }
-                    else if (((ModuleTypes)m_moduleTypeFlags & ModuleTypes.Engine) > 0)
+                    else if ((m_moduleTypeFlags & ModuleTypes.Engine) > 0)
                     {
                         halfColor = m_engineColor;
                     }
                 }
-                else if (((ModuleTypes)m_moduleTypeFlags & ModuleTypes.Engine) > 0)
+                else if ((m_moduleTypeFlags & ModuleTypes.Engine) > 0)
                 {
                     baseColor = m_engineColor;
                 }
-                else if (((ModuleTypes)m_moduleTypeFlags & ModuleTypes.Weapon) > 0)
+                else if ((m_moduleTypeFlags & ModuleTypes.Weapon) > 0)
                 {
                     baseColor = m_externalColor;
                 }
