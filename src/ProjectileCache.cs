@@ -1,7 +1,6 @@
 using Object = UnityEngine.Object;
 
 using System.Collections.Generic;
-using ShipBuilding.Parts;
 using ShipBuilding.Projectiles;
 
 /// <summary>

@@ -1,4 +1,0 @@
-// ProjectileCache.cs imports this namespace but uses nothing from it; the declaration keeps the using valid.
-namespace ShipBuilding.Parts
-{
-}
