@@ -146,11 +146,11 @@ public class BattleResultPopup : NonPersistentSingleton<BattleResultPopup>
 
         if (!isMissionResult) return;
 
-        var s = _campaignService.GetMissionSettings(_campaignService.LastPlayedCampaign, _campaignService.CurrentMission);
-        var slotData = _campaignService.GetSlotData(s);
-        var bd = _blueprintDatabase.GetMainBlueprint(slotData);
-        _missionOpponentShip.text = _localizer.Convert("%CAMPAIGN_ENEMY_SHIP%", _localizer.Convert(bd.bpName));
-        _missionRecommendedLevel.text = _localizer.Convert("%CAMPAIGN_RECOMMENDED_LEVEL%", s.RecommendedLevel);
+        var missionSettings = _campaignService.GetMissionSettings(_campaignService.LastPlayedCampaign, _campaignService.CurrentMission);
+        var slotData = _campaignService.GetSlotData(missionSettings);
+        var blueprint = _blueprintDatabase.GetMainBlueprint(slotData);
+        _missionOpponentShip.text = _localizer.Convert("%CAMPAIGN_ENEMY_SHIP%", _localizer.Convert(blueprint.bpName));
+        _missionRecommendedLevel.text = _localizer.Convert("%CAMPAIGN_RECOMMENDED_LEVEL%", missionSettings.RecommendedLevel);
     }
 
     public void SetStats(bool victory, string opponentName, string killBlow, int playerLevel, long playerExperience, long experienceGained, int softGained, int playerRating, int newRating, int enemyRating, string tip)

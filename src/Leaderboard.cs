@@ -102,7 +102,7 @@ public class Leaderboard : NonPersistentSingleton<Leaderboard>
                     }
                 }
 
-                float horizontalPosition = 0f;
+                float verticalPosition = 0f;
                 // If the player's nickname is absent from the entries, an extra highlighted row
                 // with rank "?" (rank -1) is appended after the 100 pooled rows.
                 if (Singleton<Data.PlayerData>.Instance.Leaderboard.All(e => e.name != Singleton<Data.PlayerData>.Instance.Nickname))
@@ -116,7 +116,7 @@ public class Leaderboard : NonPersistentSingleton<Leaderboard>
                     litem.playerName = Singleton<Data.PlayerData>.Instance.Nickname;
                     litem.rank = -1;
                     litem.rating = Singleton<Data.PlayerData>.Instance.Rating;
-                    horizontalPosition = 0f;
+                    verticalPosition = 0f;
                 }
 
                 int index = 0;
@@ -134,7 +134,7 @@ public class Leaderboard : NonPersistentSingleton<Leaderboard>
 
                         // Rank 1 gives 0.99 and rank 100 gives 0, so a low rank maps near the top
                         // of the scroll.
-                        horizontalPosition = 1f - item.rank / 100f;
+                        verticalPosition = 1f - item.rank / 100f;
                     }
                 }
 
@@ -185,7 +185,7 @@ public class Leaderboard : NonPersistentSingleton<Leaderboard>
                 // Forces layout so the scroll position set next applies to the final content size.
                 Canvas.ForceUpdateCanvases();
 
-                m_playersScrollRect.normalizedPosition = new Vector2(0f, horizontalPosition);
+                m_playersScrollRect.normalizedPosition = new Vector2(0f, verticalPosition);
             }
         }
         BehaviourSingleton<UI.Popup.PopupManager>.Instance.HideLoadPopup();

@@ -16,7 +16,7 @@ public class ProjectileCache : NonPersistentSingleton<ProjectileCache>
     public Projectile Spawn(Projectile projectile, UnityEngine.Transform parent = null)
     {
         // A prefab missing from m_poolList is added to it, so each prefab has its own bucket.
-        AssertPool(projectile);
+        EnsurePool(projectile);
         int projectileIndex = m_poolList.IndexOf(projectile);
         foreach (Projectile p in m_pool[projectileIndex])
         {
@@ -37,7 +37,7 @@ public class ProjectileCache : NonPersistentSingleton<ProjectileCache>
         return newProjectile;
     }
 
-    private void AssertPool(Projectile projectile)
+    private void EnsurePool(Projectile projectile)
     {
         if (!m_poolList.Contains(projectile))
             m_poolList.Add(projectile);

@@ -172,18 +172,18 @@ namespace ShipBuilding.Modules
 						// Signed angle from the gun's facing to the target, from the 2D cross and
 						// dot products; positive means the target is counter-clockwise. The result
 						// is already within -pi..pi, so the modulo never changes it.
-						float ang = Mathf.Atan2 (forward.x * toOther.y - toOther.x * forward.y, forward.x * toOther.x + forward.y * toOther.y) % (2 * Mathf.PI);
-						ang = ang * 180 / Mathf.PI;	
+						float relativeAngle = Mathf.Atan2 (forward.x * toOther.y - toOther.x * forward.y, forward.x * toOther.x + forward.y * toOther.y) % (2 * Mathf.PI);
+						relativeAngle = relativeAngle * 180 / Mathf.PI;	
 						var toOtherFull = m_enemies [i].transform.position - Transform.position;
 						// World-space heading of the target, passed on as the absolute angle,
 						// unlike the relative angle above.
-						float ang2 = Mathf.Atan2 (toOtherFull.y, toOtherFull.x) * 180 / Mathf.PI;
+						float absoluteAngle = Mathf.Atan2 (toOtherFull.y, toOtherFull.x) * 180 / Mathf.PI;
 
 						// The cone is a half-angle: a fireCone of 30 accepts targets up to 30
 						// degrees to either side. Only the last checked enemy decides inRange.
-						_inRange = m_fireCone >= Mathf.Abs (ang) && distance <= m_range; 
+						_inRange = m_fireCone >= Mathf.Abs (relativeAngle) && distance <= m_range; 
 						if (_inRange) {
-							Shoot (ang, ang2, m_enemies [i]);
+							Shoot (relativeAngle, absoluteAngle, m_enemies [i]);
 							return true;
 						}
 					}

@@ -36,9 +36,9 @@ namespace ShipBuilding.Modules
 
             var hits = Physics2D.RaycastAll(Transform.position, dir, m_range, mask);
 
-            List<RaycastHit2D> hitz = hits.ToList();
+            List<RaycastHit2D> sortedHits = hits.ToList();
             // Hits are processed nearest-first, so damage falloff follows the bullet's path.
-            hitz.Sort(ArrayUtil.HitDistanceSort);
+            sortedHits.Sort(ArrayUtil.HitDistanceSort);
 
             Vector3 force = -dir.normalized * m_recoilForce;
             Vector3 push = -dir.normalized * m_recoilPush;
@@ -46,10 +46,10 @@ namespace ShipBuilding.Modules
             // anything is hit.
             m_ship.Impact(force, push, Transform.position);
 
-            if (hitz.Count > 0)
+            if (sortedHits.Count > 0)
             {
                 float dmg = m_dmg;
-                foreach (var hit in hitz)
+                foreach (var hit in sortedHits)
                 {
                     NonPersistentSingleton<EffectManager>.Instance.SpawnProjectile(m_projectilePrefab, Transform.position, hit.point);
 
@@ -148,8 +148,8 @@ namespace ShipBuilding.Modules
             else
             {
                 // A miss still draws a tracer to full range, flagged as hitting nothing.
-                ProjectileEffect h = NonPersistentSingleton<EffectManager>.Instance.SpawnProjectile(m_projectilePrefab, Transform.position, Transform.position + dir * m_range);
-                if (h != null) h.hitSomething = false;
+                ProjectileEffect projectile = NonPersistentSingleton<EffectManager>.Instance.SpawnProjectile(m_projectilePrefab, Transform.position, Transform.position + dir * m_range);
+                if (projectile != null) projectile.hitSomething = false;
             }
 
             m_timeToNextAttack = randomizedAttackTime;

@@ -43,10 +43,10 @@ namespace ShipBuilding.Modules
                 scrap.SetLayer(m_side);
                 scrap.SetSprite(m_scrapSpriteList[Random.Range(0, m_scrapSpriteList.Count)]);
                 // The int overload excludes the max, so the angle is a whole degree from 0 to 358.
-                // The flight direction is rotated by -f while the sprite is rotated by +f.
-                float f = Random.Range(0, 359);
-                dir = Quaternion.Euler(0, 0, -f) * dir;
-                scrap.transform.eulerAngles = new Vector3(0, 0, f);
+                // The flight direction is rotated by -angle while the sprite is rotated by +angle.
+                float angle = Random.Range(0, 359);
+                dir = Quaternion.Euler(0, 0, -angle) * dir;
+                scrap.transform.eulerAngles = new Vector3(0, 0, angle);
                 // Int overload again, so the force is below m_scrapForceMax unless min equals max.
                 scrap.AddForce(dir * Random.Range(m_scrapForceMin, m_scrapForceMax));
                 scrap.SetHp(m_scrapHP);

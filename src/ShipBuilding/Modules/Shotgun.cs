@@ -24,11 +24,11 @@ namespace ShipBuilding.Modules
                 float spread = Random.value * m_shootSpread - Random.value * m_shootSpread;
                 Vector3 directionToEnemy = (enemy.transform.position - Transform.position).normalized;
                 directionToEnemy = Quaternion.Euler(0f, 0f, spread) * directionToEnemy;
-                LayerMask sizeShield = enemy.LayerMask;
+                LayerMask mask = enemy.LayerMask;
                 // Also tests the layer two bits above the enemy's layer, so the mask covers both
                 // the ship layer and that shifted layer.
-                sizeShield |= (enemy.LayerMask << 2);
-                RaycastHit2D hit = Physics2D.Raycast(Transform.position, directionToEnemy, m_range, sizeShield);
+                mask |= (enemy.LayerMask << 2);
+                RaycastHit2D hit = Physics2D.Raycast(Transform.position, directionToEnemy, m_range, mask);
 
                 if (hit.collider != null)
                 {
