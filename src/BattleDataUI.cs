@@ -45,22 +45,22 @@ public class BattleDataUI : NonPersistentSingleton<BattleDataUI> {
 	/// Places the panel 4 units in front of the camera and scales it to the camera's view size.
 	/// </summary>
 	public void DisplayStats(bool win){
-		var v = Camera.main.transform.position;
-		v.z += 4;
-		transform.position = v;
+		var position = Camera.main.transform.position;
+		position.z += 4;
+		transform.position = position;
 		SpriteRenderer rend = gameObject.GetComponent<SpriteRenderer>();
 		rend.color = new Color(1,1,1,1);
 		m_resultText.text = win? "Victory" : "Defeat";
 		m_resultText.text += "\r\nvs.\r\n" + BehaviourSingleton<BattleManager>.Instance.EnemyName;
-		var c = m_tapText.color;
-		c.a = 1;
-		m_tapText.color = c;
+		var tapColor = m_tapText.color;
+		tapColor.a = 1;
+		m_tapText.color = tapColor;
 		m_dmgDText.text = "Damage done: " + m_dmgDone.ToString("F1");
 		m_modulesDText.text = "Modules destroyed: " + m_enemyModulesDestroyed;
 		m_dmgRText.text = "Damage taken: " + m_dmgReceived.ToString("F1");
 		m_modulesLText.text = "Modules Lost: " + m_modulesLost;
 		// Example: orthographicSize 5 gives scale 2.
-		var s = Camera.main.orthographicSize*.4f;
-		gameObject.transform.localScale = new Vector3(s,s,s);
+		var scale = Camera.main.orthographicSize*.4f;
+		gameObject.transform.localScale = new Vector3(scale,scale,scale);
 	}
 }

@@ -37,15 +37,15 @@ public class BattleIntro : NonPersistentSingleton<BattleIntro>
 
 		// Both JSON objects must have a string "blueprint"; a missing key throws
 		// KeyNotFoundException.
-		Blueprint pGrid = CustomScriptableObject<BlueprintDatabase>.Instance.GetBlueprint((string)pData["blueprint"]);
-		Blueprint eGrid = CustomScriptableObject<BlueprintDatabase>.Instance.GetBlueprint((string)eData["blueprint"]);
+		Blueprint playerBlueprint = CustomScriptableObject<BlueprintDatabase>.Instance.GetBlueprint((string)pData["blueprint"]);
+		Blueprint enemyBlueprint = CustomScriptableObject<BlueprintDatabase>.Instance.GetBlueprint((string)eData["blueprint"]);
 
 
 
-		Sprite eSprite = ShipSpriteCache.Load(ShipGraphicsPath+eGrid.name, m_enemySprite);
-		Texture2D eNormal = ShipSpriteCache.LoadNormal(ShipGraphicsPath+eGrid.name,m_enemySprite);
-		Sprite pSprite = ShipSpriteCache.Load(ShipGraphicsPath+pGrid.name, m_playerSprite);
-		Texture2D pNormal = ShipSpriteCache.LoadNormal(ShipGraphicsPath+pGrid.name,m_playerSprite);
+		Sprite eSprite = ShipSpriteCache.Load(ShipGraphicsPath+enemyBlueprint.name, m_enemySprite);
+		Texture2D eNormal = ShipSpriteCache.LoadNormal(ShipGraphicsPath+enemyBlueprint.name,m_enemySprite);
+		Sprite pSprite = ShipSpriteCache.Load(ShipGraphicsPath+playerBlueprint.name, m_playerSprite);
+		Texture2D pNormal = ShipSpriteCache.LoadNormal(ShipGraphicsPath+playerBlueprint.name,m_playerSprite);
 		
 		m_playerSprite.sprite = pSprite;
 		// Normal maps go in _BumpMap so the sprite material can light the ship.

@@ -51,9 +51,9 @@ public class EffectManager : NonPersistentSingleton<EffectManager>
         return null;
     }
 
-    private void SetupProjectile(ProjectileEffect pe, Vector3 start, Vector3 end)
+    private void SetupProjectile(ProjectileEffect projectile, Vector3 start, Vector3 end)
     {
-        pe.SetPoints(start, end);
+        projectile.SetPoints(start, end);
     }
 
     private void SetupPool(Effect effect)
@@ -73,14 +73,13 @@ public class EffectManager : NonPersistentSingleton<EffectManager>
         {
             if (!item.gameObject.activeSelf)
             { 
-                Effect e = item;
                 // Pulls the effect 5 units toward the camera on z so it draws in front of the
                 // ships.
-                e.transform.position = position + new Vector3(0, 0, -Effect.Z_DEPTH);
-                e.ResetLifetime();
-                e.gameObject.SetActive(true);
-                e.Spawned();
-                return e;
+                item.transform.position = position + new Vector3(0, 0, -Effect.Z_DEPTH);
+                item.ResetLifetime();
+                item.gameObject.SetActive(true);
+                item.Spawned();
+                return item;
             }
         }
         return null;

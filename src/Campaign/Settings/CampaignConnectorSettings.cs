@@ -22,10 +22,10 @@ namespace Campaign.Settings
         [JsonProperty("mission")]
         public string MissionId { get; set; }
     
-        public CampaignConnectorSettings(Vector2 coords, bool withlock, bool isStraight): 
+        public CampaignConnectorSettings(Vector2 coords, bool withLock, bool isStraight): 
             base(coords)
         {
-            WithLock = withlock;
+            WithLock = withLock;
             IsStraight = isStraight;
         }
 

@@ -151,12 +151,12 @@ namespace Campaigns.UI
             var gridWidth = _ship.GridSize.x;
             var gridHeight = _ship.GridSize.y;
             var aspectRatio = 1f * Screen.width / Screen.height;
-            var s1 = gridWidth / aspectRatio;
-            var s2 = gridHeight * 1f;
+            var sizeForWidth = gridWidth / aspectRatio;
+            var sizeForHeight = gridHeight * 1f;
             // Fits whichever is larger, the width adjusted for aspect ratio or the grid height,
             // plus 20% margin; e.g. width 16 on a 16:9 screen gives 9 against height 10, so size
             // 12.
-            var orthoSize = Mathf.Max(s1, s2) * 1.2f;
+            var orthoSize = Mathf.Max(sizeForWidth, sizeForHeight) * 1.2f;
             var shipHeight = _ship.GridSize.y;
             _camera.transform.position = new Vector3(0, -shipHeight / 3f, -15f);
             _camera.DOOrthoSize(orthoSize, 0.5f).Play();

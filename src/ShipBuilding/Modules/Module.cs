@@ -396,11 +396,8 @@ namespace ShipBuilding.Modules
         /// </summary>
         public int GetHardCost(int soft)
         {
-            int soft1 = m_cost;
-            int hard1 = m_hardCost;
-
-            float progress = 1 - (float)soft / soft1;
-            return Mathf.CeilToInt(hard1 * progress);
+            float progress = 1 - (float)soft / m_cost;
+            return Mathf.CeilToInt(m_hardCost * progress);
         }
 
         /// <summary>
