@@ -275,17 +275,17 @@ namespace ShipBuilding.Modules
             {
                 // Temp 'offline'
                 m_temporaryOfflineTime -= Time.deltaTime;
-                bool value = true;
+                bool offline = true;
                 if (m_temporaryOfflineTime <= 0)
                 {
-                    value = false;
+                    offline = false;
                     ModuleUpdate();
                 }
 
-                if (m_lastOffline != value)
+                if (m_lastOffline != offline)
                 {
-                    m_lastOffline = value;
-                    m_ship.SetModulePowered(this, value);
+                    m_lastOffline = offline;
+                    m_ship.SetModulePowered(this, offline);
                 }
             }
             else

@@ -112,8 +112,8 @@ namespace ShipBuilding.Modules
                 
                 // Buckets health into the colour list, e.g. 4 colours at 60% gives index 2;
                 // clamped so exactly 100% maps to the last colour.
-                int healthColor = Mathf.Clamp(Mathf.FloorToInt(healthPercentage * m_healthColors.Count), 0, m_healthColors.Count - 1);
-                Color newColor = m_healthColors[healthColor];
+                int healthColorIndex = Mathf.Clamp(Mathf.FloorToInt(healthPercentage * m_healthColors.Count), 0, m_healthColors.Count - 1);
+                Color newColor = m_healthColors[healthColorIndex];
                 if (healthPercentage <= 0f)
                     newColor = m_destroyedColor;
                 float lerpPercentage = m_damageFlashTimer / m_flashTime;
