@@ -160,26 +160,26 @@ public class Leaderboard : NonPersistentSingleton<Leaderboard>
 
                 foreach (var bracket in brackets)
                 {
-                    var lo = Instantiate(m_leagueTemplate);
-                    lo.gameObject.SetActive(true);
+                    var leagueRow = Instantiate(m_leagueTemplate);
+                    leagueRow.gameObject.SetActive(true);
                     var nextBracketLeague = Singleton<Data.PlayerData>.Instance.GetNextLeague(bracket.league);
                     // Header range runs from minRating + 1 to the next league's minRating, with
                     // "?" when there is no next league, e.g. minRating 1000 and next 1500 reads
                     // "(1001 - 1500)".
-                    lo.transform.Find("Text").GetComponent<Text>().text = BehaviourSingleton<Localizer>.Instance.Convert(bracket.league.name) + " (" + (bracket.league.minRating + 1) + " - " + (nextBracketLeague != null ? nextBracketLeague.minRating.ToString() : "?") + ")";
+                    leagueRow.transform.Find("Text").GetComponent<Text>().text = BehaviourSingleton<Localizer>.Instance.Convert(bracket.league.name) + " (" + (bracket.league.minRating + 1) + " - " + (nextBracketLeague != null ? nextBracketLeague.minRating.ToString() : "?") + ")";
                     // Icons are picked by the league's position in Leagues, so leagueIcons must
                     // have the same order and at least as many entries.
-                    lo.transform.Find("Icon").GetComponent<Image>().sprite = Data.CustomScriptableObject<Settings>.Instance.leagueIcons[Singleton<Data.PlayerData>.Instance.Leagues.IndexOf(bracket.league)];
-                    lo.transform.SetParent(m_playerList.transform, false);
-                    lo.transform.SetAsLastSibling();
+                    leagueRow.transform.Find("Icon").GetComponent<Image>().sprite = Data.CustomScriptableObject<Settings>.Instance.leagueIcons[Singleton<Data.PlayerData>.Instance.Leagues.IndexOf(bracket.league)];
+                    leagueRow.transform.SetParent(m_playerList.transform, false);
+                    leagueRow.transform.SetAsLastSibling();
 
                     foreach (var item in bracket.items)
                         item.transform.SetAsLastSibling();
 
-                    lo = Instantiate(m_leagueEnd);
-                    lo.gameObject.SetActive(true);
-                    lo.transform.SetParent(m_playerList.transform, false);
-                    lo.transform.SetAsLastSibling();
+                    leagueRow = Instantiate(m_leagueEnd);
+                    leagueRow.gameObject.SetActive(true);
+                    leagueRow.transform.SetParent(m_playerList.transform, false);
+                    leagueRow.transform.SetAsLastSibling();
                 }
 
                 // Forces layout so the scroll position set next applies to the final content size.

@@ -105,7 +105,7 @@ namespace Campaign {
                 AllHexes.Add(connectorView);
             }
 
-            var missionN = 1;
+            var missionNumber = 1;
             foreach (var missionSettings in MissionSettingsList) {
                 var missionHex = InstantiateHex(grid, missionHexPrefab);
                 var missionView = _instantiator.InstantiateComponent<CampaignMissionButton>(missionHex.gameObject);
@@ -113,8 +113,8 @@ namespace Campaign {
                 missionView.MissionClicked += OnMissionClick;
                 // Labels follow list order before the sort, so the third mission settings entry
                 // shows "3".
-                missionView.Text = missionN.ToString();
-                missionN++;
+                missionView.Text = missionNumber.ToString();
+                missionNumber++;
                 AllHexes.Add(missionView);
             }
 

@@ -73,10 +73,10 @@ namespace ShipBuilding.Modules
                         break;
                 }
 
-                Quaternion qt = Quaternion.Euler(0, 0, angDif);
+                Quaternion spreadRotation = Quaternion.Euler(0, 0, angDif);
 
                 Vector3 direction = (enemy.transform.position - Transform.position);
-                direction = qt * direction.normalized;
+                direction = spreadRotation * direction.normalized;
                 Vector3 dir = direction.normalized;
                 Vector3 recoilForce = -dir.normalized * m_recoilForce;
                 Vector3 recoilPush = -dir.normalized * m_recoilPush;
