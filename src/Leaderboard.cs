@@ -35,27 +35,27 @@ public class Leaderboard : NonPersistentSingleton<Leaderboard>
 
     private void Start()
     {
-        EventManager.Attach<LeaderboardLoadedEvent>(new EventManager.EventDelegate<LeaderboardLoadedEvent>(OnLeaderboardLoaded));
+        EventManager.Attach<LeaderboardLoadedEvent>(OnLeaderboardLoaded);
     }
 
     private void OnDestroy()
     {
-        EventManager.Detach<LeaderboardLoadedEvent>(new EventManager.EventDelegate<LeaderboardLoadedEvent>(OnLeaderboardLoaded));
+        EventManager.Detach<LeaderboardLoadedEvent>(OnLeaderboardLoaded);
     }
 
     private void OnLeaderboardLoaded(LeaderboardLoadedEvent e)
     {
         if (Singleton<Data.PlayerData>.Instance.Leaderboard != null)
         {
-            this.PopulateList();
+            PopulateList();
         }
     }
 
     private void PopulateList()
     {
-        if (this.gameObject.activeInHierarchy)
+        if (gameObject.activeInHierarchy)
         {
-            this.StartCoroutine(this.PopulateListCoroutine());
+            StartCoroutine(PopulateListCoroutine());
         }
     }
 
@@ -196,7 +196,7 @@ public class Leaderboard : NonPersistentSingleton<Leaderboard>
     {
         if (Singleton<Data.PlayerData>.Instance.Leaderboard != null)
         {
-            this.PopulateList();
+            PopulateList();
         }
     }
     
