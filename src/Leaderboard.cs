@@ -35,27 +35,27 @@ public class Leaderboard : NonPersistentSingleton<Leaderboard>
 
     private void Start()
     {
-        EventManager.Attach<LeaderboardLoadedEvent>(new EventManager.EventDelegate<LeaderboardLoadedEvent>(OnLeaderboardLoaded));
+        EventManager.Attach<LeaderboardLoadedEvent>(OnLeaderboardLoaded);
     }
 
     private void OnDestroy()
     {
-        EventManager.Detach<LeaderboardLoadedEvent>(new EventManager.EventDelegate<LeaderboardLoadedEvent>(OnLeaderboardLoaded));
+        EventManager.Detach<LeaderboardLoadedEvent>(OnLeaderboardLoaded);
     }
 
     private void OnLeaderboardLoaded(LeaderboardLoadedEvent e)
     {
         if (Singleton<Data.PlayerData>.Instance.Leaderboard != null)
         {
-            this.PopulateList();
+            PopulateList();
         }
     }
 
     private void PopulateList()
     {
-        if (this.gameObject.activeInHierarchy)
+        if (gameObject.activeInHierarchy)
         {
-            this.StartCoroutine(this.PopulateListCoroutine());
+            StartCoroutine(PopulateListCoroutine());
         }
     }
 
@@ -102,7 +102,7 @@ public class Leaderboard : NonPersistentSingleton<Leaderboard>
                     }
                 }
 
-                float horizontalPosition = 0f;
+                float verticalPosition = 0f;
                 // If the player's nickname is absent from the entries, an extra highlighted row
                 // with rank "?" (rank -1) is appended after the 100 pooled rows.
                 if (Singleton<Data.PlayerData>.Instance.Leaderboard.All(e => e.name != Singleton<Data.PlayerData>.Instance.Nickname))
@@ -116,7 +116,7 @@ public class Leaderboard : NonPersistentSingleton<Leaderboard>
                     litem.playerName = Singleton<Data.PlayerData>.Instance.Nickname;
                     litem.rank = -1;
                     litem.rating = Singleton<Data.PlayerData>.Instance.Rating;
-                    horizontalPosition = 0f;
+                    verticalPosition = 0f;
                 }
 
                 int index = 0;
@@ -134,7 +134,7 @@ public class Leaderboard : NonPersistentSingleton<Leaderboard>
 
                         // Rank 1 gives 0.99 and rank 100 gives 0, so a low rank maps near the top
                         // of the scroll.
-                        horizontalPosition = 1f - item.rank / 100f;
+                        verticalPosition = 1f - item.rank / 100f;
                     }
                 }
 
@@ -160,32 +160,32 @@ public class Leaderboard : NonPersistentSingleton<Leaderboard>
 
                 foreach (var bracket in brackets)
                 {
-                    var lo = Instantiate(m_leagueTemplate);
-                    lo.gameObject.SetActive(true);
+                    var leagueRow = Instantiate(m_leagueTemplate);
+                    leagueRow.gameObject.SetActive(true);
                     var nextBracketLeague = Singleton<Data.PlayerData>.Instance.GetNextLeague(bracket.league);
                     // Header range runs from minRating + 1 to the next league's minRating, with
                     // "?" when there is no next league, e.g. minRating 1000 and next 1500 reads
                     // "(1001 - 1500)".
-                    lo.transform.Find("Text").GetComponent<Text>().text = BehaviourSingleton<Localizer>.Instance.Convert(bracket.league.name) + " (" + (bracket.league.minRating + 1) + " - " + (nextBracketLeague != null ? nextBracketLeague.minRating.ToString() : "?") + ")";
+                    leagueRow.transform.Find("Text").GetComponent<Text>().text = BehaviourSingleton<Localizer>.Instance.Convert(bracket.league.name) + " (" + (bracket.league.minRating + 1) + " - " + (nextBracketLeague != null ? nextBracketLeague.minRating.ToString() : "?") + ")";
                     // Icons are picked by the league's position in Leagues, so leagueIcons must
                     // have the same order and at least as many entries.
-                    lo.transform.Find("Icon").GetComponent<Image>().sprite = Data.CustomScriptableObject<Settings>.Instance.leagueIcons[Singleton<Data.PlayerData>.Instance.Leagues.IndexOf(bracket.league)];
-                    lo.transform.SetParent(m_playerList.transform, false);
-                    lo.transform.SetAsLastSibling();
+                    leagueRow.transform.Find("Icon").GetComponent<Image>().sprite = Data.CustomScriptableObject<Settings>.Instance.leagueIcons[Singleton<Data.PlayerData>.Instance.Leagues.IndexOf(bracket.league)];
+                    leagueRow.transform.SetParent(m_playerList.transform, false);
+                    leagueRow.transform.SetAsLastSibling();
 
                     foreach (var item in bracket.items)
                         item.transform.SetAsLastSibling();
 
-                    lo = Instantiate(m_leagueEnd);
-                    lo.gameObject.SetActive(true);
-                    lo.transform.SetParent(m_playerList.transform, false);
-                    lo.transform.SetAsLastSibling();
+                    leagueRow = Instantiate(m_leagueEnd);
+                    leagueRow.gameObject.SetActive(true);
+                    leagueRow.transform.SetParent(m_playerList.transform, false);
+                    leagueRow.transform.SetAsLastSibling();
                 }
 
                 // Forces layout so the scroll position set next applies to the final content size.
                 Canvas.ForceUpdateCanvases();
 
-                m_playersScrollRect.normalizedPosition = new Vector2(0f, horizontalPosition);
+                m_playersScrollRect.normalizedPosition = new Vector2(0f, verticalPosition);
             }
         }
         BehaviourSingleton<UI.Popup.PopupManager>.Instance.HideLoadPopup();
@@ -196,7 +196,7 @@ public class Leaderboard : NonPersistentSingleton<Leaderboard>
     {
         if (Singleton<Data.PlayerData>.Instance.Leaderboard != null)
         {
-            this.PopulateList();
+            PopulateList();
         }
     }
     

@@ -1,7 +1,6 @@
 using Object = UnityEngine.Object;
 
 using System.Collections.Generic;
-using ShipBuilding.Parts;
 using ShipBuilding.Projectiles;
 
 /// <summary>
@@ -17,7 +16,7 @@ public class ProjectileCache : NonPersistentSingleton<ProjectileCache>
     public Projectile Spawn(Projectile projectile, UnityEngine.Transform parent = null)
     {
         // A prefab missing from m_poolList is added to it, so each prefab has its own bucket.
-        AssertPool(projectile);
+        EnsurePool(projectile);
         int projectileIndex = m_poolList.IndexOf(projectile);
         foreach (Projectile p in m_pool[projectileIndex])
         {
@@ -32,13 +31,13 @@ public class ProjectileCache : NonPersistentSingleton<ProjectileCache>
 
         // A new instance is added to the pool while active, and is found for reuse only after it
         // is deactivated.
-        Projectile newProjectile = Object.Instantiate(projectile) as Projectile;
+        Projectile newProjectile = Object.Instantiate(projectile);
         newProjectile.transform.parent = parent;
         m_pool[projectileIndex].Add(newProjectile);
         return newProjectile;
     }
 
-    private void AssertPool(Projectile projectile)
+    private void EnsurePool(Projectile projectile)
     {
         if (!m_poolList.Contains(projectile))
             m_poolList.Add(projectile);

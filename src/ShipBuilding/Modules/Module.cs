@@ -81,7 +81,7 @@ public enum ModuleStats
 
 namespace ShipBuilding.Modules
 {
-    public class Module : DestryoableObject
+    public class Module : DestroyableObject
     {
         /// <summary>
         /// One extra line of a module's description: a localization id and the value shown beside it.
@@ -275,17 +275,17 @@ namespace ShipBuilding.Modules
             {
                 // Temp 'offline'
                 m_temporaryOfflineTime -= Time.deltaTime;
-                bool value = true;
+                bool offline = true;
                 if (m_temporaryOfflineTime <= 0)
                 {
-                    value = false;
+                    offline = false;
                     ModuleUpdate();
                 }
 
-                if (m_lastOffline != value)
+                if (m_lastOffline != offline)
                 {
-                    m_lastOffline = value;
-                    m_ship.SetModulePowered(this, value);
+                    m_lastOffline = offline;
+                    m_ship.SetModulePowered(this, offline);
                 }
             }
             else
@@ -396,12 +396,8 @@ namespace ShipBuilding.Modules
         /// </summary>
         public int GetHardCost(int soft)
         {
-            int soft1 = m_cost;
-            int hard1 = m_hardCost;
-
-            float progress = 1 - (float)soft / (float)soft1;
-            int value = Mathf.CeilToInt(hard1 * progress);
-            return value;
+            float progress = 1 - (float)soft / m_cost;
+            return Mathf.CeilToInt(m_hardCost * progress);
         }
 
         /// <summary>
@@ -412,15 +408,6 @@ namespace ShipBuilding.Modules
         {
             if (soft >= m_cost) return m_cost;
             return m_cost - soft;
-        }
-
-
-        public ModuleCategories gategory
-        {
-            get
-            {
-                return m_category;
-            }
         }
 
         #region Getters & Setters

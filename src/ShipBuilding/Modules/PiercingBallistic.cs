@@ -26,7 +26,7 @@ namespace ShipBuilding.Modules
             // The difference of two uniform samples stays in (-spread, spread) and clusters around
             // 0.
             float randomSpread = Random.value * m_shootSpread - Random.value * m_shootSpread;
-            Vector3 dir = (((Component)enemy).transform.position - Transform.position).normalized;
+            Vector3 dir = (enemy.transform.position - Transform.position).normalized;
             dir = Quaternion.Euler(0, 0, randomSpread) * dir;
 
             LayerMask mask = enemy.LayerMask;
@@ -36,9 +36,9 @@ namespace ShipBuilding.Modules
 
             var hits = Physics2D.RaycastAll(Transform.position, dir, m_range, mask);
 
-            List<RaycastHit2D> hitz = hits.ToList();
+            List<RaycastHit2D> sortedHits = hits.ToList();
             // Hits are processed nearest-first, so damage falloff follows the bullet's path.
-            hitz.Sort(ArrayUtil.HitDistanceSort);
+            sortedHits.Sort(ArrayUtil.HitDistanceSort);
 
             Vector3 force = -dir.normalized * m_recoilForce;
             Vector3 push = -dir.normalized * m_recoilPush;
@@ -46,14 +46,14 @@ namespace ShipBuilding.Modules
             // anything is hit.
             m_ship.Impact(force, push, Transform.position);
 
-            if (hitz.Count > 0)
+            if (sortedHits.Count > 0)
             {
                 float dmg = m_dmg;
-                foreach (var hit in hitz)
+                foreach (var hit in sortedHits)
                 {
                     NonPersistentSingleton<EffectManager>.Instance.SpawnProjectile(m_projectilePrefab, Transform.position, hit.point);
 
-                    Ship ship = ((Component)hit.collider).gameObject.GetComponent<Ship>();
+                    Ship ship = hit.collider.gameObject.GetComponent<Ship>();
 
                     if (ship != null)
                     {
@@ -116,7 +116,7 @@ namespace ShipBuilding.Modules
                     }
                     else
                     {
-                        EnergyShield shield = ((Component)hit.collider).GetComponent<EnergyShield>();
+                        EnergyShield shield = hit.collider.GetComponent<EnergyShield>();
 
                         if(shield != null)
                         {
@@ -131,7 +131,7 @@ namespace ShipBuilding.Modules
                             }
                         }
 
-                        Scrap scrap = ((Component)hit.collider).GetComponent<Scrap>();
+                        Scrap scrap = hit.collider.GetComponent<Scrap>();
 
                         if (scrap != null)
                         {
@@ -148,8 +148,8 @@ namespace ShipBuilding.Modules
             else
             {
                 // A miss still draws a tracer to full range, flagged as hitting nothing.
-                ProjectileEffect h = NonPersistentSingleton<EffectManager>.Instance.SpawnProjectile(m_projectilePrefab, Transform.position, Transform.position + dir * m_range);
-                if (h != null) h.hitSomething = false;
+                ProjectileEffect projectile = NonPersistentSingleton<EffectManager>.Instance.SpawnProjectile(m_projectilePrefab, Transform.position, Transform.position + dir * m_range);
+                if (projectile != null) projectile.hitSomething = false;
             }
 
             m_timeToNextAttack = randomizedAttackTime;
